@@ -1,0 +1,15 @@
+using Common;
+using System.Security.Cryptography;
+using UnityEngine;
+
+
+public class Test_AES : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
