@@ -7,7 +7,6 @@ using FMODUnity;
 using Manager;
 using NaughtyAttributes;
 using TMPro;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.UI;
 

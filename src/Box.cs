@@ -8,7 +8,7 @@ using TMPro;
 using UnityEngine.UI;
 using NaughtyAttributes;
 using MoreMountains.Feedbacks;
-using static Manager;
+using Manager;
 using FMODUnity;
 [Serializable]
 public class Box

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;
-using static Manager;
+using Manager;
 public class Box_Award : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {
     #region 设置

@@ -7,7 +7,7 @@ using System;
 using Common;
 using NaughtyAttributes;
 using FMODUnity;
-using static Manager;
+using Manager;
 
 public class Box_OpenDisplay : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Global;
 using Manager;
 using MoreMountains.Feedbacks;
 using TMPro;

@@ -4,11 +4,11 @@ using UnityEngine;
 [System.Serializable]
 public class BuffInfo
 {
-    [SerializeField]public (string part, string sortOrder, string bawType, string id) BuffString;
+    [SerializeField]public (string rangeString, string condition, string valueName, string goalValue) BuffString;
     public List<Land> AffectLands;
 
     public bool IsGlobal;
-    public bool IsChangeVal => BuffString.bawType != "";
+    public bool IsChangeVal => BuffString.valueName != "";
 
     public BuffInfo(BehaviourInfo behaviour)
     {

@@ -1,16 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
-using Array2DEditor;
 using DG.Tweening;
-using I2.Loc;
 using MoreMountains.Feedbacks;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using System.Linq;
-using ES3Internal;
 using UnityEngine.Localization;
-using static Manager;
-using UnityEngine.Localization.SmartFormat.PersistentVariables;
+using Manager;
 using System;
 
 public class BuffManager : MonoBehaviour

@@ -850,7 +850,7 @@ public class CardInfo
         return _sb.ToString();
     }
     
-    public void ChangeEffectPar(int index, float goal, bool isSet, bool isMultiply)
+    public void ChangeEffectPar(int index, float goal, bool isSet = false, bool isMultiply = false)
     {
         if (!isSet && !isMultiply)
             EffectParameters[index] += RoundToInt(goal);//加法模式

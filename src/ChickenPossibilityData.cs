@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common;
 using System;
-using Unity.Collections;
 
 [Serializable]
 public class ChickenPossibility

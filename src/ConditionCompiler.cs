@@ -66,7 +66,7 @@ public static class ConditionCompiler
         cond.OriginType = EffectHandle._dataManager.ValueTypeTable.FindTypeByValueName(left);
         cond.Operator = ParseOperator(op);
         
-        if (cond.OriginType == ValueType.Int32)
+        if (cond.OriginType == ValType.Int32)
         {
             cond.IntGetter = ResolveIntGetter(cond.Scope,left.ToString(), "Self");
             // 右侧 常量/变量
@@ -143,7 +143,7 @@ public static class ConditionCompiler
         cond.OriginType = EffectHandle._dataManager.ValueTypeTable.FindTypeByValueName(origin);
         cond.Operator = ParseOperator(op);
 
-        if (cond.OriginType == ValueType.Int32)
+        if (cond.OriginType == ValType.Int32)
         {
             // The scope text also serves as the range passed to the card lookup for the card
             // scope.
@@ -290,7 +290,7 @@ public static class ConditionCompiler
     /// </summary>
     public static bool Check(ConditionCompiled cond, CardInfo self, Vector2Int coordinate, PendantInfo pendant)
     {
-        if (cond.OriginType == ValueType.Int32)
+        if (cond.OriginType == ValType.Int32)
         {
             int origin = cond.IntGetter(self, coordinate, pendant);
             // A formula is re-evaluated on every check; TargetRaw is used only when no compiled

@@ -1,5 +1,4 @@
 using Common;
-using ES3Internal;
 using MoreMountains.Tools;
 using Newtonsoft.Json;
 using NaughtyAttributes;
@@ -10,9 +9,7 @@ using System.Linq;
 using Unity.Services.Analytics;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
-using UnityEngine.Profiling;
 using static Common.CommonFunc;
-using static MoreMountains.Tools.MMTouchButton;
 
 public class DataManager : MonoBehaviour
 {

@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DG.Tweening;
-using DG.Tweening.Plugins.Core.PathCore;
 using Manager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Common;
-using DG.Tweening.Plugins.Options;
 using FMODUnity;
 using NaughtyAttributes;
-using UnityEngine.SocialPlatforms.Impl;
-using DataType;
 using Random = UnityEngine.Random;
 
 public class Drag_HandCard : Watcher
@@ -214,7 +210,7 @@ public class Drag_HandCard : Watcher
         _isPlay = false;
         IsChosen = false;
         Trail.SetActive(false);
-        thisCardInfo.SetPos(CardPos.Hand);
+        thisCardInfo.SetPos(CardPos.Hand, -1);
 
         foreach (var item in TMP_NeedFade)
         {
@@ -1381,7 +1377,7 @@ public class Drag_HandCard : Watcher
                     {
                         if (EffectHandle.CheckIf(behaviourInfo.If, thisCardInfo, Coordinate))
                         {
-                            for (int index = 0; index < behaviourInfo.Result.Length; index++)
+                            for (int index = 0; index < behaviourInfo.Result.Count; index++)
                             {
                                 string result = behaviourInfo.Result[index];
                                 // Results that aren't functions are expected to hold at least two

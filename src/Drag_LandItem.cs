@@ -3,7 +3,6 @@ using UnityEngine;
 using DG.Tweening;
 using MoreMountains.Tools;
 using System.Collections.Generic;
-using Unity.VisualScripting;
 using TMPro;
 using FMODUnity;
 using UnityEngine.UI;
@@ -444,7 +443,7 @@ public class Drag_LandItem : Watcher //放置物品
         }
         else
         {
-            picture = ImageManager.instance.GetPictureByName(thisCardInfo.Name);
+            picture = ImageManager.instance.GetPictureByName(thisCardInfo.Name, false);
         }
         needUpdateDetail = true;
         this.needUpdateEntry = needUpdateEntry;

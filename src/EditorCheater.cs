@@ -1,4 +1,3 @@
-using DefaultNamespace;
 using NaughtyAttributes;
 using UnityEngine;
 using UnityEngine.UI;

@@ -125,7 +125,7 @@ public static class EffectHandleOptimized
                 {
                     // Only Num goes to the numeric path; every other type takes the string path.
                     var type = DataManager.instance.ValueTypeTable.FindTypeByValueName(compiled.OriginVal);
-                    if (type == ValueType.Num)
+                    if (type == ValType.Num)
                         EffectHandle.ExecuteForNum(compiled.Range, compiled.OriginVal, compiled.GoalVal, trigger, out moneyChange, ref self, ref selfPendant, coordinate, sourcePos);
                     else
                         EffectHandle.ExecuteForStr(

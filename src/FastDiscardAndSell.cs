@@ -1,4 +1,3 @@
-using __excel__;
 using Common;
 using DG.Tweening;
 using FMODUnity;

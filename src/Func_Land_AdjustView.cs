@@ -1,4 +1,3 @@
-using Card;
 using DG.Tweening;
 using FMODUnity;
 using UnityEngine;

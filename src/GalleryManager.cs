@@ -3,7 +3,6 @@ using System.Linq;
 using NaughtyAttributes;
 using UnityEngine;
 using Newtonsoft.Json;
-using Unity.Collections;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;

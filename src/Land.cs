@@ -7,7 +7,6 @@ using Manager;
 using FMODUnity;
 using MoreMountains.Feedbacks;
 using UnityEngine;
-using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 
 
@@ -204,7 +203,7 @@ public class Land : MonoBehaviour
         }
     }
 
-    public void Suspend(bool up, float time)
+    public void Suspend(bool up, float time = 0.2f)
     {
         // 检查是否正在执行动画，并取消执行
         if (tweener_Suspend != null && tweener_Suspend.IsActive())

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using ControllerTools;
 using Common;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using CC;
 
 public class LoadGame : MonoBehaviour
 {

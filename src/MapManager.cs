@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using DG.Tweening;
-using Dreamteck.Splines;
 using Manager;
 using NaughtyAttributes;
 using UnityEngine;
-using DefaultNamespace;
 using FMODUnity;
-using Unity.VisualScripting;
 using UnityEngine.Localization.Settings;
 public class MapManager : MonoBehaviour
 {

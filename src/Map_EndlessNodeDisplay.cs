@@ -39,7 +39,7 @@ public class Map_EndlessNodeDisplay : MonoBehaviour
     {
         CanInteract = true;
         _type = type;
-        Image_Node.sprite = MapManager.instance.GetSpriteByType(type);
+        Image_Node.sprite = MapManager.instance.GetSpriteByType(type, 0);
     }
 
     /// <summary>

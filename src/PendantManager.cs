@@ -1,3 +1,4 @@
+using Common;
 using Manager;
 using NaughtyAttributes;
 using System;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Unity.VisualScripting;
 using UnityEngine;
 
 
@@ -57,7 +56,7 @@ public class Place_Listener_FlowerPlace : MonoBehaviour
 
         // The listener is added then initialised in two steps; Init must run before any mouse
         // release or its page references are null.
-        LandManager.instance.GetLand(2, 4).thisItem.AddComponent<ChangePos_Listener_Mushroom>();
+        LandManager.instance.GetLand(2, 4).thisItem.gameObject.AddComponent<ChangePos_Listener_Mushroom>();
         LandManager.instance.GetLand(2, 4).thisItem.GetComponent<ChangePos_Listener_Mushroom>().Init(Page_ChangePos, Page_Bag, Btn_Bagdraw);
 
         Page_Place.SetActive(false);

@@ -5,14 +5,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using XPostProcessing;
-using static Gallop.Live.Cutt.TextData;
 /// <summary>
 /// Scene-level controller for plot screens. Awake publishes the single instance that chat and
 /// sentence players read their shared UI references from.

@@ -8,7 +8,6 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using NaughtyAttributes;
 using DG.Tweening;
-using Unity.VisualScripting;
 
 
 [System.Serializable]

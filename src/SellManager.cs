@@ -6,7 +6,6 @@ using TMPro;
 using DG.Tweening;
 using NaughtyAttributes;
 using Manager;
-using Map;
 using FMODUnity;
 
 public class SellManager : MonoBehaviour

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Event;
 using FMODUnity;
 using NaughtyAttributes;
 using System;

@@ -1,4 +1,3 @@
-using Newtonsoft.Json.Linq;
 using Spine;
 using Spine.Unity;
 using Spine.Unity.AttachmentTools;

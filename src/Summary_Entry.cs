@@ -1,8 +1,6 @@
 using DG.Tweening;
-using DG.Tweening.Core.Easing;
 using NaughtyAttributes;
 using TMPro;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Localization;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static Unity.VisualScripting.Metadata;
 
 /// <summary>
 /// Experience bar for the current character. It levels through UnlockLevelData, queues card and

@@ -1,5 +1,4 @@
 using System.Linq;
-using Unity.VisualScripting;
 using UnityEngine;
 
 /// <summary>
@@ -30,7 +29,7 @@ public class Tutorial_ActiveLand:MonoBehaviour
         LandManager.instance.PlaceItem(new Vector2Int(x,y),_card,true);
         // Reads the placed item back from the cell, so the PlaceItem call has to come first.
         Transform _item = LandManager.instance.GetLand(x, y).thisItem.transform;
-        Tutorial_ChangePosListener changePosListener = _item.AddComponent<Tutorial_ChangePosListener>();
+        Tutorial_ChangePosListener changePosListener = _item.gameObject.AddComponent<Tutorial_ChangePosListener>();
 
         // 获取内部 FastDiscard
         Transform _fast = _item.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == "FastDiscard");

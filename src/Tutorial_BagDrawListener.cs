@@ -1,5 +1,4 @@
 using System.Linq;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -69,7 +68,7 @@ public class Tutorial_BagDrawListener : MonoBehaviour, IPointerClickHandler
             _fast.GetChild(1).GetComponent<UnityEngine.UI.Button>().enabled = false;
             _fast.GetChild(2).GetComponent<UnityEngine.UI.Button>().enabled = false;
 
-            firstCard.AddComponent<Tutorial_PlaceListener>().Init(() =>
+            firstCard.gameObject.AddComponent<Tutorial_PlaceListener>().Init(() =>
             {
                 Tutorial_Bag.BeginBagEnd();
 
@@ -93,7 +92,7 @@ public class Tutorial_BagDrawListener : MonoBehaviour, IPointerClickHandler
             Tutorial_TimeScale.BeginAddTimeLabel();
 
             //监听打出卡牌
-            CardManager.Instance.HandCards[0].AddComponent<Tutorial_PlayCard>().Init();
+            CardManager.Instance.HandCards[0].gameObject.AddComponent<Tutorial_PlayCard>().Init();
         }
         else if (drawTimes == 2)
         {

@@ -130,7 +130,7 @@ public class UI_Btn_EndThisRound : MonoBehaviour, IPointerEnterHandler, IPointer
 
         UnityEngine.Debug.Log($"[Round][Btn]新的一回合开始了！");
         Debug.Log("回合开始！");
-        GameFlowManager.instance.TriggerRoundBegin();
+        GameFlowManager.instance.TriggerRoundBegin(false);
 
         yield return null;
     }

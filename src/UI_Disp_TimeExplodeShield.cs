@@ -2,7 +2,6 @@ using DG.Tweening;
 using Manager;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 public class UI_Disp_TimeExplodeShield : MonoBehaviour

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using NaughtyAttributes;
-using static Manager;
+using Manager;
 
 /// <summary>
 /// Mirrors one Selectable's interactable state onto extra objects and a canvas group alpha, so one

@@ -5,7 +5,6 @@ using Manager;
 using Spine;
 using Spine.Unity;
 using System.Resources;
-using UI_NameSpace;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The bag-skin picker of the menu. SceneLoader asks it for the skin of the coming run: a random
+/// one among the unlocked skins the player marked as favourite in the archive's "BagSkin" list.
+/// </summary>
+public class SkinDisplay : MonoBehaviour
+{
+    [Tooltip("没有收藏的皮肤时使用")]
+    public string DefaultSkinName = "default";
+
+    /// <summary>
+    /// 从收藏的（已解锁的）袋子皮肤中随机取一个，没有则用默认皮肤
+    /// </summary>
+    public string GetRandomBagSkinInFavorite()
+    {
+        string path = SaveManager._instance.ArchiveSavePath;
+        if (!ES3.KeyExists("BagSkin", path))
+            return DefaultSkinName;
+
+        List<Class_BagSkin> skins = ES3.Load<List<Class_BagSkin>>("BagSkin", path);
+        List<Class_BagSkin> favorites = skins.FindAll(s => s.IsFavorite && s.isUnLocked);
+        if (favorites.Count == 0)
+            return DefaultSkinName;
+        // 外观用的随机，不动局内的种子随机序列
+        return favorites[Random.Range(0, favorites.Count)].SkinName;
+    }
+}

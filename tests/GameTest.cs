@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the game's singletons are static, as in Unity: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of every test: a fresh engine (no objects, time at 0), no event listeners left from another test, and a
+/// save folder of its own.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string SaveDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        EngineLoop.Reset();
+        Manager.EventManager.Clear();
+        Directory.CreateDirectory(SaveDir);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", SaveDir);
+    }
+
+    public virtual void Dispose()
+    {
+        EngineLoop.Reset();
+        Manager.EventManager.Clear();
+        try { Directory.Delete(SaveDir, true); } catch (IOException) { }
+    }
+
+    /// <summary>A new active object carrying T, as a scene would hold it.</summary>
+    protected static T Add<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+
+    protected static void Seconds(float seconds) => EngineLoop.Run(Mathf.CeilToInt(seconds * 60));
+}
