@@ -140,6 +140,10 @@ public class BagManager : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
         EventManager.AddListener<PlayCard>(OnPlayCard);
         EventManager.AddListener<GameSave>(Save);
         EventManager.AddListener<GameLoad>(Load);
+        // 新游戏：原初卡池放入背包（读档时由 Load 还原）
+        if (!SaveManager._instance.NeedLoad)
+            foreach (string id in DataManager.instance.OriginDeckData.OriginCardNames)
+                AddCard(DataManager.instance.GetCardByID(id));
         SetUpdateViewDirty();
     }
 

@@ -87,6 +87,7 @@ public class Display_Difficulty : MonoBehaviour
     public void LoadLastDifficulty(int characterIndex = 0)
     {
         nowCharacterIndex = characterIndex;
+        GameManager.instance.CharacterIndex = characterIndex;
         string archivePath = SaveManager._instance.ArchiveSavePath;
 
 
@@ -324,6 +325,7 @@ public class Display_Difficulty : MonoBehaviour
     /// </summary>
     private void Move()
     {
+        GameManager.instance.Difficulty = NowIndex;
         SetExplain();
         SFX_Move.Play();
 

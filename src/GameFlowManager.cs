@@ -260,8 +260,8 @@ public class GameFlowManager : MonoBehaviour
         {
             if (changeValue > GoalNeedMoney)
             {
+                Money = CommonFunc.SafeAddInt(Money, changeValue - GoalNeedMoney);
                 GoalNeedMoney = 0;
-                Money = CommonFunc.SafeAddInt(Money, changeValue - GoalNeedMoney - Money);
             }
             else
             {

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 /// Persistent dispatcher that routes performed input actions to listeners by action name and saves
 /// key rebinds.
 /// </summary>
+[DefaultExecutionOrder(100)] // Start after ArchivePage.Start, which chooses the slot whose key bindings it loads
 public class InputManager : MonoBehaviour
 {
     public bool NeedShortcut = false;

@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
+[DefaultExecutionOrder(100)] // after the managers' Start, where they add their GameLoad listeners
 public class LoadGame : MonoBehaviour
 {
     public CanvasGroup canvasGroup;

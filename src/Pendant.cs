@@ -1,5 +1,7 @@
 using System;
+using System.Text.RegularExpressions;
 using DG.Tweening;
+using Manager;
 using NaughtyAttributes;
 using TMPro;
 using UnityEngine;
@@ -10,9 +12,11 @@ using UnityEngine.UI;
 /// View of one owned pendant in the pendant bar: its picture and, for repeatable pendants, the
 /// stack count. Hover opens the pendant detail page. PendantManager binds it to an entry of
 /// allPendant (SetData to rebind, GainSet when the pendant is gained or loaded) and calls Start
-/// after each bind.
+/// after each bind. Start also registers the bound pendant's effect triggers, as a land item does:
+/// the round and year events and Watch(type,value); a pendant has no tile, so the item-only
+/// triggers (Place, Destroy, Grow, Harvest, Buff) and the Around watches do nothing here.
 /// </summary>
-public class Pendant : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+public class Pendant : Watcher, IPointerEnterHandler, IPointerExitHandler
 {
     public PendantInfo thisPendantInfo;
 
@@ -44,11 +48,14 @@ public class Pendant : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 
     /// <summary>
     /// Called by PendantManager after every SetData/GainSet. The handler is assigned, not added, so
-    /// repeated calls keep a single one.
+    /// repeated calls keep a single one; the previous binding's effect listeners are removed before
+    /// the current pendant's are added.
     /// </summary>
     public void Start()
     {
         OnGain = PlayGainAni;
+        ClearListeners();
+        AddListeners();
     }
 
     #region 数据
@@ -84,6 +91,133 @@ public class Pendant : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
         Image_Pic.sprite = ImageManager.instance.GetPictureByID(thisPendantInfo.ID);
         Image_Pic.SetNativeSize();
+    }
+
+    #endregion
+
+    #region 效果
+
+    public void ClearListeners()
+    {
+        EventManager.RemoveListener<RoundBegin>(HandleRoundBegin);
+        EventManager.RemoveListener<RoundEnd>(HandleRoundEnd);
+        EventManager.RemoveListener<TimeExplode>(HandleTimeExplode);
+        EventManager.RemoveListener<TimeSafe>(HandleTimeSafe);
+        EventManager.RemoveListener<YearBegin>(HandleYearBegin);
+        EventManager.RemoveListener<YearEnd>(HandleYearEnd);
+        RemoveWatchListener();
+    }
+
+    public void AddListeners()
+    {
+        if (thisPendantInfo == null || thisPendantInfo.EffectInfo == null)
+            return;
+        for (int i = 0; i < thisPendantInfo.EffectInfo.Count; i++)
+        {
+            string trigger = thisPendantInfo.EffectInfo[i].Trigger;
+            // EventManager ignores a handler that is already added, so effects sharing a trigger
+            // register it once and ExecuteEffect runs them all.
+            switch (trigger)
+            {
+                case "RoundBegin":
+                    EventManager.AddListener<RoundBegin>(HandleRoundBegin);
+                    break;
+                case "RoundEnd":
+                    EventManager.AddListener<RoundEnd>(HandleRoundEnd);
+                    break;
+                case "TimeExplode":
+                    EventManager.AddListener<TimeExplode>(HandleTimeExplode);
+                    break;
+                case "TimeSafe":
+                    EventManager.AddListener<TimeSafe>(HandleTimeSafe);
+                    break;
+                case "YearBegin":
+                    EventManager.AddListener<YearBegin>(HandleYearBegin);
+                    break;
+                case "YearEnd":
+                    EventManager.AddListener<YearEnd>(HandleYearEnd);
+                    break;
+                default:
+                    if (trigger.Contains("Watch"))
+                    {
+                        Match match = Regex.Match(trigger, @"Watch\((.*?),(.*?)\)");
+                        if (match.Success)
+                        {
+                            _watchType.Add(match.Groups[1].Value);
+                            _watchValue.Add(match.Groups[2].Value);
+                            AddWatchListener();
+                        }
+                        else
+                        {
+                            throw new Exception("Watch字符串 " + trigger + " 不合规！");
+                        }
+                    }
+                    break;
+            }
+        }
+    }
+
+    public void HandleRoundBegin(RoundBegin evt) { ExecuteEffect("RoundBegin"); }
+    public void HandleRoundEnd(RoundEnd evt) { ExecuteEffect("RoundEnd"); }
+    public void HandleTimeExplode(TimeExplode evt) { ExecuteEffect("TimeExplode"); }
+    public void HandleTimeSafe(TimeSafe evt) { ExecuteEffect("TimeSafe"); }
+    public void HandleYearBegin(YearBegin evt) { ExecuteEffect("YearBegin"); }
+    public void HandleYearEnd(YearEnd evt) { ExecuteEffect("YearEnd"); }
+
+    /// <summary>
+    /// As for a land item: SpecialVal counts the watch at once, and the effect waits its turn in
+    /// LandManager's watch queue.
+    /// </summary>
+    public override void ExecuteWatch(string trigger, int specialNum = 1)
+    {
+        thisPendantInfo.SpecialVal += specialNum;
+        if (thisPendantInfo.TemplateEffectDescription != null) thisPendantInfo.RebuildEffectDescription();
+        LandManager.instance.EnqueueWatch(() => ExecuteEffect(trigger));
+    }
+
+    /// <summary>
+    /// Runs the results of every effect with this trigger, with the pendant as selfPendant (no card,
+    /// no tile); money they bring counts as this pendant's income.
+    /// </summary>
+    public void ExecuteEffect(string triggerName)
+    {
+        if (isDestroyed || thisPendantInfo == null || thisPendantInfo.EffectInfo == null)
+            return;
+        foreach (EffectInfo effect in thisPendantInfo.EffectInfo)
+        {
+            if (effect.Trigger != triggerName)
+                continue;
+            foreach (BehaviourInfo behaviour in effect.Behaviours)
+            {
+                if (!CheckIf(behaviour.If))
+                    continue;
+                for (int j = 0; j < behaviour.Result.Count; j++)
+                {
+                    EffectHandleOptimized.ExecuteResultFast(behaviour.Result[j], "[Pendant " + triggerName + "]" + thisPendantInfo.Name, out int changedValue, null, default, transform.position, thisPendantInfo);
+                    if (Disp_Conclusion.instance != null && changedValue != 0)
+                    {
+                        Disp_Conclusion.instance.AddPendantIncome(thisPendantInfo.ID, changedValue);
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// EffectHandle.CheckIf takes no pendant, so a SelfPendant condition is checked here against
+    /// this pendant; an empty or "None" condition holds, as there.
+    /// </summary>
+    private bool CheckIf(string condition)
+    {
+        if (string.IsNullOrWhiteSpace(condition) || condition.Trim() == "None")
+            return true;
+        return IfExpressionCache.CheckIf(condition, null, default, thisPendantInfo);
+    }
+
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
+        ClearListeners();
     }
 
     #endregion
@@ -131,6 +265,8 @@ public class Pendant : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     public void Destroy()
     {
         KillSeq();
+        // Listeners go at once, so an event still being broadcast this frame skips the pendant.
+        OnDestroy();
         Destroy(gameObject);
     }
 

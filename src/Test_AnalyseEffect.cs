@@ -179,25 +179,25 @@ public class Test_AnalyseEffect : MonoBehaviour
         operands.RemoveAt(0);
 
 
-        for (int i = 0; i < operands.Count - 1; i++)
+        for (int i = 0; i < operands.Count; i++)
         {
             switch (operations[i])
             {
                 case "+":
-                    res += EffectHandle.GetGoalVal(operands[1], Self, coordinate);
+                    res += EffectHandle.GetGoalVal(operands[i], Self, coordinate);
                     continue;
                 case "-":
-                    res -= EffectHandle.GetGoalVal(operands[1], Self, coordinate);
+                    res -= EffectHandle.GetGoalVal(operands[i], Self, coordinate);
                     continue;
                 case "*":
-                    res *= EffectHandle.GetGoalVal(operands[1], Self, coordinate);
+                    res *= EffectHandle.GetGoalVal(operands[i], Self, coordinate);
                     continue;
                 case "/":
-                    res /= EffectHandle.GetGoalVal(operands[1], Self, coordinate);
+                    res /= EffectHandle.GetGoalVal(operands[i], Self, coordinate);
                     continue;
                 case "^":
                     // Both sides are truncated to int before FastPower.
-                    res = CommonFunc.FastPower((int)res, (int)EffectHandle.GetGoalVal(operands[1], Self, coordinate));
+                    res = CommonFunc.FastPower((int)res, (int)EffectHandle.GetGoalVal(operands[i], Self, coordinate));
                     continue;
             }
 

@@ -220,6 +220,8 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in Sorted())
                 {
                     if (mb.m_Started || !mb.m_OnEnableCalled || mb.m_Destroyed || !mb.isActiveAndEnabled) continue;
+                    // As in Unity, a script whose object was destroyed in Awake (a singleton's later copy) never starts.
+                    if (s_PendingDestroy.Contains(mb) || s_PendingDestroy.Contains(mb.m_GameObject)) continue;
                     mb.m_Started = true;
                     any = true;
                     if (Call(mb, "Start") is IEnumerator routine && mb.isActiveAndEnabled)

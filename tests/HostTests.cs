@@ -1,0 +1,73 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The start: the host's Scene_Begin boots the menu, and its buttons lead to the scene they ask for.</summary>
+public class HostTests : GameTest
+{
+    static SceneBegin BootMenu()
+    {
+        SceneBegin.Register();
+        SceneManager.LoadScene(SceneBegin.Name);
+        for (int frame = 0; frame < 300; frame++)
+        {
+            EngineLoop.Frame();
+            SceneBegin.Current?.NewFirstSlot();
+        }
+        return SceneBegin.Current;
+    }
+
+    [Fact]
+    public void FirstRun_MakesTheFirstSlot_ThenTheMenuShowsVersionLogoAndNewGame()
+    {
+        SceneBegin menu = BootMenu();
+
+        Assert.Equal("v" + Application.version, GameManager.instance.versionText.text);
+        Assert.Equal(1, SaveManager._instance.NowChosenArchiveIndex);
+        Assert.True(ES3.KeyExists("Info", SaveManager._instance.ArchiveSavePath));
+        Assert.Equal("loop", menu.Logo.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
+        Assert.True(menu.NewGame.gameObject.activeSelf);
+        Assert.False(menu.Continue.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void NewGame_ThroughTheCharacterPage_LoadsTheGameScene()
+    {
+        SceneBegin menu = BootMenu();
+
+        menu.NewGame.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(menu.PageCharacter.activeSelf);
+        menu.Btn_Characters[2].onClick.Invoke();
+        menu.Btn_ConfirmCharacter.onClick.Invoke();
+        Seconds(3);
+        menu.SceneLoader.Btn_NoLearn.onClick.Invoke();
+        Seconds(3);
+
+        Assert.Equal(2, GameManager.instance.CharacterIndex);
+        Assert.False(SaveManager._instance.NeedLoad);
+        Assert.Equal("Scene_Game", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void Continue_OnASavedRun_LoadsTheGameSceneToResumeIt()
+    {
+        BootMenu();
+        string path = SaveManager._instance.ArchiveSavePath;
+        ES3.Save("GameFlowManager", new Class_GameFlowManagerSave(), path);
+        ES3.Save("Version", Application.version, path);
+        ES3.Save("CharacterIndex", 1, path);
+        SceneManager.LoadScene(SceneBegin.Name);
+        Seconds(4);
+        SceneBegin menu = SceneBegin.Current;
+        Assert.True(menu.Continue.gameObject.activeSelf);
+
+        menu.Continue.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Seconds(3);
+        menu.SceneLoader.Btn_NoLearn.onClick.Invoke();
+        Seconds(3);
+
+        Assert.True(SaveManager._instance.NeedLoad);
+        Assert.Equal(1, menu.SceneLoader.CharacterIndex);
+        Assert.Equal("Scene_Game", SceneManager.GetActiveScene().name);
+    }
+}
