@@ -226,7 +226,7 @@ public class MapManager : MonoBehaviour
                 foreach (var pos in toList)
                 {
                     //一直重新随机直到符合规则：前两层  连着的节点类型不同
-                    while ((node.NodeType >= MapNodeType.Chest && node.NodeType == NodeTypeDic[pos]) ||
+                    while ((node.NodeType >= MapNodeType.Chest && node.NodeType == NodeTypeDic[pos] && !IsPosXSteady(pos.x)) ||
                            ((NodeTypeDic[pos] != MapNodeType.Unknow || pos.x <= Stage2NodeNum) && 
                             nextNodeTypes.Contains(NodeTypeDic[pos]) && !IsPosXSteady(pos.x)))
                     {
@@ -721,20 +721,19 @@ public class MapManager : MonoBehaviour
         }
         DOVirtual.DelayedCall(.3f, () => { Animator_UI.Play("In"); });
         GameFlowManager.instance.UpdateYearBegin();
+        //一年开始
+        var yearBegin = Events.YearBegin;
+        yearBegin.IsBoss = yearType == 2;
+        yearBegin.BossYear = 0;
+        EventManager.Broadcast(yearBegin);
         if (yearType == 0)
         {
-            //一年开始
-            var yearBegin = Events.YearBegin;
-            // Inside the yearType == 0 branch this is always false.
-            yearBegin.IsBoss = yearType == 2;
-            yearBegin.BossYear = 0;
-            EventManager.Broadcast(yearBegin);
             GameFlowManager.instance.isBoss = false;
             GameFlowManager.instance.isDisasterYear = false;
-            Debug.Log("[Year]新的一年开始了！");
-            Debug.Log("[Round][Map]新的一回合开始了！");
-            GameFlowManager.instance.TriggerRoundBegin(true);
         }
+        Debug.Log("[Year]新的一年开始了！");
+        Debug.Log("[Round][Map]新的一回合开始了！");
+        GameFlowManager.instance.TriggerRoundBegin(true);
     }
 
     public void UpdateView()

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +28,13 @@ public abstract class GameTest : IDisposable
     {
         EngineLoop.Reset();
         Manager.EventManager.Clear();
+        // The cards an effect changed wait in EffectHandleOptimized for LandManager's next frame, the refreshes it
+        // posted in MainThreadDispatcher: static like EventManager's listeners, so they go with this test's objects.
+        const BindingFlags StaticField = BindingFlags.NonPublic | BindingFlags.Static;
+        ((HashSet<CardInfo>)typeof(EffectHandleOptimized).GetField("_dirtyCards", StaticField).GetValue(null)).Clear();
+        typeof(EffectHandleOptimized).GetField("_markAllCardsDirty", StaticField).SetValue(null, false);
+        var posted = (Queue<Action>)typeof(MainThreadDispatcher).GetField("queue", StaticField).GetValue(null);
+        lock (posted) posted.Clear();
         try { Directory.Delete(SaveDir, true); } catch (IOException) { }
     }
 

@@ -96,8 +96,9 @@ namespace DG.Tweening
             if (to < 0f) to = 0f;
             if (!IsInfinite && to > FullDuration) to = FullDuration;
             float from = elapsed;
-            int oldLoops = CompletedLoopsAt(from);
             bool wasComplete = isComplete;
+            // A zero-length tween stands at its end before it has played: none of its loops is done yet.
+            int oldLoops = !wasComplete && from >= FullDuration ? 0 : CompletedLoopsAt(from);
             elapsed = to;
             if (Render(from, to, withCallbacks)) return true;
             if (!active) return false;

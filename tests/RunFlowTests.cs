@@ -1,0 +1,724 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Manager;
+using MoreMountains.Tools;
+using Spine.Unity;
+using TMPro;
+using Unity.Services.Analytics;
+using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The run's flow in the game scene, each job from its entry point: a run started new and resumed from its save
+/// (LoadGame), the autosave on entering a map node, a year begun from the map, the campaign finished, and endless mode
+/// entered, its node picked, its buff and debuff chosen and the endless run ended.
+/// </summary>
+public class RunFlowTests : GameTest
+{
+    static readonly string SeedCode = IntObfuscator.Encode(20240611); // the seed the player typed on the character page
+    static readonly int[] OriginLands = { 12, 13, 14 }; // row 2, columns 1 to 3 of the 5 x 5 board
+
+    readonly List<string> exceptions = new List<string>();
+
+    // The game scene's objects (set again each time Scene_Game is built).
+    static GameObject prefabs;
+    LoadGame load;
+    GameFlowManager flow;
+    DataManager data;
+    LandManager lands;
+    MapManager map;
+    Map_EndlessMode endless;
+    Map_EndlessChooseBuff chooseBuff;
+    Disp_Conclusion conclusion;
+    UI_Btn_EndEndless endEndless;
+
+    public RunFlowTests()
+    {
+        Debug.MessageLogged += OnLog;
+    }
+
+    public override void Dispose()
+    {
+        Debug.MessageLogged -= OnLog;
+        base.Dispose();
+    }
+
+    void OnLog(LogType type, string text)
+    {
+        if (type == LogType.Exception) exceptions.Add(text);
+    }
+
+    // ===== R1: a new run =====
+
+    [Fact]
+    public void NewRun_IsSeededAndRecorded_TakesItsDifficulty_LaysTheLandAndMap_RunsTheBeginEffect_ThenShowsTheMap()
+    {
+        Menu(needLoad: false);
+        SceneManager.LoadScene("Scene_Game");
+        EngineLoop.Frame(); // the scene loads, Awake
+        EngineLoop.Frame(); // Start: the managers, then LoadGame
+
+        string path = SaveManager._instance.ArchiveSavePath;
+        Assert.Equal(IntObfuscator.Decode(SeedCode), flow.Seed);
+        Assert.False(flow.NeedRandomSeed);
+        Assert.Equal((SeedCode, 0, 0, "StrongGrow"), (ES3.Load<string>("Seed", path), ES3.Load<int>("Difficulty", path),
+            ES3.Load<int>("Difficulty-StrongGrow", path), ES3.Load<string>("CharacterID", path)));
+        Assert.Equal((Application.version, false, 0, 0), (ES3.Load<string>("Version", path), ES3.Load<bool>("IsPredict", path),
+            ES3.Load<int>("NowLanguage", path), ES3.Load<int>("LoadTimes", path)));
+        Assert.True(ES3.KeyExists("GameDate", path) && ES3.KeyExists("SettingInfo", path));
+        // The difficulty: health, time explosion's price, KPI steps, shop prices, year-end awards, the map's odds.
+        Assert.Equal((80, 80, 10), (flow.Health, flow.HealthLimit, flow.HealthPunish));
+        Assert.Equal(new[] { 0.2f, 0.4f, 0.6f, 0.8f }, flow.KPIVerStageMultiplier);
+        Assert.Equal(new[] { 10, 20, 30 }, Shop_SharedItem.instance.CardPackPrice);
+        Assert.Equal(40, Shop_SharedItem.instance.HealthPrice);
+        Assert.Equal(new[] { 20, 30, 40 }, conclusion.NormalAwardMoney);
+        Assert.Equal(new[] { 40, 25, 5, 20, 10 }, map.TypeRate);
+        // The board opens its three origin lands; the map is laid and its bosses drawn; the begin effect pays.
+        Assert.Equal(new[] { new Vector2Int(2, 1), new Vector2Int(2, 2), new Vector2Int(2, 3) },
+            lands.lands.Where(kv => kv.Value.IsActive).Select(kv => kv.Key).OrderBy(c => c.y));
+        Assert.Equal(24, map.Nodes.Max(n => n.Pos.x));
+        Assert.Equal(3, map.BossNode.Count);
+        Assert.Equal((30, 1), (flow.Money, flow.ProtectTimeExplode));
+        Assert.StartsWith("[0，Unknow]版本号：" + Application.version, map.GameNodeLog);
+
+        // Behind the cover the map waits at its far end; a second later the cover fades and the map scrolls home.
+        Assert.Equal(-19949f, map.Content.localPosition.x);
+        Seconds(2.2f);
+        Assert.False(load.gameObject.activeSelf);
+        Seconds(2.5f);
+        Assert.Equal(0f, map.Content.localPosition.x);
+        Assert.True(map.Slider.MapSlider.interactable);
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+    }
+
+    // ===== R2: the autosave on entering a map node =====
+
+    [Fact]
+    public void EnteringAMapNode_BacksUpTheArchive_ThenSavesEveryManagerTheNodeAndThePlayTime()
+    {
+        NewRun();
+        string path = SaveManager._instance.ArchiveSavePath;
+        ES3.DeleteFile(path + ".bak");
+        flow.ChangeMoney(Money(45));
+        Map_NodeDisplay first = Nodes().First(d => d.CoordinateX == 1);
+
+        first.OnMouseDown();
+
+        Assert.True(ES3.FileExists(path + ".bak"));
+        Assert.False(ES3.KeyExists("LastNodeType", path + ".bak"));
+        var flowSave = ES3.Load<Class_GameFlowManagerSave>("GameFlowManager", path);
+        Assert.Equal((75, 80, IntObfuscator.Decode(SeedCode), 0), (flowSave.Money, flowSave.Health, flowSave.Seed, flowSave.PassedYears));
+        var mapSave = ES3.Load<Class_MapManagerSave>("MapManager", path);
+        Assert.Equal(map.Nodes.Count, mapSave.Nodes.Count);
+        Assert.Single(mapSave.MapNodesActive.Values, v => v.Item2); // the node entered, passed
+        Assert.Equal(first.NextNodes.Count, mapSave.MapNodesActive.Values.Count(v => v.Item1)); // its next nodes open
+        Assert.Equal(MapNodeType.Normal, Assert.Single(ES3.Load<List<NodeRecord>>("NodeRecords", path)).Type);
+        Assert.Equal(3, ES3.Load<Class_LandManagerSave>("LandManager", path).LandList.Count(l => l.isActive));
+        foreach (string key in new[] { "PendantManager", "BuffManager", "BagManager", "CardManager", "Record-TotalIncome", "GameNodeLog" })
+            Assert.True(ES3.KeyExists(key, path), key);
+        Assert.Equal((MapNodeType.Normal, false, 0), (ES3.Load<MapNodeType>("LastNodeType", path), ES3.Load<bool>("IsConclusion", path),
+            ES3.Load<int>("CharacterIndex", path)));
+        Assert.InRange(ES3.Load<float>("ThisGameTime", path), 2f, 10f);
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+    }
+
+    // ===== R1: a saved run resumed =====
+
+    [Fact]
+    public void SavedRun_IsResumedByLoadGame_EachManagerLoadsItsPart_AndTheSavedNormalNodesYearBeginsAgain()
+    {
+        NewRun();
+        flow.ChangeMoney(Money(45));
+        Nodes().First(d => d.CoordinateX == 1).OnMouseDown(); // the autosave, then the year begins
+        Seconds(1f);
+        string layout = Layout();
+        int goal = flow.GoalNeedMoney;
+        ulong[] random = (ulong[])Common.CommonFunc.state.Clone();
+
+        // The game is closed on the map; Continue loads the scene to resume the slot.
+        SaveManager._instance.NeedLoad = true;
+        SceneManager.LoadScene("Scene_Game");
+        EngineLoop.Frame(); // the scene loads; Awake, then Start: the managers listen, LoadGame resumes
+
+        Assert.Equal(1, SaveManager._instance.LoadTimes);
+        Assert.Equal((75, 80, 1), (flow.Money, flow.Health, flow.PassedYears));
+        Assert.Equal(goal, flow.GoalNeedMoney);
+        Assert.Equal(random, Common.CommonFunc.state);
+        Assert.Equal(layout, Layout());
+        Assert.Equal(MapNodeType.Normal, map.NowNodeType);
+        Assert.True(Nodes().Single(d => d.isPassed).CoordinateX == 1);
+        Assert.Equal(3, lands.lands.Values.Count(l => l.IsActive));
+        Assert.True(CardManager.Instance.CanInteract);
+        Seconds(2.2f);
+        Assert.False(map.Page.activeSelf);
+        Assert.False(load.gameObject.activeSelf);
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+    }
+
+    // ===== R3: a year begun from the map =====
+
+    [Fact]
+    public void DisasterYear_BegunFromTheMap_SetsItsKPIAndShield_BroadcastsYearBegin_AndStartsItsFirstRound()
+    {
+        NewRun();
+        var years = new List<(bool boss, int bossYear)>();
+        var rounds = new List<bool>();
+        EventManager.AddListener<YearBegin>(e => years.Add((e.IsBoss, e.BossYear)));
+        EventManager.AddListener<RoundBegin>(e => rounds.Add(e.IsFirstRound));
+        // Last year ended on a round whose time exploded and left money on the year-end count.
+        flow.PassedRounds = 4;
+        flow.NowRoundTimeLabel = 5;
+        BagManager.Instance._canDraw = false;
+        conclusion.Income = 500;
+
+        map.RandomDisaster(); // the disaster node's draw
+        map.CloseMap(1);
+
+        Assert.Equal((1, 0, true), (flow.PassedYears, flow.PassedRounds, flow.isDisasterYear));
+        Assert.Equal(170, flow.GoalNeedMoney); // 100 × (1 + 0.2 stage + 0.5 disaster)
+        Assert.True(flow.isYearTimeExplodeShiled);
+        Assert.True(flow.Display_Disaster.RoundDisplay.activeSelf);
+        Assert.Equal(new[] { (false, 0) }, years);
+        Assert.Equal(new[] { true }, rounds);
+        Assert.Equal((0, true, 0L), (flow.NowRoundTimeLabel, BagManager.Instance._canDraw, conclusion.Income));
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+    }
+
+    // ===== R8: the campaign finished =====
+
+    [Fact]
+    public void GameEnd_CountsThePass_SavesTheRunAsPassed_RecordsItsEnd_AndLoadsTheEndScene()
+    {
+        NewRun();
+        string path = SaveManager._instance.ArchiveSavePath;
+        ES3.Save("PassedTimes", 2, path);
+
+        flow.HandleGameEnd(); // the last year's end page
+
+        Assert.Equal(3, ES3.Load<int>("PassedTimes", path));
+        Assert.True(ES3.Load<Class_GameFlowManagerSave>("GameFlowManager", path).IsPassed);
+        Assert.Contains("游戏结束时间:", ES3.Load<string>("GameNodeLog", path));
+        Assert.Contains(AnalyticsService.Recorded, e => e.name == "gameEnd" && (bool)e.parameters["isPassed"]);
+        Assert.True(flow.GameEndAni.activeSelf);
+        Seconds(0.9f);
+        Assert.Equal("Scene_Game", SceneManager.GetActiveScene().name);
+        Seconds(0.3f);
+        Assert.Equal("Scene_End", SceneManager.GetActiveScene().name);
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+    }
+
+    // ===== E1-E4: endless mode =====
+
+    [Fact]
+    public void EndlessMode_EnteredAfterTheLastBoss_ItsNodePicked_BuffAndDebuffChosen_ThenTheEndlessRunEnded()
+    {
+        NewRun();
+        flow.GameStage = 3; // the third boss passed: 8 + 2 years a stage
+        flow.PassedYears = 30;
+        flow.NowStageYear = 0;
+
+        // E1: the year-end page's "enter endless mode".
+        flow.HandleEnterEndlessMode();
+        Assert.True(flow.isEndlessMode);
+        Assert.Equal((40, 7, 7), (lands.RoundMaxHarvestCount, lands.rows, lands.columes));
+        Assert.Equal(49, lands.lands.Count);
+        Assert.True(endless.gameObject.activeSelf && map.Page.activeSelf && map.MapCanInteract);
+        Assert.Equal(7, endless.Tracks.Count); // a cycle of 8 years: 7 steps to its boss
+        Assert.Equal(new[] { "RightMiddle" }, ShownEndlessNodes());
+
+        // E2: its one node, a normal year.
+        endless.RightMiddle.OnMouseDown();
+        Seconds(0.5f);
+        Assert.Equal((31, 1, 1), (flow.PassedYears, flow.NowStageYear, RecordManager.instance.PassedTimes_Endless));
+        Assert.Equal(3240, flow.GoalNeedMoney); // 1000 × 1.8 (a year past the stages) × (1 + 0.8 stage)
+        Assert.True(endless.Left.gameObject.activeSelf);
+        string path = SaveManager._instance.ArchiveSavePath;
+        Assert.Equal(MapNodeType.Normal, ES3.Load<MapNodeType>("LastNodeType", path));
+        Assert.True(ES3.Load<Class_GameFlowManagerSave>("GameFlowManager", path).isEndlessMode);
+
+        // E3: after an endless boss the map opens on the buff page; a debuff and a buff chosen, then confirmed.
+        flow.HandleBossPass();
+        map.OpenMap(false);
+        Assert.True(chooseBuff.gameObject.activeSelf);
+        Assert.False(chooseBuff.Btn_Confirm.activeSelf);
+        Map_EndlessBuff debuff = chooseBuff.transform.Find("Debuff").GetComponent<Map_EndlessBuff>();
+        Map_EndlessBuff buff = chooseBuff.transform.Find("Buff").GetComponent<Map_EndlessBuff>();
+        debuff.OnClick();
+        Assert.False(chooseBuff.Btn_Confirm.activeSelf);
+        buff.OnClick();
+        Assert.True(chooseBuff.Btn_Confirm.activeSelf && debuff.GO_Triangle.activeSelf);
+        chooseBuff.Confirm();
+        Assert.Equal((2, 100, 100), (flow.TimeLabelLimit, flow.HealthLimit, flow.Health));
+        Assert.False(chooseBuff.gameObject.activeSelf);
+        Assert.Equal(new[] { "RightMiddle" }, ShownEndlessNodes());
+
+        // E4: "end the endless run".
+        endEndless.OnClick();
+        Assert.True(ES3.Load<Class_GameFlowManagerSave>("GameFlowManager", path).IsPassed);
+        Assert.Equal(1, ES3.Load<int>("PassedTimes", path));
+        Assert.Contains("游戏结束时间:", ES3.Load<string>("GameNodeLog", path));
+        Seconds(1.3f);
+        Assert.Equal("Scene_End", SceneManager.GetActiveScene().name);
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+    }
+
+    // ----- driving the scene -----
+
+    /// <summary>The menu has started a new run: the game scene loaded, its cover gone and the map shown.</summary>
+    void NewRun()
+    {
+        Menu(needLoad: false);
+        SceneManager.LoadScene("Scene_Game");
+        Seconds(5f);
+    }
+
+    static MoneyChangeEvent Money(int change)
+    {
+        MoneyChangeEvent evt = Events.MoneyChangeEvent;
+        evt.ChangeValue = change;
+        evt.Source = "Test";
+        return evt;
+    }
+
+    /// <summary>The map's node displays (not the hidden entry node, nor the prefab).</summary>
+    List<Map_NodeDisplay> Nodes() =>
+        Enumerable.Range(0, map.Parent_Node.childCount)
+            .Select(i => map.Parent_Node.GetChild(i).GetComponent<Map_NodeDisplay>())
+            .Where(d => d != null && d.CoordinateX > 0 && d.GetComponent<BoxCollider2D>().enabled)
+            .ToList();
+
+    string Layout() =>
+        string.Join(";", map.Nodes.Select(n => $"{n.Pos}{n.NodeType}")) + "|" +
+        string.Join(";", map.BossData.Select(b => b.ID));
+
+    string[] ShownEndlessNodes() =>
+        new[] { endless.RightUp, endless.RightDown, endless.RightMiddle, endless.Boss }
+            .Where(n => n.gameObject.activeSelf).Select(n => n.ID).ToArray();
+
+    // ----- the singletons that Scene_Begin leaves, and Scene_Game with the inspector references it holds -----
+
+    /// <summary>What the menu leaves when it loads the game scene: the chosen slot (new run or Continue), the game
+    /// settings with the difficulty table in memory, input, the asset, achievement and analytics services.</summary>
+    void Menu(bool needLoad)
+    {
+        SaveManager save = On<SaveManager>("SaveManager", s =>
+        {
+            s.NowChosenArchiveIndex = 1;
+            s.NeedLoad = needLoad;
+        });
+        if (!ES3.KeyExists("Info", save.ArchiveSavePath))
+            ES3.Save("Info", new ArchiveInfo { Name = "farm", canUploadData = true }, save.ArchiveSavePath);
+        On<GameManager>("GameManager", g =>
+        {
+            g.versionText = Add<TextMeshProUGUI>("Version");
+            g.BGMController = g.gameObject.AddComponent<BGMManager>();
+            g.aspectRatioController = g.gameObject.AddComponent<AspectRatioController>();
+            g.DifficultyName = "Difficulty";
+            g.DifficultyList = new List<DifficultyDataClass> { Difficulty() };
+            g.Difficulty = 0;
+            g.CharacterIndex = 0;
+            g.SetSeed = SeedCode;
+            g.BeginEffect = "Global,Money,+30#Global,TimeExplodeShield,+1";
+        });
+        On<InputManager>("InputManager", i => i.BlackBG = Hidden("BlackBG"));
+        Add<AddressableAssetManager>();
+        Add<AchivementManager>();
+        Add<AnalyticsIntergration>();
+        SceneManager.Register("Scene_Game", GameScene);
+        EngineLoop.Frame();
+    }
+
+    static DifficultyDataClass Difficulty() => new DifficultyDataClass
+    {
+        ID = "Normal",
+        Health = 80,
+        HealthPunish = 10,
+        MapTypeRate = new[] { 40, 25, 5, 20, 10 },
+        OriginLandIndex = OriginLands,
+        CardPackPrices = new[] { 10, 20, 30 },
+        PendantPrices = new[] { 15, 25, 35 },
+        RefreshPriceInterval = 2,
+        HealthPrice = 40,
+        HealthPricePlusInterval = 5,
+        KPIDisasterMultiplier = new List<float> { 0.5f, 0.5f, 0.5f, 0.5f },
+        KPIStageMultiplier = new List<float> { 0.2f, 0.4f, 0.6f, 0.8f },
+        HaveHealthShield = true,
+        BossAwardMoney = new[] { 100, 200, 300 },
+        DisasterAwardMoney = new[] { 50, 60, 70 },
+        NormalAwardMoney = new[] { 20, 30, 40 },
+    };
+
+    /// <summary>Scene_Game: its managers and the views their paths write to, each filled before its Awake.</summary>
+    void GameScene()
+    {
+        prefabs = new GameObject("Prefabs"); // the prefabs' templates, kept out of the scene's life
+        prefabs.SetActive(false);
+        On<ImageManager>("ImageManager", m =>
+        {
+            m.Cursors = new List<Texture2D>(new Texture2D[Enum.GetNames(typeof(CursorType)).Length]);
+            m.MouseDetect = Add<Disp_MouseCursorUpdate>();
+            m.Boss = new[] { Pic("Boss") };
+        });
+        Add<RecordManager>();
+        data = On<DataManager>("DataManager", d =>
+        {
+            d.CharacterNames = new List<string> { "StrongGrow" };
+            d.CommonName = "Common";
+            d.ValueTypeTable = ScriptableObject.CreateInstance<ValueTableData>();
+            foreach (string name in new[] { "Name", "Type" })
+                d.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = name, type = ValType.String });
+            foreach (string name in new[] { "Money", "TimeLabelLimit", "TimeExplodeShield", "HealthLimit", "GrowPeriod" })
+                d.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = name, type = ValType.Num });
+            d.RangeTable = ScriptableObject.CreateInstance<RangeTableData>();
+            d.RangeTable.RangeTable = new List<RangeTableData.RangeAttribute>
+            {
+                new RangeTableData.RangeAttribute { rangeName = "CardCollection", CanFilter = true },
+            };
+            d.OriginDeckData = ScriptableObject.CreateInstance<OriginDeckData>();
+        });
+        // The tables the loaders would fill: the stage KPIs (the third stage's tenth year starts endless mode's
+        // KPI), the bosses of each stage and a first-stage disaster.
+        data.KPI = new KPIData
+        {
+            YearDatas = new List<List<int>>
+            {
+                Enumerable.Range(1, 8).Select(i => i * 100).ToList(),
+                Enumerable.Range(1, 8).Select(i => i * 150).ToList(),
+                Enumerable.Range(1, 10).Select(i => i * 100).ToList(),
+            },
+        };
+        for (int stage = 1; stage <= 3; stage++)
+            foreach (string v in new[] { "a", "b" })
+                data._disasterCollection.Pendant.Add(Pendant($"Boss-{stage}{v}", "Boss", "Common", stage));
+        data._disasterCollection.Pendant.Add(Pendant("Drought", "Disaster", "All", 1));
+
+        flow = GameFlow();
+        lands = On<LandManager>("LandManager", l =>
+        {
+            l.rows = 5;
+            l.columes = 5;
+            l.StartPlants = new List<string> { "" };
+            l.RoundMaxHarvestCount = 30;
+            l.Prefab_Land = LandPrefab();
+            l.Parent_Land = new GameObject("Lands").transform;
+        });
+        Add<CardManager>();
+        On<BagManager>("BagManager", b =>
+        {
+            b.skeletonGraphic = Add<SkeletonGraphic>("Bag");
+            b.TMP_ExplodePercent = Add<TextMeshProUGUI>("ExplodePercent");
+        });
+        Add<PendantManager>();
+        On<BuffManager>("BuffManager", b =>
+        {
+            b.BuffDisplayHandler = b.gameObject.AddComponent<BuffDisplayHandler>();
+        });
+        On<Shop_SharedItem>("Shop", s =>
+        {
+            s.Frog = Add<Frog_InteractHandler>("Frog");
+            s.CardPackPrice = new int[3];
+            s.PendantPrice = new int[3];
+        });
+        conclusion = On<Disp_Conclusion>("Conclusion", c =>
+        {
+            c.BossAwardMoney = new int[3];
+            c.DisasterAwardMoney = new int[3];
+            c.NormalAwardMoney = new int[3];
+        });
+        map = Map();
+
+        var settings = On<SettingPage>("Page_Setting", SettingPage, active: false);
+        load = On<LoadGame>("LoadGame", l =>
+        {
+            l.canvasGroup = l.gameObject.AddComponent<CanvasGroup>();
+            l.SettingPage = settings;
+            l.MapSlider = map.Slider;
+            l.Conclusion = conclusion;
+            l.Disaster = flow.Display_Disaster;
+            l.GlobalValShow = flow.UI_KPIDisplay;
+            l.TimeScaleHandler = flow.TimeScaleDisplay;
+            l.Page_PredictIntroduction = Hidden("Page_PredictIntroduction");
+        });
+    }
+
+    /// <summary>GameFlowManager with the views it writes to: the health bar with its shield look, the time scale, the
+    /// KPI display, the disaster display, the end animation and the endless prompts.</summary>
+    static GameFlowManager GameFlow()
+    {
+        var volume = Add<PostProcessVolume>("GameVolume");
+        volume.profile.AddSettings<Vignette>();
+        var post = On<Disp_PostProcess>("GamePostProcess", p => p.postProcessVolume = volume);
+        On<DisplayManager>("DisplayManager", d =>
+        {
+            d.GamePostPorcess = post;
+            d.MainCameraScanlines = Add<ScanlinesEffect>("Main Camera");
+        });
+        var health = On<UI_Disp_HealthBar>("HealthBar", h =>
+        {
+            h.Bar = Add<MMProgressBar>();
+            h.TMP_Health = Add<TextMeshProUGUI>();
+            h.Green = Add<UI_Disp_KPI_SliderColor>();
+            h.Green.Image_Fill = Add<Image>();
+            h.BarBG = Add<Image>();
+            h.Ani_HealthShield = Add<Animator>();
+        });
+        var kpi = On<UI_ShowGlobalValue>("KPIDisplay", k =>
+        {
+            k.TMP_Money = Add<TextMeshProUGUI>();
+            k.TMP_KPIGoal = Add<TextMeshProUGUI>();
+            k.TMP_YearCount = Add<TextMeshProUGUI>();
+            k.KPIGoalAni = Add<Animator>();
+            k.KPIFloatText = new GameObject("KPIFloatText", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<Display_FloatText>();
+            k.Tip_Exclaimination = Hidden("Tip_Exclaimination");
+            k.DisplayBar_KPI = Add<MMProgressBar>();
+        });
+        var disaster = On<Display_Disaster>("Disaster", d =>
+        {
+            d.RoundDisplay = Hidden("RoundDisplay");
+            d.Image_Pic = Add<Image>();
+            d.TMP_Name = Add<TextMeshProUGUI>();
+            d.TMP_Description = Add<TextMeshProUGUI>();
+            d.GO_Boss = Hidden("GO_Boss");
+            d.TMP_BossYear = Add<TextMeshProUGUI>();
+        });
+        var endAni = new GameObject("GameEndAni");
+        endAni.SetActive(false);
+        var ani = endAni.AddComponent<UI_GameEnd_Ani>();
+        ani.Logo = new GameObject("Logo").transform;
+        ani.Logo.SetParent(endAni.transform, false);
+        ani.LogoTime = 1f;
+
+        return On<GameFlowManager>("GameFlowManager", f =>
+        {
+            f.HealthSlider = health;
+            f.TimeScaleDisplay = On<UI_Disp_TimeScale>("TimeScale", t => t.Material_TimeScale = new Material(Shader.Find("UI/Default")));
+            f.UI_KPIDisplay = kpi;
+            f.Display_Disaster = disaster;
+            f.HealKPI = Hidden("HealKPI");
+            f.GameEndAni = endAni;
+            f.GO_IsEnterEndlessMode = Hidden("GO_IsEnterEndlessMode");
+            f.GO_IsEndEndlessMode = Hidden("GO_IsEndEndlessMode");
+            f.WholeGameKPIMultiplier = 1f;
+            f.WholeGameKPIDisasterMultiplier = 1f;
+        });
+    }
+
+    /// <summary>The land prefab: its sprites, collider and season sprites.</summary>
+    static Land LandPrefab()
+    {
+        var go = new GameObject("Prefab_Land", typeof(SpriteRenderer), typeof(BoxCollider2D));
+        go.transform.SetParent(prefabs.transform, false);
+        var land = go.AddComponent<Land>();
+        land.Collider = go.GetComponent<BoxCollider2D>();
+        land.DownLand = Under<SpriteRenderer>(go, "DownLand");
+        land.UnactiveSprite = Under<SpriteRenderer>(go, "Unactive");
+        land.LandDownSprite = Under<SpriteRenderer>(go, "LandDown");
+        land.LandSprite = Under<SpriteRenderer>(go, "LandSprite");
+        land.SeasonSprites = Enumerable.Range(0, 12).Select(i => Pic("Season" + i)).ToArray();
+        return land;
+    }
+
+    /// <summary>MapManager with its page and node prefab, the scrolling slider, and the endless map with its nodes,
+    /// track and buff page (hidden until endless mode).</summary>
+    MapManager Map()
+    {
+        var content = new GameObject("Content").transform;
+        var slider = On<Map_Slider>("MapSlider", s =>
+        {
+            s.MapSlider = Add<Slider>();
+            s.ScrollContent = content;
+            s.Map1Limit = new[] { 0f, 20000f };
+            s.Btn_BackToCurrentNode = Hidden("Btn_BackToCurrentNode");
+        });
+        endless = EndlessMap();
+        var m = On<MapManager>("MapManager", mm =>
+        {
+            mm.gameObject.AddComponent<Animator>();
+            mm.NodeNum = new List<int> { 8, 8, 8 };
+            mm.BossData = new List<PendantInfo> { null, null, null };
+            mm.UnknownPossibility = new[] { 30, 10, 20, 10 };
+            mm.UnknownPossibilityIncrease = new[] { 5, 5, 5, 5 };
+            mm.MapNodeSprites = Enumerable.Range(0, 7).Select(i => Pic(((MapNodeType)i).ToString())).ToArray();
+            mm.Prefab_Node = NodePrefab();
+            mm.Parent_Node = new GameObject("Nodes").transform;
+            mm.Content = content;
+            mm.TMP_Year = Add<TextMeshProUGUI>();
+            mm.Page = new GameObject("MapPage");
+            mm.Animator_UI = Add<Animator>("UI");
+            mm.Btn_Back = Hidden("Btn_Back");
+            mm.Btn_BackShop = Hidden("Btn_BackShop");
+            mm.Slider = slider;
+            mm.MapCanInteract = true;
+            mm.EndlessModeHandler = endless;
+            mm.GO_EndlessNeedActive = new List<GameObject> { endless.gameObject };
+            mm.GO_EndlessNeedDisactive = new List<GameObject> { mm.Parent_Node.gameObject };
+        });
+        endEndless = On<UI_Btn_EndEndless>("Btn_EndEndless", b => b.GameEndAni = flow.GameEndAni);
+        return m;
+    }
+
+    Map_EndlessMode EndlessMap()
+    {
+        var go = new GameObject("EndlessMode");
+        go.SetActive(false);
+        var e = go.AddComponent<Map_EndlessMode>();
+        e.GO_Btn_GiveupEndlessMode = Hidden("GO_Btn_GiveupEndlessMode");
+        e.GO_EndlessEndTip = Hidden("GO_EndlessEndTip");
+        e.GO_EndlessTip = Hidden("GO_EndlessTip");
+        e.NowTypeRate = new int[5];
+        e.Left = EndlessNode(go, "Left");
+        e.Left.isLeft = true;
+        e.SteadyLeft = EndlessNode(go, "SteadyLeft");
+        e.RightUp = EndlessNode(go, "RightUp");
+        e.RightDown = EndlessNode(go, "RightDown");
+        e.RightMiddle = EndlessNode(go, "RightMiddle");
+        e.Boss = EndlessNode(go, "Boss");
+        e.Boss.isBoss = true;
+        e.Boss.BossDetail = BossDetail(e.Boss.gameObject);
+        var track = new GameObject("Track", typeof(RectTransform));
+        track.transform.SetParent(prefabs.transform, false);
+        e.Prefab_Track = track.AddComponent<MapEndlessTrack>();
+        e.Prefab_Track.Icon = Under<RectTransform>(track, "Icon").gameObject;
+        e.Prefab_Track.Image_Icon = Under<Image>(track, "Image_Icon");
+        e.Prefab_Track.RightLine = Under<RectTransform>(track, "RightLine");
+        e.TrackParent = Under<RectTransform>(go, "Tracks");
+        e.BeginTrack = Under<RectTransform>(e.TrackParent.gameObject, "BeginTrack");
+        e.NowPosTriangle = Under<TrackNowPos>(e.TrackParent.gameObject, "NowPos");
+
+        var page = new GameObject("ChooseBuffPage");
+        page.SetActive(false);
+        page.transform.SetParent(go.transform, false);
+        chooseBuff = page.AddComponent<Map_EndlessChooseBuff>();
+        chooseBuff.Btn_Confirm = Hidden("Btn_Confirm");
+        chooseBuff.EndlessNode = e;
+        chooseBuff.GO_ExpandLandBuff = Hidden("GO_ExpandLandBuff");
+        chooseBuff.GO_TimeScaleSub = Hidden("GO_TimeScaleSub");
+        EndlessBuff(page, "Debuff", true, "Global,TimeLabelLimit,-1");
+        EndlessBuff(page, "Buff", false, "Global,HealthLimit,+20");
+        e.GO_ChooseBuffPage = page;
+        return e;
+    }
+
+    static Map_EndlessNodeDisplay EndlessNode(GameObject parent, string id)
+    {
+        var node = Under<Map_EndlessNodeDisplay>(parent, id);
+        node.ID = id;
+        node.Image_Node = Under<SpriteRenderer>(node.gameObject, "Node");
+        node.Image_NodeBG = Under<SpriteRenderer>(node.gameObject, "NodeBG");
+        node.target = node.Image_Node.transform;
+        node.originalScale = node.SelfOriginScale = Vector3.one;
+        node.gameObject.SetActive(false);
+        return node;
+    }
+
+    void EndlessBuff(GameObject page, string name, bool isDebuff, string effect)
+    {
+        var buff = Under<Map_EndlessBuff>(page, name);
+        buff.Effect = effect;
+        buff.IsDebuff = isDebuff;
+        buff.ParentHandler = chooseBuff;
+        buff.Image_BG = Under<Image>(buff.gameObject, "BG");
+        buff.Image_Frame = Under<Image>(buff.gameObject, "Frame");
+        buff.GO_Triangle = Under<RectTransform>(buff.gameObject, "Triangle").gameObject;
+    }
+
+    static void SettingPage(SettingPage page)
+    {
+        page.DropDown_Language = Add<TMP_Dropdown>("DropDown_Language");
+        page.DropDown_ViewMode = Add<TMP_Dropdown>("DropDown_ViewMode");
+        page.DropDown_Resolution = Add<TMP_Dropdown>("DropDown_Resolution");
+        page.DropDown_MaxFPS = Add<TMP_Dropdown>("DropDown_MaxFPS");
+        page.AllResolutions = new[] { new Vector2Int(1280, 720), new Vector2Int(1920, 1080) };
+        page.Disp_dropDown_Resolution = On<UI_InteractableChange>("Resolution", r =>
+        {
+            r.Type = UIInteractType.Dropdown;
+            r.dropdown = page.DropDown_Resolution;
+            r.canvasGroup = r.gameObject.AddComponent<CanvasGroup>();
+        });
+        page.Toggle_UploadData = Add<Toggle>("Toggle_UploadData");
+        page.Toggle_UploadData.onValueChanged.AddListener(page.OnUploadDataChange);
+        page.Toggle_DrawDependOnSeed = Add<Toggle>("Toggle_DrawDependOnSeed");
+        page.Toggle_FreeDragScreen = Add<Toggle>("Toggle_FreeDragScreen");
+        page.Toggle_ExplosionChance = Add<Toggle>("Toggle_ExplosionChance");
+        page.Toggle_NeedShortcut = Add<Toggle>("Toggle_NeedShortcut");
+        page.Toggle_ShowShortcut = Add<Toggle>("Toggle_ShowShortcut");
+        page.Toggle_CloseMoneyVFX = Add<Toggle>("Toggle_CloseMoneyVFX");
+        page.Toggle_CloseDerivativeBagVFX = Add<Toggle>("Toggle_CloseDerivativeBagVFX");
+        page.Slider_MainVolume = Add<Slider>("Slider_MainVolume");
+        page.Slider_MusicVolume = Add<Slider>("Slider_MusicVolume");
+        page.Slider_SoundVolume = Add<Slider>("Slider_SoundVolume");
+        page.Slider_DerivativeMax = Add<Slider>("Slider_DerivativeMax");
+    }
+
+    /// <summary>The map's node prefab: its sprite, collider, scaled target, passed mark, animator and sounds.</summary>
+    static Map_NodeDisplay NodePrefab()
+    {
+        var go = new GameObject("Node", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator));
+        go.transform.SetParent(prefabs.transform, false);
+        var node = go.AddComponent<Map_NodeDisplay>();
+        node._renderer = go.GetComponent<SpriteRenderer>();
+        node.Animator = go.GetComponent<Animator>();
+        node.target = Under<Transform>(go, "Target");
+        node.PassedSignal = Under<Transform>(go, "Passed").gameObject;
+        node.PassedSignal.SetActive(false);
+        node.SFX_Click = go.AddComponent<FMODUnity.StudioEventEmitter>();
+        node.SFX_Enter = go.AddComponent<FMODUnity.StudioEventEmitter>();
+        node.Prefab_BossDetail = BossDetail(prefabs);
+        return node;
+    }
+
+    static Disp_BossDetail BossDetail(GameObject parent)
+    {
+        var detail = Under<CanvasGroup>(parent, "BossDetail").gameObject.AddComponent<Disp_BossDetail>();
+        detail.CanvasGroup = detail.GetComponent<CanvasGroup>();
+        detail.TMP_Name = Under<TextMeshProUGUI>(detail.gameObject, "Name");
+        detail.TMP_Desc = Under<TextMeshProUGUI>(detail.gameObject, "Desc");
+        detail.CardDisplay = Under<CanvasGroup>(detail.gameObject, "Card").gameObject.AddComponent<Disp_Card>();
+        return detail;
+    }
+
+    static PendantInfo Pendant(string id, string combo, string character, int level)
+    {
+        var info = new PendantInfo(id, id, combo, character, level, id + " text", "", "");
+        info.Init();
+        return info;
+    }
+
+    /// <summary>A component on an object made inactive, its fields set before Awake, then activated, as a scene
+    /// loads it.</summary>
+    static T On<T>(string name, Action<T> set = null, bool active = true) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        T component = go.AddComponent<T>();
+        set?.Invoke(component);
+        go.SetActive(active);
+        return component;
+    }
+
+    static GameObject Hidden(string name)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(false);
+        return go;
+    }
+
+    static T Under<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    static Sprite Pic(string name)
+    {
+        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        sprite.name = name;
+        return sprite;
+    }
+}
