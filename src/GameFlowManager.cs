@@ -162,7 +162,7 @@ public class GameFlowManager : MonoBehaviour
     {
         instance = this;
 
-        if (NeedRandomSeed)
+        if (NeedRandomSeed && !SaveManager._instance.NeedLoad)
         {
             Seed = Random.Range(0, int.MaxValue);
             string encoded = IntObfuscator.Encode(Seed);

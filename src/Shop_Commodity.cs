@@ -14,7 +14,7 @@ public class Shop_Commodity : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 
     public int Price;
 
-    public Action OnPurchase;
+    public UnityEngine.Events.UnityEvent OnPurchase;
 
     #region 摆动
 

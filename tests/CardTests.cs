@@ -14,12 +14,13 @@ using Xunit;
 
 /// <summary>
 /// The run's card jobs through CardManager and BagManager as the game scene joins them: drawing from the bag into the
-/// hand, playing a spell, placing an item on a land, the round's end and the year's start moving the piles, deleting an
-/// origin card, saving and loading the piles, and the empty bag.
+/// hand, playing a spell (dragged, or with the play-all button to each pile it goes to), placing an item on a land, the
+/// round's end and the year's start moving the piles, deleting an origin card, saving and loading the piles, and the
+/// empty bag.
 /// </summary>
 public class CardTests : GameTest
 {
-    // The card table handed to DataManager; the origin deck (the new run's bag) is all four, in this order.
+    // The origin deck most tests start with (a new run's bag), in this order.
     private static readonly string[] Deck = { "Spell-Gold", "Spell-Rain", "Item-Cow", "Spell-Sun" };
 
     private readonly List<string> scriptExceptions = new List<string>();

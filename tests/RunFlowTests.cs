@@ -7,7 +7,6 @@ using Spine.Unity;
 using TMPro;
 using Unity.Services.Analytics;
 using UnityEngine;
-using UnityEngine.Localization;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -26,10 +25,9 @@ public class RunFlowTests : GameTest
     readonly List<string> exceptions = new List<string>();
 
     // The game scene's objects (set again each time Scene_Game is built).
-    static GameObject prefabs;
+    GameObject prefabs;
     LoadGame load;
     GameFlowManager flow;
-    DataManager data;
     LandManager lands;
     MapManager map;
     Map_EndlessMode endless;
@@ -58,7 +56,7 @@ public class RunFlowTests : GameTest
     [Fact]
     public void NewRun_IsSeededAndRecorded_TakesItsDifficulty_LaysTheLandAndMap_RunsTheBeginEffect_ThenShowsTheMap()
     {
-        Menu(needLoad: false);
+        Menu();
         SceneManager.LoadScene("Scene_Game");
         EngineLoop.Frame(); // the scene loads, Awake
         EngineLoop.Frame(); // Start: the managers, then LoadGame
@@ -103,14 +101,13 @@ public class RunFlowTests : GameTest
     {
         NewRun();
         string path = SaveManager._instance.ArchiveSavePath;
-        ES3.DeleteFile(path + ".bak");
-        flow.ChangeMoney(Money(45));
+        EventManager.Broadcast(Money(45));
         Map_NodeDisplay first = Nodes().First(d => d.CoordinateX == 1);
 
         first.OnMouseDown();
 
         Assert.True(ES3.FileExists(path + ".bak"));
-        Assert.False(ES3.KeyExists("LastNodeType", path + ".bak"));
+        Assert.False(ES3.KeyExists("LastNodeType", path + ".bak")); // the archive as it was before this save
         var flowSave = ES3.Load<Class_GameFlowManagerSave>("GameFlowManager", path);
         Assert.Equal((75, 80, IntObfuscator.Decode(SeedCode), 0), (flowSave.Money, flowSave.Health, flowSave.Seed, flowSave.PassedYears));
         var mapSave = ES3.Load<Class_MapManagerSave>("MapManager", path);
@@ -133,7 +130,7 @@ public class RunFlowTests : GameTest
     public void SavedRun_IsResumedByLoadGame_EachManagerLoadsItsPart_AndTheSavedNormalNodesYearBeginsAgain()
     {
         NewRun();
-        flow.ChangeMoney(Money(45));
+        EventManager.Broadcast(Money(45));
         Nodes().First(d => d.CoordinateX == 1).OnMouseDown(); // the autosave, then the year begins
         Seconds(1f);
         string layout = Layout();
@@ -146,12 +143,13 @@ public class RunFlowTests : GameTest
         EngineLoop.Frame(); // the scene loads; Awake, then Start: the managers listen, LoadGame resumes
 
         Assert.Equal(1, SaveManager._instance.LoadTimes);
+        Assert.Equal(SeedCode, ES3.Load<string>("Seed", SaveManager._instance.ArchiveSavePath)); // the run's record keeps it
         Assert.Equal((75, 80, 1), (flow.Money, flow.Health, flow.PassedYears));
         Assert.Equal(goal, flow.GoalNeedMoney);
         Assert.Equal(random, Common.CommonFunc.state);
         Assert.Equal(layout, Layout());
         Assert.Equal(MapNodeType.Normal, map.NowNodeType);
-        Assert.True(Nodes().Single(d => d.isPassed).CoordinateX == 1);
+        Assert.Equal(1, Nodes().Single(d => d.isPassed).CoordinateX);
         Assert.Equal(3, lands.lands.Values.Count(l => l.IsActive));
         Assert.True(CardManager.Instance.CanInteract);
         Seconds(2.2f);
@@ -272,7 +270,7 @@ public class RunFlowTests : GameTest
     /// <summary>The menu has started a new run: the game scene loaded, its cover gone and the map shown.</summary>
     void NewRun()
     {
-        Menu(needLoad: false);
+        Menu();
         SceneManager.LoadScene("Scene_Game");
         Seconds(5f);
     }
@@ -302,17 +300,12 @@ public class RunFlowTests : GameTest
 
     // ----- the singletons that Scene_Begin leaves, and Scene_Game with the inspector references it holds -----
 
-    /// <summary>What the menu leaves when it loads the game scene: the chosen slot (new run or Continue), the game
-    /// settings with the difficulty table in memory, input, the asset, achievement and analytics services.</summary>
-    void Menu(bool needLoad)
+    /// <summary>What the menu leaves when New Game loads the game scene: the chosen slot (data upload agreed), the
+    /// game settings with the difficulty table in memory, input, the asset, achievement and analytics services.</summary>
+    void Menu()
     {
-        SaveManager save = On<SaveManager>("SaveManager", s =>
-        {
-            s.NowChosenArchiveIndex = 1;
-            s.NeedLoad = needLoad;
-        });
-        if (!ES3.KeyExists("Info", save.ArchiveSavePath))
-            ES3.Save("Info", new ArchiveInfo { Name = "farm", canUploadData = true }, save.ArchiveSavePath);
+        SaveManager save = On<SaveManager>("SaveManager", s => s.NowChosenArchiveIndex = 1);
+        ES3.Save("Info", new ArchiveInfo { Name = "farm", canUploadData = true }, save.ArchiveSavePath);
         On<GameManager>("GameManager", g =>
         {
             g.versionText = Add<TextMeshProUGUI>("Version");
@@ -365,7 +358,7 @@ public class RunFlowTests : GameTest
             m.Boss = new[] { Pic("Boss") };
         });
         Add<RecordManager>();
-        data = On<DataManager>("DataManager", d =>
+        DataManager data = On<DataManager>("DataManager", d =>
         {
             d.CharacterNames = new List<string> { "StrongGrow" };
             d.CommonName = "Common";
@@ -509,7 +502,7 @@ public class RunFlowTests : GameTest
     }
 
     /// <summary>The land prefab: its sprites, collider and season sprites.</summary>
-    static Land LandPrefab()
+    Land LandPrefab()
     {
         var go = new GameObject("Prefab_Land", typeof(SpriteRenderer), typeof(BoxCollider2D));
         go.transform.SetParent(prefabs.transform, false);
@@ -656,7 +649,7 @@ public class RunFlowTests : GameTest
     }
 
     /// <summary>The map's node prefab: its sprite, collider, scaled target, passed mark, animator and sounds.</summary>
-    static Map_NodeDisplay NodePrefab()
+    Map_NodeDisplay NodePrefab()
     {
         var go = new GameObject("Node", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator));
         go.transform.SetParent(prefabs.transform, false);
