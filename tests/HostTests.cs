@@ -70,4 +70,31 @@ public class HostTests : GameTest
         Assert.Equal(1, menu.SceneLoader.CharacterIndex);
         Assert.Equal("Scene_Game", SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void Difficulty_OpensOnTheCharactersLast_GoesRightOnlyUpToOnePastItsBestPass_AndIsTheRunsDifficulty()
+    {
+        SceneBegin menu = BootMenu();
+        string path = SaveManager._instance.ArchiveSavePath;
+        ES3.Save("PassMaxDifficulty-Animal", 1, path);
+        ES3.Save("Difficulty-Animal", 1, path);
+        GameManager.instance.NeedUnlockProcess = true;
+        GameManager.instance.DifficultyList = new System.Collections.Generic.List<DifficultyDataClass>();
+        for (int i = 0; i < 5; i++)
+            GameManager.instance.DifficultyList.Add(new DifficultyDataClass { ID = i.ToString(), Description = "D" + i });
+
+        menu.NewGame.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        menu.Difficulty.Init();
+        menu.Btn_Characters[1].onClick.Invoke();
+        Assert.Equal(1, GameManager.instance.Difficulty);
+        for (int click = 0; click < 3; click++)
+        {
+            menu.Difficulty.OnRightButtonClick();
+            Seconds(0.5f);
+        }
+
+        Assert.Equal(1, GameManager.instance.CharacterIndex);
+        Assert.Equal(2, GameManager.instance.Difficulty);
+        Assert.Equal(2, ES3.Load<int>("ChooseMaxDifficulty-Animal", path));
+    }
 }
