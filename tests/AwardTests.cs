@@ -1,15 +1,11 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using FMODUnity;
 using Manager;
-using MoreMountains.Tools;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -23,34 +19,13 @@ public class AwardTests : GameTest
     // Times of the award screens (the scene's are longer; only their order matters here).
     const float WaitTime = 0.5f, UpTime = 0.3f, ExpandTime = 0.3f, TurnTime = 0.3f;
 
-    // What the scripts log; exceptions thrown by a script are logged too, and the frame goes on, as in Unity.
-    readonly List<string> logs = new List<string>();
-    readonly List<string> exceptions = new List<string>();
-
-    public AwardTests()
-    {
-        Debug.MessageLogged += OnLog;
-    }
-
-    public override void Dispose()
-    {
-        Debug.MessageLogged -= OnLog;
-        base.Dispose();
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        logs.Add(text);
-        if (type == LogType.Exception) exceptions.Add(text);
-    }
-
     [Fact]
     public void YearEndCardPack_OpenedAndOneCardChosen_PutsThatCardInTheBag()
     {
         Scene();
         var collection = CardCollection();
-        var bag = Bag();
-        var conclusion = Conclusion();
+        var bag = GameScene.Bag(b => b.LocalizedStr_ThisRoundExplode = new LocalizedString("UI", "ThisRoundExplode"));
+        var conclusion = GameScene.Conclusion();
         EngineLoop.Frame();
 
         conclusion.GenerateAward(ConclusionAwardType.CardPack, ConclusionAwardOrigin.YearBonus);
@@ -82,7 +57,7 @@ public class AwardTests : GameTest
         Assert.True(award == null);
         Assert.Contains("年终奖获得了1级卡包", MapManager.instance.GameNodeLog);
         Assert.Contains($"开包获取了卡牌[{taken.Name}]", MapManager.instance.GameNodeLog);
-        Assert.Empty(exceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -90,7 +65,7 @@ public class AwardTests : GameTest
     {
         GameFlowManager flow = Scene();
         var collection = PendantCollection();
-        var pendants = Pendants();
+        var pendants = GameScene.PendantBar();
         EngineLoop.Frame();
         flow.Money = 0;
 
@@ -119,18 +94,16 @@ public class AwardTests : GameTest
         Assert.Single(pendants.allPendant);
         Assert.False(DataManager.instance.GetPendantInfoByID(sold.ID).HaveGain);
         Assert.Contains("开挂件包出售了" + sold.Name, MapManager.instance.GameNodeLog);
-        Assert.Empty(exceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
     public void Achievement_UnlockedOnceThroughSteam_AndReportedAsUnlocked_NothingBeforeSteamStarts()
     {
-        var gameManager = Inactive<GameManager>("GameManager");
-        gameManager.versionText = Add<TextMeshProUGUI>();
-        gameManager.gameObject.SetActive(true);
+        GameScene.Game();
         Add<SaveManager>();
         Add<AchivementManager>();
-        GameFlowManager flow = GameFlow();
+        GameFlowManager flow = GameScene.GameFlow();
         EngineLoop.Frame();
 
         flow.Money = -150;
@@ -145,15 +118,15 @@ public class AwardTests : GameTest
 
         Assert.True(AchivementManager.instance.IsAchUnlock("ACH_Owe200"));
         Assert.False(AchivementManager.instance.IsAchUnlock("ACH_Pass"));
-        Assert.Single(logs, l => l == "【成就】ACH_Owe200 解锁");
-        Assert.Empty(exceptions);
+        Assert.Single(Logged, l => l.Text == "【成就】ACH_Owe200 解锁");
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
     public void CardPool_GivesBackTheCardItWasHanded()
     {
         var pool = Inactive<DisplayCardPool>("DisplayCardPool");
-        pool.Prefab_Card = CardPrefab();
+        pool.Prefab_Card = GameScene.CardFace(Prefab("Disp_Card"));
         pool.Parent_Card = new GameObject("Cards", typeof(RectTransform)).transform;
         pool.gameObject.SetActive(true);
 
@@ -167,27 +140,27 @@ public class AwardTests : GameTest
         Assert.True(shown.gameObject.activeSelf);
         Assert.Equal(1, pool.Parent_Card.childCount);
         Assert.NotSame(shown, pool.GetFromPool());
-        Assert.Empty(exceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
     public void CardPicture_AskedBeforeAndAfterTheLabelsLoad_IsTheSamePlaceholderNamedForTheCard()
     {
         Add<AddressableAssetManager>();
-        ImageManager images = Images();
+        ImageManager images = GameScene.Pictures();
         Sprite before = images.GetPictureByID("C-7");
         Assert.Equal("C-7", before.name);
 
         // The scene loader loads the run's pictures by the character's labels.
         Task load = AddressableAssetManager.instance.LoadSpritesByLabels(new[] { "Character-StrongGrow", "Character-All" }, true);
         Assert.True(load.IsCompletedSuccessfully);
-        Assert.Contains("[Addressables] 加载完成：Character-StrongGrow,Character-All  共0张", logs);
+        Assert.Contains(Logged, l => l.Text == "[Addressables] 加载完成：Character-StrongGrow,Character-All  共0张");
 
         Assert.Same(before, images.GetPictureByID("C-7"));
         Sprite other = images.GetPictureByID("P-7");
         Assert.NotSame(before, other);
         Assert.Equal("P-7", other.name);
-        Assert.Empty(exceptions);
+        Assert.Empty(Exceptions);
     }
 
     // ----- the pendant pack as the player opens it -----
@@ -215,121 +188,21 @@ public class AwardTests : GameTest
     /// </summary>
     private static GameFlowManager Scene()
     {
-        var gameManager = Inactive<GameManager>("GameManager");
-        gameManager.versionText = Add<TextMeshProUGUI>();
-        gameManager.GenreStr = new[] { "StrongGrow" };
-        gameManager.gameObject.SetActive(true);
-        Add<SaveManager>();
+        GameScene.Game(g => g.GenreStr = new[] { "StrongGrow" });
+        GameScene.Save();
         Add<AddressableAssetManager>();
-        Images();
+        GameScene.Pictures();
         Add<AchivementManager>();
+        DataManager data = GameScene.Data(Enumerable.Range(1, 6)
+            .Select(i => GameScene.Card("C-" + i, type: "Mineral", character: i % 2 == 0 ? "Common" : "StrongGrow")).ToArray());
+        for (int i = 1; i <= 5; i++) data._pendantCollection.Pendant.Add(GameScene.Pendant("P-" + i));
 
-        var data = Inactive<DataManager>("DataManager");
-        data.CharacterNames = new List<string> { "StrongGrow" };
-        data.CommonName = "Common";
-        data.ValueTypeTable = ScriptableObject.CreateInstance<ValueTableData>();
-        data.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Name", type = ValType.String });
-        data.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Type", type = ValType.String });
-        data.SellParameter = ScriptableObject.CreateInstance<SellParameterData>();
-        data.SellParameter.BasePrices = new[] { 3, 6, 9, 12, 15 };
-        data.SellParameter.BasePendantPrices = new[] { 4, 8, 12, 16, 20 };
-        data.OriginDeckData = ScriptableObject.CreateInstance<OriginDeckData>();
-        data.gameObject.SetActive(true);
-        data._entries.Add(new Class_Entry("Entry-1", "Consume", ""));
-        for (int i = 1; i <= 6; i++)
-        {
-            var card = new CardInfo("", "C-" + i, "Spell", 1, 1, "Mineral", "", 0, 0, "", "", 1) { Character = i % 2 == 0 ? "Common" : "StrongGrow" };
-            card.EffectParameters = new List<int>();
-            card.OriginEffectParameters = new List<int>();
-            data._cardCollection.Cards.Add(card);
-            card.Init();
-        }
-        for (int i = 1; i <= 5; i++)
-        {
-            var pendant = new PendantInfo("", "P-" + i, "", "Common", 1, "", "", "") { CanGainByPack = 1 };
-            data._pendantCollection.Pendant.Add(pendant);
-            pendant.Init();
-        }
-
-        GameFlowManager flow = GameFlow();
+        GameFlowManager flow = GameScene.GameFlow();
         flow.PassedYears = 1;
-        var map = Inactive<MapManager>("MapManager");
-        map.TMP_Year = Add<TextMeshProUGUI>();
-        map.gameObject.SetActive(true);
+        GameScene.Map();
         Add<Disp_DeckPage>();
         Add<RecordManager>();
         return flow;
-    }
-
-    /// <summary>The sprites and names the award buttons, cards and pendant pages show.</summary>
-    private static ImageManager Images()
-    {
-        var images = Inactive<ImageManager>("ImageManager");
-        images.Conclusion_AwardNodeIcon = Pics("AwardNode", 35);
-        images.Card_Outside = Pics("Outside", 1).ToArray();
-        images.Card_Out = Pics("Out", 1).ToArray();
-        images.Card_Middle = Pics("Middle", 1).ToArray();
-        images.Card_EffectBG = Pics("EffectBG", 1).ToArray();
-        images.Card_NameBG = Pics("NameBG", 5).ToArray();
-        images.Card_Spell_TimeLabelBG = Pics("SpellTimeLabel", 5).ToArray();
-        images.Card_CategoryColor = new[] { Color.cyan, Color.green, Color.gray };
-        images.CategoryDic = new[] { "Spell", "Item", "Derivative" };
-        images.LocalizedCategoryDic = new LocalizedString[3];
-        images.LandItemDetail_NameBG = Pics("PendantNameBG", 5).ToArray();
-        images.gameObject.SetActive(true);
-        return images;
-    }
-
-    /// <summary>The game scene's GameFlowManager with what its Awake and Start read: no new seed, the health bar and
-    /// the post-processing it sets at start.</summary>
-    private static GameFlowManager GameFlow()
-    {
-        var volume = Add<PostProcessVolume>("GameVolume");
-        volume.profile.AddSettings<Vignette>();
-        var gamePost = Inactive<Disp_PostProcess>("GamePostProcess");
-        gamePost.postProcessVolume = volume;
-        gamePost.gameObject.SetActive(true);
-        var displayManager = Inactive<DisplayManager>("DisplayManager");
-        displayManager.GamePostPorcess = gamePost;
-        displayManager.MainCameraScanlines = Add<ScanlinesEffect>("Main Camera");
-        displayManager.gameObject.SetActive(true);
-        var health = Add<UI_Disp_HealthBar>("HealthBar");
-        health.Bar = Add<MMProgressBar>();
-        health.TMP_Health = Add<TextMeshProUGUI>();
-
-        var flow = Inactive<GameFlowManager>("GameFlowManager");
-        flow.NeedRandomSeed = false;
-        flow.HealthSlider = health;
-        flow.gameObject.SetActive(true);
-        return flow;
-    }
-
-    /// <summary>The year-end panel with its award button prefab.</summary>
-    private static Disp_Conclusion Conclusion()
-    {
-        var conclusion = Inactive<Disp_Conclusion>("Conclusion");
-        conclusion.Str_Origins = new[] { "", "Cataclysm", "Disaster", "Year bonus" };
-        conclusion.LocalStr_Origins = new LocalizedString[4];
-        conclusion.Str_PackLevels = new[] { "I", "II", "III", "IV", "V" };
-        conclusion.LocalStr_PackLevels = new LocalizedString[5];
-        conclusion.Parent_Award = new GameObject("Awards", typeof(RectTransform)).transform;
-
-        var go = Prefab("Btn_ConclusionAward", typeof(Animator), typeof(Display_UI_Hover), typeof(Button));
-        var award = go.AddComponent<Btn_ConclusionAward>();
-        award.GO_Origin = Under<RectTransform>(go, "Origin").gameObject;
-        award.TMP_Origin = Under<TextMeshProUGUI>(award.GO_Origin, "TMP_Origin");
-        award.Mat_Pack = new Material(Shader.Find("UI/Default"));
-        award.Icon = Under<Image>(go, "Icon");
-        award.Icon.gameObject.AddComponent<Shadow>();
-        award.Icon.gameObject.AddComponent<Outline>();
-        award.TMP_Name = Under<TextMeshProUGUI>(go, "TMP_Name");
-        award.Names = Enumerable.Repeat("", 7).ToList();
-        award.SFX_Enter = go.AddComponent<StudioEventEmitter>();
-        award.SFX_Click = go.AddComponent<StudioEventEmitter>();
-        award.SFX_Appear = go.AddComponent<StudioEventEmitter>();
-        conclusion.Prefab_Award = award;
-        conclusion.gameObject.SetActive(true);
-        return conclusion;
     }
 
     /// <summary>The award manager of the game scene with both award screens.</summary>
@@ -408,34 +281,6 @@ public class AwardTests : GameTest
         return collection;
     }
 
-    /// <summary>The pendant bar with its pendant prefab.</summary>
-    private static PendantManager Pendants()
-    {
-        var manager = Inactive<PendantManager>("PendantManager");
-        var go = Prefab("Pendant");
-        var pendant = go.AddComponent<Pendant>();
-        pendant.Image_Pic = go.AddComponent<Image>();
-        pendant.GO_StackCount = Under<RectTransform>(go, "StackCount").gameObject;
-        pendant.TMP_StackCount = Under<TextMeshProUGUI>(pendant.GO_StackCount, "TMP_StackCount");
-        manager.Prefab_Pendant = pendant;
-        manager.Parent_Pendant = new GameObject("Pendants", typeof(RectTransform)).transform;
-        manager.gameObject.SetActive(true);
-        return manager;
-    }
-
-    /// <summary>The bag with its card view prefab.</summary>
-    private static BagManager Bag()
-    {
-        var bag = Inactive<BagManager>("BagManager");
-        bag.skeletonGraphic = bag.gameObject.AddComponent<SkeletonGraphic>();
-        bag.LocalizedStr_ThisRoundExplode = new LocalizedString("UI", "ThisRoundExplode");
-        bag.Prefab_BagCard = CardPrefab();
-        bag.Parent_BagCard = new GameObject("BagCards", typeof(RectTransform)).transform;
-        bag.TMP_ExplodePercent = Add<TextMeshProUGUI>();
-        bag.gameObject.SetActive(true);
-        return bag;
-    }
-
     /// <summary>A pack on the award page: its skeleton (whose data holds the pack slot's attachment), shine and
     /// the sprites of each guarantee level.</summary>
     private static CardPack Pack(GameObject page)
@@ -449,8 +294,8 @@ public class AwardTests : GameTest
         pack.SFX_PackOpen = go.AddComponent<StudioEventEmitter>();
         pack.SFX_PackPlace = go.AddComponent<StudioEventEmitter>();
         pack.SFX_MouseEnter = go.AddComponent<StudioEventEmitter>();
-        pack.PackSprites = Pics("Pack", 5).ToArray();
-        pack.BigPackSprites = Pics("BigPack", 5).ToArray();
+        pack.PackSprites = Pics("Pack", 5);
+        pack.BigPackSprites = Pics("BigPack", 5);
         pack.SlotChanger = go.AddComponent<Award_ChangeSpineSlot>();
         pack.SlotChanger.Slot = "Pack";
         pack.SlotChanger.Key = "Pack";
@@ -464,7 +309,7 @@ public class AwardTests : GameTest
     {
         var go = Prefab("Choice_Card", typeof(BoxCollider2D));
         var choice = go.AddComponent<Choice_Card>();
-        choice.Disp_Card = CardView(Under<RectTransform>(go, "Card").gameObject);
+        choice.Disp_Card = GameScene.CardFace(Under(go, "Card"));
         choice.Back = Under<RectTransform>(go, "Back").gameObject;
         choice.Display_GlowOut = Under<RectTransform>(go, "GlowOut").gameObject;
         choice.Display_Shine = Under<RectTransform>(go, "Shine").gameObject;
@@ -486,82 +331,7 @@ public class AwardTests : GameTest
         var choice = go.AddComponent<Choice_Pendant>();
         choice.Image_Pic = Under<Image>(go, "Pic");
         choice.Display_GlowOut = Under<RectTransform>(go, "GlowOut").gameObject;
-        var page = Under<RectTransform>(go, "DetailPage").gameObject;
-        page.AddComponent<CanvasGroup>();
-        choice.DetailPage = page.AddComponent<Disp_Pendant_DetailPage>();
-        choice.DetailPage.TMP_Name = Under<TextMeshProUGUI>(page, "TMP_Name");
-        choice.DetailPage.TMP_Description = Under<TextMeshProUGUI>(page, "TMP_Description");
-        choice.DetailPage.Image_NameBG = Under<Image>(page, "NameBG");
-        choice.DetailPage.BG = Under<RectTransform>(page, "BG");
-        choice.DetailPage.EntryParent = Under<RectTransform>(page, "Entries");
-        choice.DetailPage.EntryCanvasGroup = choice.DetailPage.EntryParent.gameObject.AddComponent<CanvasGroup>();
+        choice.DetailPage = GameScene.PendantDetailPage(go);
         return choice;
     }
-
-    /// <summary>The card view prefab (a spell's frame, picture, name, category and time label).</summary>
-    private static Disp_Card CardPrefab() => CardView(Prefab("Disp_Card"));
-
-    private static Disp_Card CardView(GameObject go)
-    {
-        go.AddComponent<CanvasGroup>();
-        var card = go.AddComponent<Disp_Card>();
-        card.TMP_Effect = Under<TextMeshProUGUI>(go, "TMP_Effect");
-        card.Growth = Under<RectTransform>(go, "Growth").gameObject;
-        card.TMP_Growth = Under<TextMeshProUGUI>(card.Growth, "TMP_Growth");
-        card.OutSide = Under<Image>(go, "OutSide");
-        card.Out = Under<Image>(go, "Out");
-        card.Middle = Under<Image>(go, "Middle");
-        card.EffectBG = Under<Image>(go, "EffectBG");
-        card.PictureBG = new[] { "Spell", "Item", "Derivative" }.Select(n => Under<RectTransform>(go, "PictureBG_" + n).gameObject).ToArray();
-        card.Pictures = new[] { "Spell", "Item" }.Select(n => Under<RectTransform>(go, "Picture_" + n).gameObject).ToArray();
-        card.Pic_Spell = Under<Image>(card.Pictures[0], "Pic_Spell");
-        card.Pic_ItemBG = Under<Image>(card.Pictures[1], "Pic_ItemBG");
-        card.Pic_Item = Under<Image>(card.Pictures[1], "Pic_Item");
-        card.Shadow = Under<RectTransform>(card.Pictures[1], "Shadow");
-        card.Name_ItemOrSpell = Under<Image>(go, "Name_ItemOrSpell");
-        card.Name_Derivative = Under<Image>(go, "Name_Derivative");
-        card.TMP_Name = Under<TextMeshProUGUI>(go, "TMP_Name");
-        card.Image_TypeBG = Under<Image>(Under<RectTransform>(go, "Type").gameObject, "TypeBG");
-        card.TMP_Type = Under<TextMeshProUGUI>(go, "TMP_Type");
-        card.Image_CategoryBG = Under<Image>(go, "CategoryBG");
-        card.TMP_Category = Under<TextMeshProUGUI>(go, "TMP_Category");
-        card.TimeLabels = new[] { "Spell", "Item", "Derivative" }.Select(n => Under<Image>(go, "TimeLabel_" + n)).ToArray();
-        card.TMP_TimeLabel = Under<TextMeshProUGUI>(go, "TMP_TimeLabel");
-        return card;
-    }
-
-    // ----- plain scene helpers -----
-
-    /// <summary>A component on an inactive object: its fields are set before Awake, as a scene's are.</summary>
-    private static T Inactive<T>(string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
-    }
-
-    /// <summary>A prefab: active itself, kept under a hidden holder so it never runs.</summary>
-    private static GameObject Prefab(string name, params Type[] components)
-    {
-        var holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        var go = new GameObject(name, new[] { typeof(RectTransform) }.Concat(components).ToArray());
-        go.transform.SetParent(holder.transform, false);
-        return go;
-    }
-
-    private static T Under<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
-    }
-
-    private static List<Sprite> Pics(string name, int count) =>
-        Enumerable.Range(0, count).Select(i =>
-        {
-            var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-            sprite.name = name + i;
-            return sprite;
-        }).ToList();
 }

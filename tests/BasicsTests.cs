@@ -1,13 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Common;
 using Manager;
-using MoreMountains.Tools;
-using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -17,35 +13,10 @@ using Xunit;
 /// </summary>
 public class BasicsTests : GameTest
 {
-    readonly string streamingAssets = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-    readonly string oldStreamingAssets = Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS");
-    // Exceptions thrown by a script: the engine logs them and the frame goes on, as in Unity.
-    readonly List<string> exceptions = new List<string>();
-
-    public BasicsTests()
-    {
-        Directory.CreateDirectory(streamingAssets);
-        Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS", streamingAssets);
-        Debug.MessageLogged += OnLog;
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        if (type == LogType.Exception) exceptions.Add(text);
-    }
-
-    public override void Dispose()
-    {
-        Debug.MessageLogged -= OnLog;
-        base.Dispose();
-        Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS", oldStreamingAssets);
-        try { Directory.Delete(streamingAssets, true); } catch (IOException) { }
-    }
-
     [Fact]
     public void SeededDraws_RepeatForASeed_AndCarryOnAfterGameFlowManagerSavesAndLoads()
     {
-        GameFlowManager flow = GameFlow(seed: 20240611);
+        GameFlowManager flow = GameScene.StartedGameFlow(20240611);
         string path = SaveManager._instance.ArchiveSavePath;
 
         // A new run (LoadGame.HandleLoadOrNew): the draws start again from GameFlowManager's seed.
@@ -73,13 +44,13 @@ public class BasicsTests : GameTest
 
         Assert.True(CommonFunc.initialized);
         Assert.Equal(afterSave, Draws(5));
-        Assert.Empty(exceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
     public void MoneyChange_StopsAtTheIntLimits()
     {
-        GameFlowManager flow = GameFlow(seed: 1);
+        GameFlowManager flow = GameScene.StartedGameFlow(1);
         Add<AchivementManager>();
 
         flow.Money = int.MaxValue - 10;
@@ -89,14 +60,13 @@ public class BasicsTests : GameTest
         flow.Money = int.MinValue + 10;
         EventManager.Broadcast(new MoneyChangeEvent { ChangeValue = -100, Source = "test" });
         Assert.Equal(int.MinValue, flow.Money);
-        Assert.Empty(exceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
     public void LoadedCardAndPendant_HaveTheirEffectTextParsedIntoTriggersConditionsAndResults()
     {
-        DataManager data = Data();
-        data._entries.Add(new Class_Entry("Entry-1", "", ""));
+        DataManager data = GameScene.Data();
         var card = new CardInfo("", "Card-1", "Plant", 1, 1, "Plant", "Common", 3, 5, "", "", 1,
             "Play <Self,SpecialVal,Bigger,2 <Self,HarvestIncome,3><DrawCard(1)>><Self,SpecialVal,1>#Watch(GlobalNum,DrawTimesPlus)<(DoubleHarvest)>");
         var pendant = new PendantInfo("", "Pendant-1", "Common", "Common", 1, "", "",
@@ -126,7 +96,7 @@ public class BasicsTests : GameTest
         BehaviourInfo roundEnd = Assert.Single(pendant.EffectInfo[1].Behaviours);
         Assert.Equal("Global,Money,Smaller,10", roundEnd.If);
         Assert.Equal(new[] { "Global,Money,5" }, roundEnd.Result);
-        Assert.Empty(exceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -137,12 +107,10 @@ public class BasicsTests : GameTest
         Add<GlobalDataListener>();
 
         // A land item as the scene holds it: Listener_GlobalValue beside it, both awake together.
-        var go = new GameObject("LandItem");
-        go.SetActive(false);
-        var item = go.AddComponent<Drag_LandItem>();
-        item.VFX_Harvest = go.AddComponent<ParticleSystem>();
+        var item = Inactive<Drag_LandItem>("LandItem");
+        item.VFX_Harvest = item.gameObject.AddComponent<ParticleSystem>();
         item.CountBack = new GameObject("CountBack", typeof(RectTransform));
-        go.SetActive(true);
+        item.gameObject.SetActive(true);
 
         item.thisCardInfo = new CardInfo("", "Card-2", "Item", 0, 1, "Item", "Common", 0, 0, "", "", 1,
             "Watch(GlobalNum,DrawTimesPlus)<Self,Growth,1>#Watch(GlobalTimes,DrawTimesSub)<Self,Growth,1>");
@@ -157,118 +125,42 @@ public class BasicsTests : GameTest
         change.Value = -2;
         EventManager.Broadcast(change);
         Assert.Equal(4, item.thisCardInfo.SpecialVal); // GlobalTimes counts once
-        Assert.Empty(exceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
     public void DataManager_LogsDecryptsRefusalForEachDataFile_AndGoesOn()
     {
         foreach (string name in new[] { "Entry", "MapEvent", "FrogState", "KPIData" })
-            File.WriteAllBytes(Path.Combine(streamingAssets, name + ".json"), new byte[] { 0x5A, 0x01, 0xC3, 0x7F });
-        var errors = new List<string>();
-        Action<LogType, string> onLog = (type, text) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(type + " " + text); };
-        Debug.MessageLogged += onLog;
-        try
+            File.WriteAllBytes(Path.Combine(StreamingAssets, name + ".json"), new byte[] { 0x5A, 0x01, 0xC3, 0x7F });
+        // DataManager with the scene's data names; the card, pendant and disaster files are absent.
+        DataManager data = Make<DataManager>(d =>
         {
-            DataManager data = Data();
-            EngineLoop.Frame();
+            d.CharacterNames = new List<string> { "StrongGrow" };
+            d.CardCollectionName = "CardCollection";
+            d.PendantCollectionName = "PendantCollection";
+            d.DisasterCollectionName = "DisasterCollection";
+            d.MapEventName = "MapEvent";
+            d.EntryName = "Entry";
+            d.FrogStateName = "FrogState";
+            d.KPIDataName = "KPIData";
+        });
+        EngineLoop.Frame();
 
-            Assert.Equal(4, errors.Count);
-            Assert.All(errors, e => Assert.StartsWith("Error 读取或转换 JSON 失败: ", e));
-            Assert.All(errors, e => Assert.Contains("no decoder", e));
-            Assert.Same(data, DataManager.instance);
-            Assert.Empty(data._entries);
-            Assert.Null(data.KPI);
-            Assert.NotNull(data.Dic_CardByName); // Start ran on
-        }
-        finally
-        {
-            Debug.MessageLogged -= onLog;
-        }
+        string[] errors = Logged.Where(l => l.Type != LogType.Log && l.Type != LogType.Warning).Select(l => l.Type + " " + l.Text).ToArray();
+        Assert.Equal(4, errors.Length);
+        Assert.All(errors, e => Assert.StartsWith("Error 读取或转换 JSON 失败: ", e));
+        Assert.All(errors, e => Assert.Contains("no decoder", e));
+        Assert.Same(data, DataManager.instance);
+        Assert.Empty(data._entries);
+        Assert.Null(data.KPI);
+        Assert.NotNull(data.Dic_CardByName); // Start ran on
     }
-
-    // ---- The scene's parts ------------------------------------------------------------------------------------
 
     static int[] Draws(int count)
     {
         var draws = new int[count];
         for (int i = 0; i < count; i++) draws[i] = CommonFunc.RandomInt(0, 999999);
         return draws;
-    }
-
-    /// <summary>DataManager with the scene's data names; the card, pendant and disaster files are absent.</summary>
-    static DataManager Data()
-    {
-        var go = new GameObject("DataManager");
-        go.SetActive(false);
-        var data = go.AddComponent<DataManager>();
-        data.CharacterNames = new List<string> { "StrongGrow", "Animal", "Blood" };
-        data.CommonName = "Common";
-        data.CardCollectionName = "CardCollection";
-        data.PendantCollectionName = "PendantCollection";
-        data.DisasterCollectionName = "DisasterCollection";
-        data.MapEventName = "MapEvent";
-        data.EntryName = "Entry";
-        data.FrogStateName = "FrogState";
-        data.KPIDataName = "KPIData";
-        data.ValueTypeTable = ScriptableObject.CreateInstance<ValueTableData>();
-        data.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Name", type = ValType.String });
-        data.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Type", type = ValType.String });
-        go.SetActive(true);
-        return data;
-    }
-
-    /// <summary>GameFlowManager of the game scene with the views it writes to, its archive chosen and started.</summary>
-    static GameFlowManager GameFlow(int seed)
-    {
-        Add<SaveManager>().NowChosenArchiveIndex = 1;
-
-        var display = new GameObject("DisplayManager");
-        display.SetActive(false);
-        var displayManager = display.AddComponent<DisplayManager>();
-        var post = new GameObject("GamePostProcess");
-        post.SetActive(false);
-        var postProcess = post.AddComponent<Disp_PostProcess>();
-        postProcess.postProcessVolume = post.AddComponent<PostProcessVolume>();
-        postProcess.postProcessVolume.profile.AddSettings<Vignette>();
-        post.SetActive(true);
-        displayManager.GamePostPorcess = postProcess;
-        displayManager.MainCameraScanlines = Add<ScanlinesEffect>();
-        display.SetActive(true);
-
-        var go = new GameObject("GameFlowManager");
-        go.SetActive(false);
-        var flow = go.AddComponent<GameFlowManager>();
-        flow.NeedRandomSeed = false;
-        flow.Seed = seed;
-
-        var bar = new GameObject("HealthBar", typeof(RectTransform));
-        bar.SetActive(false);
-        flow.HealthSlider = bar.AddComponent<UI_Disp_HealthBar>();
-        flow.HealthSlider.Bar = bar.AddComponent<MMProgressBar>();
-        flow.HealthSlider.TMP_Health = new GameObject("TMP_Health").AddComponent<TextMeshProUGUI>();
-        flow.HealthSlider.BarBG = new GameObject("BarBG").AddComponent<Image>();
-        flow.HealthSlider.Ani_HealthShield = bar.AddComponent<Animator>();
-        flow.HealthSlider.Green = new GameObject("Green").AddComponent<UI_Disp_KPI_SliderColor>();
-        flow.HealthSlider.Green.Image_Fill = flow.HealthSlider.Green.gameObject.AddComponent<Image>();
-        bar.SetActive(true);
-
-        var timeScale = new GameObject("TimeScale");
-        timeScale.SetActive(false);
-        flow.TimeScaleDisplay = timeScale.AddComponent<UI_Disp_TimeScale>();
-        flow.TimeScaleDisplay.Material_TimeScale = new Material(Shader.Find("UI/Default"));
-        timeScale.SetActive(true);
-
-        var kpi = new GameObject("KPIDisplay");
-        kpi.SetActive(false);
-        flow.UI_KPIDisplay = kpi.AddComponent<UI_ShowGlobalValue>();
-        flow.UI_KPIDisplay.TMP_Money = new GameObject("TMP_Money").AddComponent<TextMeshProUGUI>();
-        kpi.SetActive(true);
-
-        go.SetActive(true);
-        // LoadGame saves the seed of a new run into the archive before anything else writes there.
-        ES3.Save("Seed", IntObfuscator.Encode(seed), SaveManager._instance.ArchiveSavePath);
-        EngineLoop.Frame();
-        return flow;
     }
 }

@@ -1,45 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using FMODUnity;
 using Manager;
-using MoreMountains.Tools;
-using TMPro;
 using UnityEngine;
-using UnityEngine.Localization;
-using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
 /// The run's card jobs through CardManager and BagManager as the game scene joins them: drawing from the bag into the
 /// hand, playing a spell (dragged, or with the play-all button to each pile it goes to), placing an item on a land, the
-/// round's end and the year's start moving the piles, deleting an origin card, saving and loading the piles, and the
-/// empty bag.
+/// round's end and the year's start moving the piles, deleting an origin card, saving and loading the piles, the
+/// empty bag, the deck page with a pick of cards for an effect, and the details shown on hover.
 /// </summary>
 public class CardTests : GameTest
 {
     // The origin deck most tests start with (a new run's bag), in this order.
     private static readonly string[] Deck = { "Spell-Gold", "Spell-Rain", "Item-Cow", "Spell-Sun" };
-
-    private readonly List<string> scriptExceptions = new List<string>();
-
-    public CardTests()
-    {
-        Debug.MessageLogged += OnLog;
-    }
-
-    public override void Dispose()
-    {
-        Debug.MessageLogged -= OnLog;
-        base.Dispose();
-    }
-
-    private void OnLog(LogType type, string text)
-    {
-        if (type == LogType.Exception) scriptExceptions.Add(text);
-    }
 
     [Fact]
     public void BagClick_DrawsIntoTheHandUntilATimeExplosionCouldFollow_InTheSameOrderOnTheSameSeed()
@@ -58,11 +35,11 @@ public class CardTests : GameTest
             Assert.Equal(CardPos.Hand, card.thisCardInfo.Pos);
             Assert.Equal(card.thisCardInfo.Name, card.Disp_Card.TMP_Name.text);
         });
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
 
-        NewRun();
+        Restart();
         Assert.Equal(first, ClickTheBag(seed: 3));
-        NewRun();
+        Restart();
         Assert.NotEqual(first, ClickTheBag(seed: 4));
     }
 
@@ -70,7 +47,7 @@ public class CardTests : GameTest
     public void Spell_DraggedOverThePlayLine_PaysItsEffectReachesThePlayCardListenersAndGoesToTheDiscardPile()
     {
         Scene("Spell-Gold");
-        Make<BuffManager>(b => b.BuffDisplayHandler = Make<BuffDisplayHandler>());
+        GameScene.Buffs();
         Make<RecordManager>();
         Make<LandManager>();
         var played = new List<CardInfo>();
@@ -97,14 +74,14 @@ public class CardTests : GameTest
         Assert.Empty(CardManager.Instance.HandCards);
         Assert.Equal(new[] { gold }, CardManager.Instance.DiscardCards);
         Assert.False(spell.gameObject.activeSelf); // flown to the discard pile and back in the pool
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
     public void AllPlayButton_PlaysEachSpell_ToTheDiscardPileBackToTheBagOrConsumed()
     {
         Scene("Spell-Gold", "Spell-Back", "Spell-Burn");
-        Make<BuffManager>(b => b.BuffDisplayHandler = Make<BuffDisplayHandler>());
+        GameScene.Buffs();
         Make<RecordManager>();
         Make<InputManager>(i => i.BlackBG = Hidden("BlackBG"));
         var allPlay = Make<UI_Bag_AllPlay>(a => a.animator = Add<Animator>());
@@ -124,7 +101,7 @@ public class CardTests : GameTest
         Assert.Equal(1, GameFlowManager.instance.ThisRoundConsumeNum);
         Assert.Equal(5, GameFlowManager.instance.Money);
         Assert.All(handCards, card => Assert.False(card.gameObject.activeSelf));
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -132,7 +109,7 @@ public class CardTests : GameTest
     {
         Scene("Item-Cow");
         Make<RecordManager>();
-        Lands();
+        GameScene.Lands();
         var placedAt = new List<Vector2Int>();
         EventManager.AddListener<PlaceItem>(e => placedAt.Add(e.Coordinate));
         EngineLoop.Frame();
@@ -155,7 +132,7 @@ public class CardTests : GameTest
         Assert.Empty(CardManager.Instance.HandCards);
         Assert.Empty(CardManager.Instance.DiscardCards);
         Assert.True(handCard == null);
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -181,7 +158,7 @@ public class CardTests : GameTest
         Assert.True(yearEnded);
         Assert.Equal(4, GameFlowManager.instance.PassedRounds);
         Assert.All(handCards, card => Assert.False(card.gameObject.activeSelf));
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -208,7 +185,7 @@ public class CardTests : GameTest
         Assert.All(handCards, card => Assert.False(card.gameObject.activeSelf));
         Assert.Equal(0, GameFlowManager.instance.NowRoundTimeLabel);
         Assert.True(BagManager.Instance.CanDraw);
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -230,7 +207,7 @@ public class CardTests : GameTest
         Assert.False(page.gameObject.activeSelf);
         Assert.Empty(page.OriginCards);
         Assert.Equal(0, page.OriginCardParent.childCount);
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -253,7 +230,7 @@ public class CardTests : GameTest
         ES3.Save("IsConclusion", false, path);
         ES3.Save("CharacterIndex", 0, path);
 
-        NewRun();
+        Restart();
         Scene(Deck, seed: null, needLoad: true);
         EngineLoop.Frame();
         Assert.Empty(Bag());
@@ -271,7 +248,7 @@ public class CardTests : GameTest
             Assert.True(card.gameObject.activeInHierarchy);
             Assert.Equal(card.thisCardInfo.Name, card.Disp_Card.TMP_Name.text);
         });
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -291,10 +268,121 @@ public class CardTests : GameTest
         Assert.Equal(0, draws);
         Assert.Empty(CardManager.Instance.HandCards);
         Assert.Equal(0, BagManager.Instance.GetTimeExplodePercent(false));
-        Assert.Empty(scriptExceptions);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void DeckPage_ShowsThePiles_AndAnEffectsPickTakesTheClickedHandAndDiscardCards_UntilCancelled()
+    {
+        Scene(Deck);
+        var page = Make<Disp_DeckPage>("DeckPage", d => d.ExpandLand = Hidden("ExpandLand"), active: false);
+        var shown = new List<bool>();
+        page.OnActiveChange += shown.Add;
+        EngineLoop.Frame();
+        BagManager.Instance.OnPointerClick(null);
+        Seconds(0.5f);
+        CardManager.Instance.HandCards[0].DiscardThis();
+        Seconds(1f);
+        Drag_HandCard[] hand = CardManager.Instance.HandCards.ToArray();
+
+        page.gameObject.SetActive(true); // the deck button
+        Disp_DiscardCard discarded = DiscardPileCard(page, CardManager.Instance.DiscardCards.Single());
+        Assert.Equal(new[] { true }, shown);
+        Assert.Equal(BagManager.Instance.allCardsInBag.Select(c => c.Name),
+            BagManager.Instance.BagCards.Where(c => c.gameObject.activeSelf).Select(c => c.TMP_Name.text));
+        Assert.Equal(discarded.thisCardInfo.Name, discarded.Disp_Card.TMP_Name.text);
+
+        // An effect asks for a card of the hand and one of the discard pile (no effect in src begins a pick: set as one
+        // would).
+        CardManager.Instance.IsChoosingHandCard = CardManager.Instance.IsChoosingDiscardCard = true;
+        CardManager.Instance.NeedChooseNum = 1;
+        hand[0].OnMouseDown();
+        hand[1].OnMouseDown(); // one is enough
+        discarded.OnPointerClick(null);
+        Assert.Equal(new[] { hand[0] }, CardManager.Instance.ChosenHandCards);
+        Assert.Equal((true, false, false), (hand[0].IsChosen, hand[1].IsChosen, CardManager.Instance.IsDragCard));
+        Assert.Equal(new[] { discarded }, CardManager.Instance.ChosenDiscardCards);
+        Assert.True(discarded.Chosen_Outline.activeSelf);
+        hand[0].OnMouseDown(); // clicked again: put back
+        hand[1].OnMouseDown();
+        Assert.Equal(new[] { hand[1] }, CardManager.Instance.ChosenHandCards);
+
+        CardManager.Instance.CancelChooseCard();
+        page.gameObject.SetActive(false);
+        Assert.False(CardManager.Instance.isChoosingCard);
+        Assert.Empty(CardManager.Instance.ChosenHandCards.Concat<Component>(CardManager.Instance.ChosenDiscardCards));
+        Assert.False(hand[1].IsChosen || discarded.Chosen_Outline.activeSelf);
+        Assert.Equal(new[] { true, false }, shown);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void Hover_OnAHandCardALandItemAndAPendant_ShowsTheirDetailsWithTheKeywordEntries()
+    {
+        LocalizationSettings.SetEntry("zh-CN", "Entry", "Entry-1", "Thorn");
+        LocalizationSettings.SetEntry("zh-CN", "Entry", "Entry-1Explain", "Pricks whoever touches it.");
+        LocalizationSettings.SetEntry("zh-CN", "Card", "Item-Cow-EffectDescription", "Grazes by the Thorn hedge.");
+        LocalizationSettings.SetEntry("zh-CN", "Pendant", "P-Rose-EffectDescription", "A Thorn for the bar.");
+        Scene("Item-Cow");
+        Make<RecordManager>();
+        GameScene.Lands();
+        PendantManager pendants = GameScene.PendantBar();
+        Disp_Pendant_DetailPage detail = pendants.DetailPage;
+        detail.needResetEntryPos = true; // its entries placed by their Disp_EntryParent, here for a pendant without a card
+        detail.Disp_EntryParent = detail.EntryParent.gameObject.AddComponent<Disp_EntryParent>();
+        detail.EntryNoCardPos = new Vector2(0, -40);
+        DataManager.instance._pendantCollection.Pendant.Add(GameScene.Pendant("P-Rose"));
+        EngineLoop.Frame();
+        LandManager.instance.InitLands();
+        BagManager.Instance.OnPointerClick(null);
+        Seconds(0.5f);
+        Drag_HandCard cow = CardManager.Instance.HandCards.Single();
+        Assert.Equal(0f, cow.EntryParent.GetComponent<CanvasGroup>().alpha);
+
+        cow.OnMouseEnter();
+        Assert.Equal(1f, cow.EntryParent.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal("Grazes by the <b>Thorn</b> hedge.", cow.Disp_Card.TMP_Effect.text); // the keyword marked
+        Assert.Equal(EntryTip, Assert.Single(cow.EntryParent.GetComponentsInChildren<Disp_Entry>()).TMP_Text.text);
+
+        cow.UseCard(LandManager.instance.GetLand(1, 1));
+        Seconds(1f);
+        Drag_LandItem item = LandManager.instance.GetLand(1, 1).thisItem;
+        Assert.Equal(0f, item.DetailPage.GetComponent<CanvasGroup>().alpha);
+        item.OnMouseEnter();
+        Seconds(0.3f);
+        Assert.Equal(1f, item.DetailPage.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal((cow.thisCardInfo.Name, "Grazes by the <b>Thorn</b> hedge."), (item.DetailPage.TMP_Detail_Name.text, item.DetailPage.TMP_Detail_Effect.text));
+        Assert.Equal(EntryTip, Assert.Single(item.DetailPage.EntryParent.GetComponentsInChildren<Disp_Entry>()).TMP_Text.text);
+
+        pendants.AddPendant(DataManager.instance.GetPendantByID("P-Rose"));
+        EngineLoop.Frame();
+        pendants.PendantsObjectList.Single().OnPointerEnter(null);
+        Seconds(0.7f);
+        Assert.True(detail.gameObject.activeInHierarchy);
+        Assert.Equal(("P-Rose-Name", "A <b>Thorn</b> for the bar."), (detail.TMP_Name.text, detail.TMP_Description.text));
+        Assert.Equal(EntryTip, Assert.Single(detail.EntryParent.GetComponentsInChildren<Disp_Entry>()).TMP_Text.text);
+        Assert.Equal(1f, detail.EntryCanvasGroup.alpha);
+        Assert.Equal(new Vector2(0, -40), detail.Disp_EntryParent.rectTransform.anchoredPosition);
+        pendants.PendantsObjectList.Single().OnPointerExit(null);
+        Assert.False(detail.gameObject.activeInHierarchy);
+        Assert.Empty(Exceptions);
     }
 
     // ----- helpers -----
+
+    /// <summary>The keyword entry's tooltip as Disp_Entry writes it.</summary>
+    private const string EntryTip = "<b><size=23><color=#290D01>Thorn</color></size></b>\nPricks whoever touches it.";
+
+    /// <summary>A card of the deck page's discard pile as the page lays it out: its face and chosen outline.</summary>
+    private static Disp_DiscardCard DiscardPileCard(Component page, CardInfo card)
+    {
+        var view = Under<Disp_DiscardCard>(page, "DiscardCard");
+        view.Disp_Card = GameScene.CardFace(Under(view, "Disp_Card"));
+        view.Chosen_Outline = Under(view, "Chosen_Outline");
+        view.Chosen_Outline.SetActive(false);
+        view.SetData(card);
+        return view;
+    }
 
     private static string[] Hand() => CardManager.Instance.HandCards.Select(c => c.thisCardInfo.ID).ToArray();
     private static string[] Discard() => CardManager.Instance.DiscardCards.Select(c => c.ID).ToArray();
@@ -311,172 +399,39 @@ public class CardTests : GameTest
         return Hand();
     }
 
-    private static void NewRun()
-    {
-        EngineLoop.Reset();
-        EventManager.Clear();
-    }
-
     /// <summary>
-    /// The table of cards as DataManager's loader leaves them (JsonUtility's empty lists, then Init): a spell paying
-    /// 5 money when played, two spells without effect, an item, a spell going back to the bag when played and one
-    /// consumed; each costs one time label.
+    /// The table of cards: a spell paying 5 money when played, two spells without effect, an item, a spell going back
+    /// to the bag when played and one consumed; each costs one time label.
     /// </summary>
-    private static IEnumerable<CardInfo> Cards()
+    private static CardInfo[] Cards() => new[]
     {
-        yield return Card("Spell-Gold", CardCategory.Spell, "Play<Global,Money,5>");
-        yield return Card("Spell-Rain", CardCategory.Spell, "");
-        yield return Card("Item-Cow", CardCategory.Item, "");
-        yield return Card("Spell-Sun", CardCategory.Spell, "");
-        yield return Card("Spell-Back", CardCategory.Spell, "(BackBag)");
-        yield return Card("Spell-Burn", CardCategory.Spell, "(Consume)");
-    }
-
-    private static CardInfo Card(string id, CardCategory category, string effect) => new CardInfo
-    {
-        Name = id, ID = id, Category = category.ToString(), TimeLabel = 1, Level = 1, Type = CardType.Animal.ToString(),
-        Combo = "", Character = "", EffectDescription = "", Introduction = "", EffectString = effect,
-        EffectParameters = new List<int>(), OriginEffectParameters = new List<int>(),
+        GameScene.Card("Spell-Gold", type: "Animal", effect: "Play<Global,Money,5>"),
+        GameScene.Card("Spell-Rain", type: "Animal"),
+        GameScene.Card("Item-Cow", "Item", "Animal"),
+        GameScene.Card("Spell-Sun", type: "Animal"),
+        GameScene.Card("Spell-Back", type: "Animal", effect: "(BackBag)"),
+        GameScene.Card("Spell-Burn", type: "Animal", effect: "(Consume)"),
     };
 
     /// <summary>
-    /// The game scene's objects that the card jobs run on, with what their code reads: the boot singletons (save,
-    /// settings with draws on the seed, pictures, the card data), GameFlowManager, CardManager with its hand card
-    /// prefab and BagManager with its bag card prefab and skeleton. A new run (needLoad false) starts with the origin
-    /// deck in the bag and re-seeds the game's generator from the seed, as LoadGame does; a null seed is a random one.
+    /// The game scene's objects that the card jobs run on: the boot singletons (save, settings with draws on the seed,
+    /// pictures, the card data), GameFlowManager, CardManager with its hand card prefab and BagManager. A new run
+    /// (needLoad false) starts with the origin deck in the bag and re-seeds the game's generator from the seed, as
+    /// LoadGame does; a null seed is a random one.
     /// </summary>
     private static void Scene(params string[] originDeck) => Scene(originDeck, 11);
 
     private static void Scene(string[] originDeck, int? seed, bool needLoad = false)
     {
-        Transform prefabs = Prefabs();
-        Make<SaveManager>(s => s.NeedLoad = needLoad);
-        Make<GameManager>(g =>
-        {
-            g.versionText = Add<TextMeshProUGUI>();
-            g.isDrawDependOnSeed = true;
-        });
-        Make<AddressableAssetManager>();
-        Pictures();
-        CardData(originDeck);
-        GameFlow(seed);
+        GameScene.Save(needLoad);
+        GameScene.Game(g => g.isDrawDependOnSeed = true);
+        Add<AddressableAssetManager>();
+        GameScene.Pictures();
+        GameScene.Data(d => d.OriginDeckData.OriginCardNames = originDeck.ToList(), Cards());
+        GameScene.GameFlow(seed);
         Common.CommonFunc.initialized = false;
-
-        Make<CardManager>(c =>
-        {
-            c.Prefab_HandCard = HandCardPrefab(prefabs);
-            c.Parent_HandCard = new GameObject("HandCards").transform;
-            c.BezierArrow = Add<LineRenderer>();
-            c.Tip_RightClickToHand = new GameObject("Tip_RightClickToHand").transform;
-        });
-        Make<BagManager>(b =>
-        {
-            b.Prefab_BagCard = CardFace(prefabs, "BagCard");
-            b.Parent_BagCard = new GameObject("BagCards").transform;
-            b.TMP_ExplodePercent = Add<TextMeshProUGUI>();
-            b.skeletonGraphic = Add<Spine.Unity.SkeletonGraphic>();
-            b.SFX_Click = Add<StudioEventEmitter>();
-        });
-    }
-
-    private static void Pictures()
-    {
-        int types = Enum.GetNames(typeof(CardType)).Length, categories = Enum.GetNames(typeof(CardCategory)).Length;
-        Make<ImageManager>(m =>
-        {
-            m.Cursors = new List<Texture2D>(new Texture2D[Enum.GetNames(typeof(CursorType)).Length]);
-            m.MouseDetect = Add<Disp_MouseCursorUpdate>();
-            m.Card_Outside = new Sprite[1];
-            m.Card_Out = new Sprite[1];
-            m.Card_Middle = new Sprite[2];
-            m.Card_EffectBG = new Sprite[2];
-            m.Card_Item_BG = new Sprite[types];
-            m.Card_NameBG = new Sprite[5];
-            m.Card_Item_TypeColor = new Color[types];
-            m.TypeDic = Enum.GetNames(typeof(CardType));
-            m.LocalizedTypeDic = new LocalizedString[types];
-            m.Card_CategoryColor = new Color[categories];
-            m.CategoryDic = Enum.GetNames(typeof(CardCategory));
-            m.LocalizedCategoryDic = new LocalizedString[categories];
-            m.Card_Spell_TimeLabelBG = new Sprite[5];
-            m.Card_Item_TimeLabelBG = new Sprite[5];
-            m.LandItemDetail_NameBG = new Sprite[5];
-            m.LandItemDetail_TypeBG = new Sprite[types];
-        });
-    }
-
-    /// <summary>DataManager with its inspector tables, then the card table and an entry handed in as its loaders would.</summary>
-    private static void CardData(string[] originDeck)
-    {
-        var values = ScriptableObject.CreateInstance<ValueTableData>();
-        values.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Money", type = ValType.Num });
-        values.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Name", type = ValType.String });
-        values.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Type", type = ValType.String });
-        var prices = ScriptableObject.CreateInstance<SellParameterData>();
-        prices.BasePrices = new[] { 2, 4, 6, 8, 10 };
-        var origin = ScriptableObject.CreateInstance<OriginDeckData>();
-        origin.OriginCardNames = originDeck.ToList();
-
-        DataManager data = Make<DataManager>(d =>
-        {
-            d.ValueTypeTable = values;
-            d.SellParameter = prices;
-            d.OriginDeckData = origin;
-        });
-        data._entries.Add(new Class_Entry("Entry-1", "Entry-1", ""));
-        foreach (CardInfo card in Cards())
-        {
-            data._cardCollection.Cards.Add(card);
-            card.Init();
-        }
-    }
-
-    /// <summary>GameFlowManager with what its Awake, Start, Save and Load read: the seed, the health bar (with its
-    /// year shield look) and the post-processing it sets at start, the time scale's awards, the KPI display and the disaster display.</summary>
-    private static void GameFlow(int? seed)
-    {
-        var volume = Add<PostProcessVolume>("GameVolume");
-        volume.profile.AddSettings<Vignette>();
-        var gamePost = Make<Disp_PostProcess>(p => p.postProcessVolume = volume);
-        Make<DisplayManager>(d =>
-        {
-            d.GamePostPorcess = gamePost;
-            d.MainCameraScanlines = Add<ScanlinesEffect>("Main Camera");
-        });
-        var health = Add<UI_Disp_HealthBar>("HealthBar");
-        health.Bar = Add<MMProgressBar>();
-        health.TMP_Health = Add<TextMeshProUGUI>();
-        health.Green = Add<UI_Disp_KPI_SliderColor>();
-        health.Green.Image_Fill = Add<Image>();
-        health.BarBG = Add<Image>();
-        health.Ani_HealthShield = Add<Animator>();
-
-        Make<GameFlowManager>(f =>
-        {
-            f.NeedRandomSeed = seed == null;
-            f.Seed = seed ?? 0;
-            f.HealthSlider = health;
-            f.TimeScaleDisplay = Hidden<UI_Disp_TimeScale>("TimeScale");
-            f.UI_KPIDisplay = Hidden<UI_ShowGlobalValue>("KPI");
-            f.UI_KPIDisplay.TMP_Money = Add<TextMeshProUGUI>();
-            f.Display_Disaster = Make<Display_Disaster>();
-        });
-    }
-
-    /// <summary>LandManager building a 3 x 3 grid of lands at Awake, with its land item prefab.</summary>
-    private static void Lands()
-    {
-        Transform prefabs = Prefabs();
-        Make<LandManager>(l =>
-        {
-            l.rows = 3;
-            l.columes = 3;
-            l.OriginLandIndex = new[] { 5 };
-            l.StartPlants = new List<string> { "" };
-            l.Prefab_Land = LandPrefab(prefabs);
-            l.Parent_Land = new GameObject("Lands").transform;
-            l.Prefab_LandItem = LandItemPrefab(prefabs);
-        });
+        GameScene.Hand();
+        GameScene.Bag();
     }
 
     /// <summary>The end-round button with the input, achievements and land queues its press goes through.</summary>
@@ -489,215 +444,22 @@ public class CardTests : GameTest
         });
         Make<AchivementManager>();
         Make<LandManager>();
-        return Make<UI_Btn_EndThisRound>(b =>
-        {
-            b.gameObject.AddComponent<StudioEventEmitter>();
-            b.LightImage = Add<Image>();
-            b.TMP_Text = Add<TextMeshProUGUI>();
-            b.Btn = Add<Image>();
-            b.Btn_Light = Add<Image>();
-            b.TMP = Add<TextMeshProUGUI>();
-        });
+        return GameScene.EndRoundButton();
     }
 
     /// <summary>MapManager and its hidden delete-origin-card page, whose confirm button calls Confirm.</summary>
     private static DeleteOriginCard DeleteOriginCardPage()
     {
-        Transform prefabs = Prefabs();
-        var page = Hidden<DeleteOriginCard>("Page_DeleteOriginCard");
+        var page = Inactive<DeleteOriginCard>("Page_DeleteOriginCard", typeof(RectTransform));
         page.OriginCardParent = Under<RectTransform>(page, "OriginCards");
-        var origin = Under<Disp_OriginCard>(prefabs, "OriginCard");
-        origin.Disp_Card = CardFace(origin, "Disp_Card");
+        var origin = Prefab("OriginCard").AddComponent<Disp_OriginCard>();
+        origin.Disp_Card = GameScene.CardFace(Under(origin, "Disp_Card"));
         origin.Chosen_Outline = Under(origin, "Chosen_Outline");
         page.Prefab_OriginCard = origin;
         page.Btn_Confirm = Under<Button>(page, "Btn_Confirm");
         page.Btn_Confirm.interactable = false;
         page.Btn_Confirm.onClick.AddListener(page.Confirm);
-        Make<MapManager>(m =>
-        {
-            m.TMP_Year = Add<TextMeshProUGUI>();
-            m.GO_DeleteOriginCard = page.gameObject;
-        });
+        GameScene.Map(m => m.GO_DeleteOriginCard = page.gameObject);
         return page;
-    }
-
-    // ----- prefabs: templates under an inactive holder, so they wake only as clones -----
-
-    private static Transform Prefabs()
-    {
-        var holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        return holder.transform;
-    }
-
-    /// <summary>The hand card: collider, sorting canvas, the sprite faded when consumed (its first child), card face,
-    /// entries, item picture, outline, trail and its fast-discard page.</summary>
-    private static Drag_HandCard HandCardPrefab(Transform prefabs)
-    {
-        var root = Under<BoxCollider2D>(prefabs, "HandCard");
-        var card = Deserialized(root.gameObject.AddComponent<Drag_HandCard>());
-        card.Canvas = root.gameObject.AddComponent<Canvas>();
-        Under<SpriteRenderer>(card, "Sprite").gameObject.AddComponent<AllIn1SpriteShader.AllIn1Shader>();
-        card.FadeMaterial = new Material(Shader.Find("AllIn1SpriteShaders/AllIn1SpriteShader"));
-        card.VFX_FadeSmoke = Under<ParticleSystem>(card, "VFX_FadeSmoke");
-        card.Card = Under<RectTransform>(card, "Card");
-        card.Disp_Card = CardFace(card.Card, "Disp_Card");
-        card.EntryParent = Under<CanvasGroup>(card, "EntryParent").transform;
-        card.CardPage = Under(card, "CardPage");
-        card.Item = Under<Image>(card, "Item").gameObject;
-        card.Card_Outline = Under<Image>(card, "Card_Outline").gameObject;
-        card.Trail = Under(card, "Trail");
-        card.MoneyPos = Under<RectTransform>(card, "MoneyPos");
-        card.Script_FastDiscardAndSell = FastDiscard(card);
-        card.Page_FastDiscard = card.Script_FastDiscardAndSell.gameObject;
-        card.MinPos = new Vector3(-10, -10);
-        card.MaxPos = new Vector3(10, 10);
-        card.PosY_TransformToItem = 0;
-        return card;
-    }
-
-    /// <summary>The card face Disp_Card draws: frame, pictures by category, name, type and category badges, time
-    /// labels, growth and effect text.</summary>
-    private static Disp_Card CardFace(Component parent, string name)
-    {
-        var face = Under<Disp_Card>(parent, name);
-        face.OutSide = Under<Image>(face, "OutSide");
-        face.Out = Under<Image>(face, "Out");
-        face.Middle = Under<Image>(face, "Middle");
-        face.EffectBG = Under<Image>(face, "EffectBG");
-        face.PictureBG = Enumerable.Range(0, 3).Select(i => Under(face, "PictureBG" + i)).ToArray();
-        face.Pictures = Enumerable.Range(0, 2).Select(i => Under(face, "Picture" + i)).ToArray();
-        face.Pic_Spell = Under<Image>(face, "Pic_Spell");
-        face.Pic_ItemBG = Under<Image>(face, "Pic_ItemBG");
-        face.Pic_Item = Under<Image>(face, "Pic_Item");
-        face.Shadow = Under<RectTransform>(face, "Shadow");
-        face.Name_ItemOrSpell = Under<Image>(face, "Name_ItemOrSpell");
-        face.Name_Derivative = Under<Image>(face, "Name_Derivative");
-        face.TMP_Name = Under<TextMeshProUGUI>(face, "Name");
-        face.Image_TypeBG = Under<Image>(Under<RectTransform>(face, "Type"), "TypeBG");
-        face.TMP_Type = Under<TextMeshProUGUI>(face, "TypeText");
-        face.Image_CategoryBG = Under<Image>(face, "CategoryBG");
-        face.TMP_Category = Under<TextMeshProUGUI>(face, "Category");
-        face.TimeLabels = Enumerable.Range(0, 3).Select(i => Under<Image>(face, "TimeLabel" + i)).ToArray();
-        face.TMP_TimeLabel = Under<TextMeshProUGUI>(face, "TimeLabel");
-        face.Growth = Under(face, "Growth");
-        face.TMP_Growth = Under<TextMeshProUGUI>(face, "GrowthText");
-        face.TMP_Effect = Under<TextMeshProUGUI>(face, "Effect");
-        return face;
-    }
-
-    private static FastDiscardAndSell FastDiscard(Component parent)
-    {
-        var page = Under<FastDiscardAndSell>(parent, "Page_FastDiscard");
-        page.Sell = Under(page, "Sell");
-        page.CannotSell = Under(page, "CannotSell");
-        page.TMP_SellPrice = Under<TextMeshProUGUI>(page, "SellPrice");
-        page.TMP_CannotSell = Under<TextMeshProUGUI>(page, "CannotSellText");
-        page.CannotMove = Under(page, "CannotMove");
-        page.Discard = Under(page, "Discard");
-        return page;
-    }
-
-    private static Land LandPrefab(Transform prefabs)
-    {
-        var land = Under<Land>(prefabs, "Land");
-        land.gameObject.AddComponent<SpriteRenderer>();
-        land.Collider = land.gameObject.AddComponent<BoxCollider2D>();
-        land.DownLand = Under<SpriteRenderer>(land, "DownLand");
-        land.UnactiveSprite = Under<SpriteRenderer>(land, "UnactiveSprite");
-        land.LandDownSprite = Under<SpriteRenderer>(land, "LandDownSprite");
-        land.LandSprite = Under<SpriteRenderer>(land, "LandSprite");
-        return land;
-    }
-
-    /// <summary>The item on a land: animator, collider, picture and shadow, effects, growth bar, lock, count-back,
-    /// fast-discard page and detail page.</summary>
-    private static Drag_LandItem LandItemPrefab(Transform prefabs)
-    {
-        var root = Under<BoxCollider2D>(prefabs, "LandItem");
-        root.gameObject.AddComponent<Animator>();
-        var item = Deserialized(root.gameObject.AddComponent<Drag_LandItem>());
-        item.Collider = root;
-        item.Picture = Under<Image>(item, "Picture");
-        item.Shadow = Under<RectTransform>(item, "Shadow");
-        item.Picture_Sprite = Under<SpriteRenderer>(item, "Picture_Sprite");
-        item.VFX_Place = Under<ParticleSystem>(item, "VFX_Place");
-        item.VFX_Harvest = Under<ParticleSystem>(item, "VFX_Harvest");
-        item.CountBack = Under(item, "CountBack");
-        item.Slider_Growth = Under<Slider>(item, "Slider_Growth");
-        item.PlantInfo = Under(item, "PlantInfo");
-        item.Lock = Under(item, "Lock");
-        item.GO_HarvestNumMax = Under(item, "GO_HarvestNumMax");
-        item.Script_FastDiscardAndSell = FastDiscard(item);
-        item.Page_FastDiscard = item.Script_FastDiscardAndSell.gameObject;
-        var detail = Under<Disp_LandItem_DetailPage>(item, "DetailPage");
-        detail.TMP_Detail_Name = Under<TextMeshProUGUI>(detail, "Name");
-        detail.TMP_Detail_Effect = Under<TextMeshProUGUI>(detail, "Effect");
-        detail.TMP_Detail_Type = Under<TextMeshProUGUI>(detail, "Type");
-        detail.Image_NameBG = Under<Image>(detail, "NameBG");
-        detail.Image_TypeBG = Under<Image>(detail, "TypeBG");
-        detail.BG = Under<RectTransform>(detail, "BG");
-        detail.EntryParent = Under<RectTransform>(detail, "EntryParent");
-        item.DetailPage = detail;
-        return item;
-    }
-
-    // ----- scene objects -----
-
-    /// <summary>A scene object: its fields are set before Awake, as a scene's are, then it wakes.</summary>
-    private static T Make<T>(Action<T> set = null) where T : Component
-    {
-        T component = Hidden<T>(typeof(T).Name);
-        set?.Invoke(component);
-        component.gameObject.SetActive(true);
-        return component;
-    }
-
-    /// <summary>A component on an inactive object.</summary>
-    private static T Hidden<T>(string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        return Deserialized(go.AddComponent<T>());
-    }
-
-    private static GameObject Hidden(string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        return go;
-    }
-
-    private static T Under<T>(Component parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return Deserialized(go.GetComponent<T>() ?? go.AddComponent<T>());
-    }
-
-    private static GameObject Under(Component parent, string name) => Under<RectTransform>(parent, name).gameObject;
-
-    /// <summary>
-    /// What Unity's serializer gives a scene object's serialized fields that the scene leaves empty: strings "", arrays
-    /// and lists empty, a LocalizedString made (it reads ""). The stand-in's AddComponent is a plain constructor call,
-    /// so the game's own components get that here.
-    /// </summary>
-    private static T Deserialized<T>(T component) where T : Component
-    {
-        if (component.GetType().Assembly != typeof(CardManager).Assembly) return component;
-        for (Type t = component.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-        {
-            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (field.IsInitOnly || field.IsNotSerialized || field.GetValue(component) != null) continue;
-                if (!field.IsPublic && !field.IsDefined(typeof(SerializeField))) continue;
-                Type type = field.FieldType;
-                if (type == typeof(string)) field.SetValue(component, "");
-                else if (type.IsArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Activator.CreateInstance(type));
-                else if (type == typeof(LocalizedString)) field.SetValue(component, new LocalizedString());
-            }
-        }
-        return component;
     }
 }

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using MoreMountains.Feedbacks;
-using MoreMountains.Tools;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -20,38 +17,13 @@ public class ComponentTests : GameTest
     [Fact]
     public void ScratchCard_ScratchedOverFramesRevealsThePrizeAndOkPaysItToTheGameFlowOnce()
     {
-        var flow = GameFlow();
+        var flow = GameScene.GameFlow();
         Add<AchivementManager>();
         var pool = Add<DisplayMoneyPool>();
         pool.Prefab_FloatText = new GameObject("FloatText", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<Display_FloatText>();
         pool.Parent_FloatText = new GameObject("FloatTexts", typeof(RectTransform)).transform;
-
-        var scratch = Inactive<Scratch_Generate>("Scratch");
-        scratch.Prize = new[] { 0, 100 };
-        scratch.PrizePossibilities = new[] { 0f, 100f }; // the no-win tier never drawn
-        scratch.Mask = new GameObject("Mask", typeof(RectTransform)).AddComponent<RawImage>(); // 100 x 100
-        scratch.Mask.transform.SetParent(scratch.transform, false);
-        scratch.Erase = scratch.Mask.gameObject.AddComponent<EraseMask>();
-        scratch.Erase.Mask = scratch.Mask;
-        scratch.Page_HaveMoney = Hidden("Page_HaveMoney");
-        scratch.Page_None = Hidden("Page_None");
-        scratch.VFX_HaveMoney = Hidden("VFX_HaveMoney");
-        scratch.Btn_Ok = Hidden("Btn_Ok");
-        scratch.MMF_Shaker = Add<MMPositionShaker>();
-        scratch.IconSprites = new[] { Pic("Pig"), Pic("Carrot"), Pic("Egg") };
-        scratch.Icons = Enumerable.Range(0, 3).Select(i =>
-        {
-            var icon = Add<Scratch_Icon>("Icon" + i);
-            icon.Icon = Add<Image>();
-            icon.TMP_Coin = Add<TextMeshProUGUI>();
-            icon.MMF = Add<MMF_Player>();
-            return icon;
-        }).ToArray();
-        scratch.SumNumberPop = Add<Disp_Appear_Pop>();
-        scratch.TMP_SumMoney = Add<TextMeshProUGUI>();
-        var lottery = Add<BingoAndScratch>();
-        lottery.BlackBG = Hidden("BlackBG");
-        lottery.Scratch = scratch;
+        BingoAndScratch lottery = GameScene.Lottery();
+        Scratch_Generate scratch = lottery.Scratch;
         EngineLoop.Frame();
 
         lottery.OpenBingoOrScratch("Scratch", 1);
@@ -85,14 +57,8 @@ public class ComponentTests : GameTest
     {
         Add<AddressableAssetManager>();
         Add<ImageManager>();
-        var display = Add<Display_Disaster>();
-        display.RoundDisplay = Hidden("RoundDisplay");
-        display.Image_Pic = Add<Image>();
-        display.TMP_Name = Add<TextMeshProUGUI>();
-        display.TMP_Description = Add<TextMeshProUGUI>();
-        display.GO_Boss = Hidden("GO_Boss");
-        display.TMP_BossYear = Add<TextMeshProUGUI>();
-        var flow = GameFlow(display);
+        var flow = GameScene.GameFlow();
+        Display_Disaster display = flow.Display_Disaster;
         EngineLoop.Frame();
 
         flow.SetDisaster(new PendantInfo("Locusts", "D-003", "Disaster", "All", 1, "Eats a crop each round", "", ""));
@@ -207,10 +173,7 @@ public class ComponentTests : GameTest
             Skin("Golden", unlocked: 0, favourite: true),
             Skin("Pumpkin", unlocked: 1, favourite: true),
         }, save.ArchiveSavePath);
-        var gameManager = Inactive<GameManager>("GameManager");
-        gameManager.versionText = Add<TextMeshProUGUI>();
-        gameManager.GenreStr = new[] { "StrongGrow" };
-        gameManager.gameObject.SetActive(true);
+        GameScene.Game(g => g.GenreStr = new[] { "StrongGrow" });
         Add<AddressableAssetManager>();
 
         var loader = Inactive<SceneLoader>("SceneLoader");
@@ -231,62 +194,14 @@ public class ComponentTests : GameTest
 
     // ----- the scene's objects, references set as the scene holds them -----
 
-    /// <summary>A component on an inactive object: its fields are set before Awake, as a scene's are.</summary>
-    private static T Inactive<T>(string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
-    }
-
-    private static GameObject Hidden(string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        return go;
-    }
-
-    private static Sprite Pic(string name)
-    {
-        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
-    }
-
-    /// <summary>The game scene's GameFlowManager with what its Awake and Start read: no new seed, the health bar and
-    /// the post-processing it sets at start.</summary>
-    private static GameFlowManager GameFlow(Display_Disaster display = null)
-    {
-        var volume = Add<PostProcessVolume>("GameVolume");
-        volume.profile.AddSettings<Vignette>();
-        var gamePost = Inactive<Disp_PostProcess>("GamePostProcess");
-        gamePost.postProcessVolume = volume;
-        gamePost.gameObject.SetActive(true);
-        var displayManager = Inactive<DisplayManager>("DisplayManager");
-        displayManager.GamePostPorcess = gamePost;
-        displayManager.MainCameraScanlines = Add<ScanlinesEffect>("Main Camera");
-        displayManager.gameObject.SetActive(true);
-        var health = Add<UI_Disp_HealthBar>("HealthBar");
-        health.Bar = Add<MMProgressBar>();
-        health.TMP_Health = Add<TextMeshProUGUI>();
-
-        var flow = Inactive<GameFlowManager>("GameFlowManager");
-        flow.NeedRandomSeed = false;
-        flow.HealthSlider = health;
-        flow.Display_Disaster = display;
-        flow.gameObject.SetActive(true);
-        return flow;
-    }
-
     private static CardInfo Item(string id, int level, int growPeriod) =>
         new CardInfo { ID = id, Category = "Item", Character = "All", Level = level, GrowPeriod = growPeriod };
 
     /// <summary>The gallery's card cell prefab: picture, shadow, name, rarity bar and lock, with its hover.</summary>
     private static Gallery_Item ItemPrefab()
     {
-        var go = new GameObject("Gallery_Item", typeof(RectTransform), typeof(Display_UI_Hover_RefreshCamera));
-        go.SetActive(false);
-        var item = go.AddComponent<Gallery_Item>();
+        var item = Inactive<Gallery_Item>("Gallery_Item", typeof(RectTransform), typeof(Display_UI_Hover_RefreshCamera));
+        GameObject go = item.gameObject;
         item.Image_Pic = Under<Image>(go, "Pic");
         item.Shadow = Under<RectTransform>(go, "Shadow");
         item.TMP_Name = Under<TextMeshProUGUI>(go, "Name");
@@ -294,13 +209,6 @@ public class ComponentTests : GameTest
         item.GO_Lock = Under<RectTransform>(go, "Lock").gameObject;
         item.GO_Lock.SetActive(false);
         return item;
-    }
-
-    private static T Under<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
     /// <summary>The IDs of the page's cells in the order the layout shows them.</summary>

@@ -81,7 +81,7 @@ public class EngineJobTests : GameTest
     [Fact]
     public void GameManager_FollowsTheSelectedLocale_AndBroadcastsIt()
     {
-        var gm = NewGameManager();
+        var gm = GameScene.Game();
         gm.DifficultyList = new List<DifficultyDataClass> { new DifficultyDataClass { ID = "Diff_1" } };
         LocalizationSettings.SetEntry("ja", "Difficulty", "Diff_1", "ふつう");
         int broadcast = -1;
@@ -98,13 +98,12 @@ public class EngineJobTests : GameTest
     public void SteamIntegration_UnlocksAnAchievementAndAddsAStatThatReadsBack()
     {
         Add<SaveManager>();
-        NewGameManager();
-        var go = new GameObject("SteamIntegration");
-        go.SetActive(false);
-        var steam = go.AddComponent<SteamIntegration>();
-        steam.NeedSteam = true;
-        steam.TestStatusStr = "ShopCost";
-        go.SetActive(true);
+        GameScene.Game();
+        var steam = Make<SteamIntegration>(s =>
+        {
+            s.NeedSteam = true;
+            s.TestStatusStr = "ShopCost";
+        });
         EngineLoop.Frame();
         Assert.Same(steam, SteamIntegration.instance);
         Assert.False(steam.IsThisAchievementUnlocked("ACH_Pass"));
@@ -114,25 +113,19 @@ public class EngineJobTests : GameTest
         SteamIntegration.instance.AddStat("ShopCost", 12);
 
         Assert.True(SteamIntegration.instance.IsThisAchievementUnlocked("ACH_Pass"));
-        var logged = new List<string>();
-        System.Action<LogType, string> onLog = (type, text) => logged.Add(text);
-        Debug.MessageLogged += onLog;
-        try { steam.TestGetStat(); }
-        finally { Debug.MessageLogged -= onLog; }
-        Assert.Contains("ShopCost:42", logged);
+        steam.TestGetStat();
+        Assert.Contains(Logged, l => l.Text == "ShopCost:42");
     }
 
     [Fact]
     public void InputManager_RoutesAPerformedActionToTheListenersOfItsName()
     {
         Add<SaveManager>();
-        var go = new GameObject("InputManager");
-        go.SetActive(false);
-        var input = go.AddComponent<InputManager>();
-        input.BlackBG = new GameObject("BlackBG");
-        input.BlackBG.SetActive(false);
-        input.NeedShortcut = true;
-        go.SetActive(true);
+        var input = Make<InputManager>(i =>
+        {
+            i.BlackBG = Hidden("BlackBG");
+            i.NeedShortcut = true;
+        });
         EngineLoop.Frame();
         var heard = new List<string>();
         InputManager.Instance.AddListener("EndRound", () => heard.Add("EndRound"));
@@ -141,17 +134,6 @@ public class EngineJobTests : GameTest
         Controls(input).Player.EndRound.Perform();
 
         Assert.Equal(new[] { "EndRound" }, heard);
-    }
-
-    // GameManager as Scene_Begin holds it: the version label set before its Awake.
-    private static GameManager NewGameManager()
-    {
-        var go = new GameObject("GameManager");
-        go.SetActive(false);
-        var gm = go.AddComponent<GameManager>();
-        gm.versionText = new GameObject("Version").AddComponent<TextMeshProUGUI>();
-        go.SetActive(true);
-        return gm;
     }
 
     // The keyboard's side: the input class that InputManager made, whose actions a device would perform.

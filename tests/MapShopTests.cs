@@ -5,7 +5,6 @@ using Manager;
 using MoreMountains.Tools;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -19,25 +18,6 @@ public class MapShopTests : GameTest
     GameFlowManager flow;
     DataManager data;
     MapManager map;
-    // Exceptions thrown by a script: the engine logs them and the frame goes on, as in Unity.
-    readonly List<string> exceptions = new List<string>();
-
-    public MapShopTests()
-    {
-        Debug.MessageLogged += OnLog;
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        if (type == LogType.Exception) exceptions.Add(text);
-    }
-
-    public override void Dispose()
-    {
-        Debug.MessageLogged -= OnLog;
-        base.Dispose();
-    }
-
     [Fact]
     public void Map_GeneratedOnASeed_IsTheSameForTheSeed_WithItsFixedColumnsAndTheStageBosses()
     {
@@ -53,7 +33,7 @@ public class MapShopTests : GameTest
             map.Nodes.Where(n => n.NodeType == MapNodeType.Boss).Select(n => n.Pos));
         Assert.Equal(new[] { 1, 2, 3 }, map.BossData.Select(b => b.Level)); // a boss of each stage's pool
         // Every node shown, with a dashed line to each of its next nodes; only the first column can be entered.
-        var shown = Displays();
+        var shown = GameScene.NodeDisplays(map);
         Assert.Equal(map.Nodes.Count, shown.Count);
         Assert.All(shown, d => Assert.Equal(d.NextNodes.Count, d.GetComponentsInChildren<HandDrawnDashedLine>().Length));
         Assert.Equal(shown.Where(d => d.CoordinateX == 1), shown.Where(d => d.CanInteract));
@@ -65,7 +45,7 @@ public class MapShopTests : GameTest
         Seed(4);
         Generate();
         Assert.NotEqual(layout, Layout());
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -79,7 +59,7 @@ public class MapShopTests : GameTest
         var years = new List<YearBegin>();
         EventManager.AddListener<YearBegin>(years.Add);
 
-        var first = Displays().Where(d => d.CoordinateX == 1).ToList();
+        var first = GameScene.NodeDisplays(map).Where(d => d.CoordinateX == 1).ToList();
         first[0].OnMouseDown();
         Seconds(1f);
 
@@ -95,7 +75,7 @@ public class MapShopTests : GameTest
         Assert.Equal(120, flow.GoalNeedMoney);
         Assert.False(map.Page.activeSelf);
         Assert.True(CardManager.Instance.CanInteract);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -107,7 +87,7 @@ public class MapShopTests : GameTest
         map.OpenMap(false);
         EngineLoop.Frame();
 
-        Displays().First(d => d.CoordinateX == 1).MapNodeClickHandler(MapNodeType.Event); // an unknown node's draw
+        GameScene.NodeDisplays(map).First(d => d.CoordinateX == 1).MapNodeClickHandler(MapNodeType.Event); // an unknown node's draw
         Seconds(0.5f);
 
         // The one first-stage event (not the sub-page, the box or the second stage's), choices from the last slot back.
@@ -131,7 +111,7 @@ public class MapShopTests : GameTest
         Assert.Empty(data.GetMapEventsByStage(0)); // used: not drawn again
         Assert.Contains("Well选择了选项[1]", map.GameNodeLog);
         Assert.Contains("Well-1选择了选项[1]", map.GameNodeLog);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -142,7 +122,7 @@ public class MapShopTests : GameTest
         map.GenerateMap();
         map.OpenMap(false);
         EngineLoop.Frame();
-        var node = Displays().First(d => d.CoordinateX == 1);
+        var node = GameScene.NodeDisplays(map).First(d => d.CoordinateX == 1);
 
         node.MapNodeClickHandler(MapNodeType.Debuff);
         Seconds(0.5f);
@@ -164,7 +144,7 @@ public class MapShopTests : GameTest
         Assert.Equal(1, flow.BossYear);
         Assert.True(flow.Display_Disaster.GO_Boss.activeSelf);
         Assert.Equal(720, flow.GoalNeedMoney); // 200 × 3 × (1 + 0.2)
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -204,7 +184,7 @@ public class MapShopTests : GameTest
         Assert.True(map.MapCanInteract);
         Assert.False(shop.Page.activeSelf);
         Assert.Equal(new[] { 1, 2 }, states);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -212,9 +192,7 @@ public class MapShopTests : GameTest
     {
         Scene();
         UI_Shop shop = Shop();
-        Seed(5);
-        map.OpenAllShop(true);
-        EngineLoop.Frame();
+        OpenShop();
         flow.Money = 12;
         var card = shop.Generater.Commodity_Cards.First(c => c.Price > 0);
         var pendant = shop.Generater.Commodity_Pendants.First(c => c.Price > 0);
@@ -232,7 +210,7 @@ public class MapShopTests : GameTest
         Assert.True(pendant.rectTransform.gameObject.activeSelf);
         Assert.Equal("Not enough", Shop_SharedItem.instance.Frog.Chat.TMP_Text.text);
         Assert.Contains("商店花费5购买了", map.GameNodeLog);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -240,9 +218,7 @@ public class MapShopTests : GameTest
     {
         Scene();
         UI_Shop shop = Shop();
-        Seed(5);
-        map.OpenAllShop(true);
-        EngineLoop.Frame();
+        OpenShop();
         flow.Money = 20;
         var shared = Shop_SharedItem.instance;
         string[] before = shared.CardList1.Select(c => c.Card.ID).ToArray();
@@ -259,7 +235,7 @@ public class MapShopTests : GameTest
         Assert.True(shared.CanInteract);
         Assert.Equal(shared.PendantsOriginPos, shared.Pendants.anchoredPosition);
         Assert.All(shared.CardList1, c => Assert.Equal(5, c.Price));
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -272,9 +248,7 @@ public class MapShopTests : GameTest
         Commodity(ticket);
         ticket.Price = 4;
         ticket.OnPurchase.AddListener(lottery.OpenScratch); // wired in the scene
-        Seed(5);
-        map.OpenAllShop(true);
-        EngineLoop.Frame();
+        OpenShop();
         flow.Money = 10;
 
         ticket.OnPointerClick(null);
@@ -283,7 +257,7 @@ public class MapShopTests : GameTest
         Assert.True(lottery.BlackBG.activeSelf);
         Assert.True(lottery.Scratch.gameObject.activeSelf);
         Assert.Equal(100, lottery.Scratch.Icons.Sum(i => i.Money)); // a prize drawn and laid under the mask
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -291,9 +265,7 @@ public class MapShopTests : GameTest
     {
         Scene();
         Shop();
-        Seed(5);
-        map.OpenAllShop(true);
-        EngineLoop.Frame();
+        OpenShop();
         Frog_InteractHandler frog = Shop_SharedItem.instance.Frog;
         frog.transform.position = new Vector3(5, 0, 0);
         Input.SetMousePosition(new Vector3(1, 0, 0));
@@ -306,7 +278,7 @@ public class MapShopTests : GameTest
         Assert.Equal("Poke_L", skeleton.AnimationState.GetCurrent(0).Animation.Name);
         Seconds(1.2f);
         Assert.Equal("idle", skeleton.AnimationState.GetCurrent(0).Animation.Name);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
@@ -317,10 +289,8 @@ public class MapShopTests : GameTest
         var bag = BagManager.Instance;
         bag.AddCard(data.GetCardByID("Spell-1"));
         bag.AddCard(data.GetCardByID("Spell-2"));
-        CardInfo crop = Place(new Vector2Int(0, 1), "Item-1");
-        Seed(5);
-        map.OpenAllShop(true);
-        EngineLoop.Frame();
+        CardInfo crop = GameScene.Place(new Vector2Int(0, 1), "Item-1");
+        OpenShop();
         flow.Money = 10;
 
         shop.OpenSellPage();
@@ -340,7 +310,7 @@ public class MapShopTests : GameTest
         Assert.DoesNotContain(crop, LandManager.instance.Items);
         Assert.Equal("0", sell.TMP_SumPrice.text);
         Assert.Contains("出售获得了9金币", map.GameNodeLog);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     // ----- the game scene's objects, references set as the scene holds them -----
@@ -350,64 +320,24 @@ public class MapShopTests : GameTest
     /// map with its node prefab.</summary>
     void Scene(int landRows = 0)
     {
-        var save = Add<SaveManager>();
-        save.NowChosenArchiveIndex = 1;
-        ES3.Save("Info", new ArchiveInfo { Name = "farm" }, save.ArchiveSavePath);
-
-        var gameManager = Inactive<GameManager>("GameManager");
-        gameManager.versionText = Add<TextMeshProUGUI>();
-        gameManager.gameObject.SetActive(true);
+        GameScene.Save();
+        GameScene.Game();
         Add<AddressableAssetManager>();
         Add<RecordManager>();
-
-        var images = Inactive<ImageManager>("ImageManager");
-        images.Cursors = Enumerable.Range(0, 6).Select(_ => new Texture2D(4, 4)).ToList();
-        images.MouseDetect = Add<Disp_MouseCursorUpdate>();
-        images.Boss = new[] { Pic("Boss") };
-        images.Card_Outside = new[] { Pic("Outside") };
-        images.Card_Out = new[] { Pic("Out") };
-        images.Card_Middle = new[] { Pic("Middle") };
-        images.Card_EffectBG = new[] { Pic("EffectBG") };
-        images.Card_NameBG = Enumerable.Range(1, 5).Select(i => Pic("NameBG" + i)).ToArray();
-        images.Card_Spell_TimeLabelBG = Enumerable.Range(1, 5).Select(i => Pic("SpellTimeLabel" + i)).ToArray();
-        images.Card_CategoryColor = new[] { Color.cyan, Color.green, Color.gray };
-        images.CategoryDic = new[] { "Spell", "Item", "Derivative" };
-        images.LocalizedCategoryDic = new UnityEngine.Localization.LocalizedString[3];
-        images.TypeDic = System.Enum.GetNames(typeof(CardType));
-        images.LocalizedTypeDic = new UnityEngine.Localization.LocalizedString[images.TypeDic.Length];
-        images.LandItemDetail_NameBG = Enumerable.Range(1, 5).Select(i => Pic("DetailName" + i)).ToArray();
-        images.LandItemDetail_TypeBG = images.TypeDic.Select(t => Pic("DetailType" + t)).ToArray();
-        images.gameObject.SetActive(true);
-
-        data = Inactive<DataManager>("DataManager");
-        data.CharacterNames = new List<string> { "StrongGrow" };
-        data.CommonName = "Common";
-        data.BossStageStart = 0;
-        data.OriginDeckData = ScriptableObject.CreateInstance<OriginDeckData>();
-        data.SellParameter = ScriptableObject.CreateInstance<SellParameterData>();
-        data.SellParameter.BasePrices = new[] { 3, 6, 9, 12, 15 };
-        data.SellParameter.BaseDerivativePrices = new[] { 1, 2, 3, 4, 5 };
-        data.ValueTypeTable = ScriptableObject.CreateInstance<ValueTableData>();
-        data.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Name", type = ValType.String });
-        data.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = "Type", type = ValType.String });
-        data._entries.Add(new Class_Entry("Entry-1", "Consume", ""));
-        for (int i = 1; i <= 4; i++)
-        {
-            var card = new CardInfo("", "Spell-" + i, "Spell", 1, 1, "Mineral", "", 0, 0, "", "", 1) { Character = "Common" };
-            card.EffectParameters = new List<int>();
-            card.OriginEffectParameters = new List<int>();
-            data._cardCollection.Cards.Add(card);
-        }
-        data._cardCollection.Cards.Add(new CardInfo("", "Item-1", "Item", 1, 2, "Plant", "", 3, 5, "", "", 0)
-            { Character = "Common", EffectParameters = new List<int>(), OriginEffectParameters = new List<int>() });
-        for (int i = 1; i <= 3; i++)
-            data._pendantCollection.Pendant.Add(new PendantInfo("", "P-" + i, "", "Common", 1, "", "", "") { CanGainByPack = 1 });
-        data.KPI = new KPIData { YearDatas = new List<List<int>> { new List<int> { 100, 200 }, new List<int> { 300 }, new List<int> { 400 } } };
+        GameScene.Pictures();
+        data = GameScene.Data(d =>
+            {
+                d.BossStageStart = 0;
+                d.KPI = new KPIData { YearDatas = new List<List<int>> { new List<int> { 100, 200 }, new List<int> { 300 }, new List<int> { 400 } } };
+            },
+            Enumerable.Range(1, 4).Select(i => GameScene.Card("Spell-" + i, type: "Mineral"))
+                .Append(GameScene.Card("Item-1", "Item", level: 2, growPeriod: 3, income: 5, pack: 0)).ToArray());
+        for (int i = 1; i <= 3; i++) data._pendantCollection.Pendant.Add(GameScene.Pendant("P-" + i));
         for (int stage = 1; stage <= 3; stage++)
             foreach (string v in new[] { "a", "b" })
             {
-                data._disasterCollection.Pendant.Add(Disaster($"Boss-{stage}{v}", "Boss", "Common", stage));
-                data._disasterCollection.Pendant.Add(Disaster($"Disaster-{stage}{v}", "Disaster", "All", stage));
+                data._disasterCollection.Pendant.Add(GameScene.Pendant($"Boss-{stage}{v}", combo: "Boss", level: stage));
+                data._disasterCollection.Pendant.Add(GameScene.Pendant($"Disaster-{stage}{v}", combo: "Disaster", character: "All", level: stage));
             }
         data._MapEvents.AddRange(new[]
         {
@@ -416,69 +346,17 @@ public class MapShopTests : GameTest
             Event("Tower", "2", "Exit"),
             Event("Box", "0", "Exit"),
         });
-        data.gameObject.SetActive(true);
-        // As the loaders leave each entry after Awake read it.
-        data._cardCollection.Cards.ForEach(c => c.Init());
-        data._pendantCollection.Pendant.ForEach(p => p.Init());
-        data._disasterCollection.Pendant.ForEach(p => p.Init());
 
-        flow = GameFlow();
-        flow.KPIVerStageMultiplier = new List<float> { 0.2f, 0.4f, 0.6f };
-        flow.KPIDisasterMultiplier = new List<float> { 0.5f, 0.5f, 0.5f };
-        flow.WholeGameKPIMultiplier = 1f;
-        flow.WholeGameKPIDisasterMultiplier = 1f;
-
-        var land = Inactive<LandManager>("LandManager");
-        land.rows = landRows;
-        land.columes = 2;
-        land.Prefab_Land = LandPrefab();
-        land.Parent_Land = new GameObject("Lands").transform;
-        land.gameObject.SetActive(true);
-        foreach (Land plot in land.lands.Values) plot.Active();
+        flow = GameScene.GameFlow(set: f =>
+        {
+            f.KPIVerStageMultiplier = new List<float> { 0.2f, 0.4f, 0.6f };
+            f.KPIDisasterMultiplier = new List<float> { 0.5f, 0.5f, 0.5f };
+        });
+        foreach (Land plot in GameScene.Lands(landRows, 2).lands.Values) plot.Active();
         Add<CardManager>();
-        var bag = Inactive<BagManager>("BagManager");
-        bag.skeletonGraphic = Add<Spine.Unity.SkeletonGraphic>();
-        bag.TMP_ExplodePercent = Add<TextMeshProUGUI>();
-        bag.Prefab_BagCard = CardView(Under<RectTransform>(Prefabs().gameObject, "BagCard").gameObject);
-        bag.Parent_BagCard = new GameObject("BagCards", typeof(RectTransform)).transform;
-        bag.gameObject.SetActive(true);
+        GameScene.Bag();
         Add<PendantManager>();
-
-        map = Inactive<MapManager>("MapManager");
-        map.gameObject.AddComponent<Animator>();
-        map.NodeNum = new List<int> { 8, 8, 8 };
-        map.BossData = new List<PendantInfo> { null, null, null };
-        map.UnknownPossibility = new[] { 30, 10, 20, 10 };
-        map.UnknownPossibilityIncrease = new[] { 5, 5, 5, 5 };
-        map.MapNodeSprites = Enumerable.Range(0, 7).Select(i => Pic(((MapNodeType)i).ToString())).ToArray();
-        map.Prefab_Node = NodePrefab();
-        map.Parent_Node = new GameObject("Nodes").transform;
-        map.Content = new GameObject("Content").transform;
-        map.TMP_Year = Add<TextMeshProUGUI>();
-        map.Page = Hidden("MapPage");
-        map.Animator_UI = Add<Animator>("UI");
-        map.Btn_Back = Hidden("Btn_Back");
-        map.Btn_BackShop = Hidden("Btn_BackShop");
-        map.Slider = Inactive<Map_Slider>("MapSlider");
-        map.Slider.MapSlider = Add<Slider>();
-        map.Slider.ScrollContent = map.Content;
-        map.Slider.Map1Limit = new[] { 0f, 20000f };
-        map.Slider.gameObject.SetActive(true);
-        map.EndlessModeHandler = Inactive<Map_EndlessMode>("EndlessMode");
-        // The event page: its screen, title, content, picture, two choice slots, and the overlays it waits for.
-        map.EventPage = Hidden("EventPage");
-        map.EventScreen = Hidden("EventScreen");
-        map.EventScreenTime = 0.4f;
-        map.EventCamera = new GameObject("EventCamera", typeof(Camera)).AddComponent<CameraManualRender>();
-        map.TMP_EventTitle = Add<TextMeshProUGUI>();
-        map.TMP_EventContent = Add<TextMeshProUGUI>();
-        map.Image_EventPic = Add<Image>();
-        images.MapEventPictures = new List<Sprite> { Pic("Event") };
-        map.Choices = new List<Map_EventChoice> { Choice(), Choice() };
-        map.BingoAndScratchHandler = Inactive<BingoAndScratch>("BingoAndScratch");
-        map.BingoAndScratchHandler.BlackBG = Hidden("BlackBG");
-        map.display_Box = Inactive<Display_Box>("Box");
-        map.gameObject.SetActive(true);
+        map = GameScene.Map();
         EngineLoop.Frame(); // the managers' Start, before LoadGame starts the run
     }
 
@@ -590,41 +468,19 @@ public class MapShopTests : GameTest
         return ui;
     }
 
+    /// <summary>The shop opened from the map on a run of seed 5.</summary>
+    void OpenShop()
+    {
+        Seed(5);
+        map.OpenAllShop(true);
+        EngineLoop.Frame();
+    }
+
     static FrogState Frog(string id, string lines, string animation) =>
         new FrogState { ID = id, ChatContent = lines, AnimationName = new List<string> { animation } };
 
     /// <summary>The lottery of the game scene with its scratch card page (a sure prize of 100).</summary>
-    BingoAndScratch Lottery()
-    {
-        var scratch = Inactive<Scratch_Generate>("Scratch");
-        scratch.Prize = new[] { 0, 100 };
-        scratch.PrizePossibilities = new[] { 0f, 100f };
-        scratch.Mask = Under<RawImage>(scratch.gameObject, "Mask");
-        scratch.Erase = scratch.Mask.gameObject.AddComponent<EraseMask>();
-        scratch.Erase.Mask = scratch.Mask;
-        scratch.Page_HaveMoney = Hidden("Page_HaveMoney");
-        scratch.Page_None = Hidden("Page_None");
-        scratch.VFX_HaveMoney = Hidden("VFX_HaveMoney");
-        scratch.Btn_Ok = Hidden("Btn_Ok");
-        scratch.MMF_Shaker = Add<MoreMountains.Feedbacks.MMPositionShaker>();
-        scratch.IconSprites = new[] { Pic("Pig"), Pic("Carrot"), Pic("Egg") };
-        scratch.Icons = Enumerable.Range(0, 3).Select(i =>
-        {
-            var icon = Add<Scratch_Icon>("Icon" + i);
-            icon.Icon = Add<Image>();
-            icon.TMP_Coin = Add<TextMeshProUGUI>();
-            icon.MMF = Add<MoreMountains.Feedbacks.MMF_Player>();
-            return icon;
-        }).ToArray();
-        scratch.SumNumberPop = Add<Disp_Appear_Pop>();
-        scratch.TMP_SumMoney = Add<TextMeshProUGUI>();
-        var lottery = Inactive<BingoAndScratch>("BingoAndScratch");
-        lottery.BlackBG = Hidden("BlackBG");
-        lottery.Scratch = scratch;
-        lottery.gameObject.SetActive(true);
-        map.BingoAndScratchHandler = lottery;
-        return lottery;
-    }
+    BingoAndScratch Lottery() => map.BingoAndScratchHandler = GameScene.Lottery();
 
     /// <summary>An award screen's pack, which the award screens set up at Start.</summary>
     static CardPack AwardPack()
@@ -649,7 +505,7 @@ public class MapShopTests : GameTest
         slot.Generater = generator;
         slot.CardHanging = Under<Image>(slot.gameObject, "Hanging");
         slot.GO_FreeTip = Under<RectTransform>(slot.gameObject, "FreeTip").gameObject;
-        slot.CardDisplay = CardView(Under<RectTransform>(slot.rectTransform.gameObject, "Disp_Card").gameObject);
+        slot.CardDisplay = GameScene.CardFace(Under(slot.rectTransform, "Disp_Card"));
         return slot;
     }
 
@@ -661,36 +517,6 @@ public class MapShopTests : GameTest
         slot.PendantPicture = Under<Image>(slot.rectTransform.gameObject, "Picture");
         slot.GO_FreeTip = Under<RectTransform>(slot.gameObject, "FreeTip").gameObject;
         return slot;
-    }
-
-    /// <summary>A card view (Disp_Card): frame, picture, name, type, category and time label.</summary>
-    static Disp_Card CardView(GameObject go)
-    {
-        go.AddComponent<CanvasGroup>();
-        var card = go.AddComponent<Disp_Card>();
-        card.TMP_Effect = Under<TextMeshProUGUI>(go, "TMP_Effect");
-        card.Growth = Under<RectTransform>(go, "Growth").gameObject;
-        card.TMP_Growth = Under<TextMeshProUGUI>(card.Growth, "TMP_Growth");
-        card.OutSide = Under<Image>(go, "OutSide");
-        card.Out = Under<Image>(go, "Out");
-        card.Middle = Under<Image>(go, "Middle");
-        card.EffectBG = Under<Image>(go, "EffectBG");
-        card.PictureBG = new[] { "Spell", "Item", "Derivative" }.Select(n => Under<RectTransform>(go, "PictureBG_" + n).gameObject).ToArray();
-        card.Pictures = new[] { "Spell", "Item" }.Select(n => Under<RectTransform>(go, "Picture_" + n).gameObject).ToArray();
-        card.Pic_Spell = Under<Image>(card.Pictures[0], "Pic_Spell");
-        card.Pic_ItemBG = Under<Image>(card.Pictures[1], "Pic_ItemBG");
-        card.Pic_Item = Under<Image>(card.Pictures[1], "Pic_Item");
-        card.Shadow = Under<RectTransform>(card.Pictures[1], "Shadow");
-        card.Name_ItemOrSpell = Under<Image>(go, "Name_ItemOrSpell");
-        card.Name_Derivative = Under<Image>(go, "Name_Derivative");
-        card.TMP_Name = Under<TextMeshProUGUI>(go, "TMP_Name");
-        card.Image_TypeBG = Under<Image>(Under<RectTransform>(go, "Type").gameObject, "TypeBG");
-        card.TMP_Type = Under<TextMeshProUGUI>(go, "TMP_Type");
-        card.Image_CategoryBG = Under<Image>(go, "CategoryBG");
-        card.TMP_Category = Under<TextMeshProUGUI>(go, "TMP_Category");
-        card.TimeLabels = new[] { "Spell", "Item", "Derivative" }.Select(n => Under<Image>(go, "TimeLabel_" + n)).ToArray();
-        card.TMP_TimeLabel = Under<TextMeshProUGUI>(go, "TMP_TimeLabel");
-        return card;
     }
 
     /// <summary>The sell page (hidden until the shop opens it): its animator and the monitor of its exit clip, the
@@ -719,9 +545,7 @@ public class MapShopTests : GameTest
             label.FilterIndex = i;
             return label;
         }).ToArray();
-        Transform prefabs = Prefabs();
-
-        var wait = Under<Sell_WaitSell>(prefabs.gameObject, "WaitSell");
+        var wait = Prefab("WaitSell").AddComponent<Sell_WaitSell>();
         wait.Image_NameBG = Under<Image>(wait.gameObject, "NameBG");
         wait.TMP_TimeLabel = Under<TextMeshProUGUI>(wait.gameObject, "TimeLabel");
         wait.TMP_Name = Under<TextMeshProUGUI>(wait.gameObject, "Name");
@@ -732,7 +556,7 @@ public class MapShopTests : GameTest
         sell.WaitSellParent = Under<RectTransform>(go, "WaitSell");
         sell.WaitSellCapacity = 10;
 
-        var card = Under<Sell_Card>(prefabs.gameObject, "SellCard");
+        var card = Prefab("SellCard").AddComponent<Sell_Card>();
         card.Image_TypeBG = Under<Image>(card.gameObject, "TypeBG");
         card.Image_NameBG = Under<Image>(card.gameObject, "NameBG");
         card.TMP_Type = Under<TextMeshProUGUI>(card.gameObject, "Type");
@@ -749,7 +573,7 @@ public class MapShopTests : GameTest
         sell.BagCardParent = Under<RectTransform>(go, "Bag");
         sell.BagCardCapacity = 10;
 
-        var landItem = Under<Sell_LandItem>(prefabs.gameObject, "SellLandItem");
+        var landItem = Prefab("SellLandItem").AddComponent<Sell_LandItem>();
         landItem.LandRenderer = landItem.gameObject.AddComponent<SpriteRenderer>();
         landItem.canvasGroup = landItem.gameObject.AddComponent<CanvasGroup>();
         landItem.Canvas = landItem.gameObject.AddComponent<Canvas>();
@@ -760,60 +584,11 @@ public class MapShopTests : GameTest
         landItem.Picture = Under<Image>(landItem.Item, "Picture");
         landItem.Picture_Sprite = Under<SpriteRenderer>(landItem.Item, "Picture_Sprite");
         landItem.Shadow = Under<RectTransform>(landItem.Item, "Shadow");
-        var detail = Under<Disp_LandItem_DetailPage>(landItem.gameObject, "DetailPage");
-        detail.gameObject.AddComponent<CanvasGroup>();
-        detail.TMP_Detail_Name = Under<TextMeshProUGUI>(detail.gameObject, "Name");
-        detail.TMP_Detail_Effect = Under<TextMeshProUGUI>(detail.gameObject, "Effect");
-        detail.TMP_Detail_Type = Under<TextMeshProUGUI>(detail.gameObject, "Type");
-        detail.Image_NameBG = Under<Image>(detail.gameObject, "NameBG");
-        detail.Image_TypeBG = Under<Image>(detail.gameObject, "TypeBG");
-        detail.BG = Under<RectTransform>(detail.gameObject, "BG");
-        landItem.DetailPage = detail;
+        landItem.DetailPage = GameScene.DetailPage(landItem.gameObject);
         sell.Prefab_LandItem = landItem;
         sell.LandItemParent = Under<RectTransform>(go, "Lands");
         sell.LandItemCapacity = 10;
         return sell;
-    }
-
-    /// <summary>A holder for prefabs: inactive, so a prefab wakes only in its copies.</summary>
-    static Transform Prefabs()
-    {
-        var holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        return holder.transform;
-    }
-
-    /// <summary>The land prefab that LandManager lays its grid with.</summary>
-    static Land LandPrefab()
-    {
-        var land = Under<Land>(Prefabs().gameObject, "Land");
-        land.gameObject.AddComponent<SpriteRenderer>();
-        land.Collider = land.gameObject.AddComponent<BoxCollider2D>();
-        land.DownLand = Under<SpriteRenderer>(land.gameObject, "DownLand");
-        land.UnactiveSprite = Under<SpriteRenderer>(land.gameObject, "UnactiveSprite");
-        land.LandDownSprite = Under<SpriteRenderer>(land.gameObject, "LandDownSprite");
-        land.LandSprite = Under<SpriteRenderer>(land.gameObject, "LandSprite");
-        return land;
-    }
-
-    /// <summary>A copy of the table's card put on a land as LandManager.PlaceItem and PlaceSetData do, the item's
-    /// views aside.</summary>
-    static CardInfo Place(Vector2Int coordinate, string id)
-    {
-        CardInfo card = DataManager.instance.GetCardByID(id);
-        var go = new GameObject(id, typeof(Animator));
-        go.SetActive(false);
-        var item = go.AddComponent<Drag_LandItem>();
-        item.VFX_Harvest = go.AddComponent<ParticleSystem>();
-        item.CountBack = new GameObject("CountBack", typeof(RectTransform));
-        item.Collider = go.AddComponent<BoxCollider2D>();
-        go.SetActive(true);
-        LandManager.instance.AddCardToList(card);
-        item.thisCardInfo = card;
-        item.ParentLand = LandManager.instance.GetLand(coordinate);
-        item.ParentLand.SetItem(item);
-        item.AddListeners();
-        return card;
     }
 
     /// <summary>MapManager.GenerateMap, failed rather than waited on if it does not end.</summary>
@@ -829,151 +604,13 @@ public class MapShopTests : GameTest
         CommonFunc.initialized = false; // a new run, as LoadGame starts it
     }
 
-    /// <summary>The map's node prefab: its sprite, collider, scaled target, passed mark, animator and sounds, and the
-    /// boss detail that a boss node makes.</summary>
-    static Map_NodeDisplay NodePrefab()
-    {
-        Transform prefabs = Prefabs();
-        var go = new GameObject("Node", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator));
-        go.transform.SetParent(prefabs, false);
-        var node = go.AddComponent<Map_NodeDisplay>();
-        node._renderer = go.GetComponent<SpriteRenderer>();
-        node.Animator = go.GetComponent<Animator>();
-        node.target = Under<Transform>(go, "Target");
-        node.PassedSignal = Under<Transform>(go, "Passed").gameObject;
-        node.PassedSignal.SetActive(false);
-        node.SFX_Click = go.AddComponent<FMODUnity.StudioEventEmitter>();
-        node.SFX_Enter = go.AddComponent<FMODUnity.StudioEventEmitter>();
-        var detail = new GameObject("BossDetail", typeof(CanvasGroup)).AddComponent<Disp_BossDetail>();
-        detail.transform.SetParent(prefabs, false);
-        detail.CanvasGroup = detail.GetComponent<CanvasGroup>();
-        detail.TMP_Name = Under<TextMeshProUGUI>(detail.gameObject, "Name");
-        detail.TMP_Desc = Under<TextMeshProUGUI>(detail.gameObject, "Desc");
-        detail.CardDisplay = new GameObject("Card", typeof(CanvasGroup)).AddComponent<Disp_Card>();
-        detail.CardDisplay.transform.SetParent(detail.transform, false);
-        node.Prefab_BossDetail = detail;
-        return node;
-    }
-
-    /// <summary>An event choice slot: its button, greyed look, hover and text.</summary>
-    static Map_EventChoice Choice()
-    {
-        var go = new GameObject("Choice", typeof(Button), typeof(Image), typeof(Display_UI_Hover));
-        go.SetActive(false);
-        var choice = go.AddComponent<Map_EventChoice>();
-        choice.TMP_Choice = Under<TextMeshProUGUI>(go, "Text");
-        choice.CannotInteractMask = Hidden("Mask");
-        go.SetActive(true);
-        return choice;
-    }
-
-    /// <summary>The displays of the generated map (not the hidden entry node).</summary>
-    List<Map_NodeDisplay> Displays() =>
-        Enumerable.Range(0, map.Parent_Node.childCount)
-            .Select(i => map.Parent_Node.GetChild(i).GetComponent<Map_NodeDisplay>())
-            .Where(d => d != null && d.CoordinateX > 0 && d.GetComponent<BoxCollider2D>().enabled)
-            .ToList();
-
     string Layout() =>
         string.Join(";", map.Nodes.Select(n => $"{n.Pos}{n.NodeType}")) + "|" +
         string.Join(";", map.Map.OrderBy(kv => kv.Key.x).ThenBy(kv => kv.Key.y).Select(kv => kv.Key + ">" + string.Join(",", kv.Value)));
-
-    static PendantInfo Disaster(string id, string combo, string character, int level) =>
-        new PendantInfo(id, id, combo, character, level, id + " text", "", "");
 
     static Class_MapEvent Event(string id, string stages, params string[] effects) => new Class_MapEvent
     {
         ID = id, LimitStage = stages, Character = "Common",
         Choices = effects.Select(e => new MapEventChoice("", e)).ToList(),
     };
-
-    /// <summary>The game scene's GameFlowManager with what its Awake, Start and the year's begin read: no new seed,
-    /// the health bar, the KPI display and the disaster display.</summary>
-    static GameFlowManager GameFlow()
-    {
-        var volume = Add<PostProcessVolume>("GameVolume");
-        volume.profile.AddSettings<Vignette>();
-        var gamePost = Inactive<Disp_PostProcess>("GamePostProcess");
-        gamePost.postProcessVolume = volume;
-        gamePost.gameObject.SetActive(true);
-        var displayManager = Inactive<DisplayManager>("DisplayManager");
-        displayManager.GamePostPorcess = gamePost;
-        displayManager.MainCameraScanlines = Add<ScanlinesEffect>("Main Camera");
-        displayManager.gameObject.SetActive(true);
-        var health = Add<UI_Disp_HealthBar>("HealthBar");
-        health.Bar = Add<MMProgressBar>();
-        health.TMP_Health = Add<TextMeshProUGUI>();
-
-        var kpi = Inactive<UI_ShowGlobalValue>("KPIDisplay");
-        kpi.TMP_Money = Add<TextMeshProUGUI>();
-        kpi.TMP_KPIGoal = Add<TextMeshProUGUI>();
-        kpi.TMP_YearCount = Add<TextMeshProUGUI>();
-        kpi.KPIGoalAni = Add<Animator>();
-        kpi.KPIFloatText = FloatText();
-        kpi.MoneyFloatText = FloatText();
-        kpi.Tip_Exclaimination = Hidden("Tip_Exclaimination");
-        kpi.DisplayBar_KPI = Add<MMProgressBar>();
-        kpi.gameObject.SetActive(true);
-
-        var disaster = Inactive<Display_Disaster>("Disaster");
-        disaster.RoundDisplay = Hidden("RoundDisplay");
-        disaster.Image_Pic = Add<Image>();
-        disaster.TMP_Name = Add<TextMeshProUGUI>();
-        disaster.TMP_Description = Add<TextMeshProUGUI>();
-        disaster.GO_Boss = Hidden("GO_Boss");
-        disaster.TMP_BossYear = Add<TextMeshProUGUI>();
-        disaster.gameObject.SetActive(true);
-
-        var timeScale = Inactive<UI_Disp_TimeScale>("TimeScale");
-        timeScale.Material_TimeScale = new Material(Shader.Find("UI/Default"));
-        timeScale.gameObject.SetActive(true);
-
-        var flow = Inactive<GameFlowManager>("GameFlowManager");
-        flow.NeedRandomSeed = false;
-        flow.TimeScaleDisplay = timeScale;
-        flow.HealthSlider = health;
-        flow.UI_KPIDisplay = kpi;
-        flow.Display_Disaster = disaster;
-        flow.gameObject.SetActive(true);
-        return flow;
-    }
-
-    static Display_FloatText FloatText()
-    {
-        var go = new GameObject("FloatText", typeof(RectTransform), typeof(CanvasGroup));
-        go.SetActive(false);
-        var text = go.AddComponent<Display_FloatText>();
-        text.TMP_TextUGUI = Under<TextMeshProUGUI>(go, "Text");
-        go.SetActive(true);
-        return text;
-    }
-
-    /// <summary>A component on an inactive object: its fields are set before Awake, as a scene's are.</summary>
-    static T Inactive<T>(string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
-    }
-
-    static GameObject Hidden(string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        return go;
-    }
-
-    static T Under<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
-    }
-
-    static Sprite Pic(string name)
-    {
-        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
-    }
 }

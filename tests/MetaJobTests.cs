@@ -24,22 +24,6 @@ using Xunit;
 /// </summary>
 public class MetaJobTests : GameTest
 {
-    // StreamingAssets for these tests: an empty folder of their own, so no data file of the machine is read.
-    private readonly string streamingAssets = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-
-    public MetaJobTests()
-    {
-        Directory.CreateDirectory(streamingAssets);
-        Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS", streamingAssets);
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS", null);
-        try { Directory.Delete(streamingAssets, true); } catch (IOException) { }
-    }
-
     // ===== Y1, Y2: Scene_End =====
 
     [Fact]
@@ -294,9 +278,8 @@ public class MetaJobTests : GameTest
     public void TextPage_ShowsItsFile_FadesIn_ScrollsToTheEndHint_AndADoubleClickClosesIt()
     {
         const string credits = "Made on a small farm.\nThanks to every frog.";
-        File.WriteAllText(Path.Combine(streamingAssets, "Credits.txt"), credits);
-        var page = new GameObject("Page_Credits", typeof(RectTransform));
-        page.SetActive(false);
+        File.WriteAllText(Path.Combine(StreamingAssets, "Credits.txt"), credits);
+        var page = Hidden("Page_Credits");
         var load = page.AddComponent<LoadTextToTMP>();
         load.fileName = "Credits";
         load.textComponent = Add<TextMeshProUGUI>("Text");
@@ -328,10 +311,8 @@ public class MetaJobTests : GameTest
     [Fact]
     public void Music_CrossfadesToTheNewPagesTrack_ReleasesTheOldOne_AndLeavesTheSameTrackPlaying()
     {
-        var gameManager = Inactive<GameManager>("GameManager");
-        gameManager.versionText = Add<TextMeshProUGUI>();
-        BGMManager bgm = gameManager.BGMController = gameManager.gameObject.AddComponent<BGMManager>();
-        gameManager.gameObject.SetActive(true);
+        BGMManager bgm = null;
+        GameScene.Game(g => bgm = g.BGMController = g.gameObject.AddComponent<BGMManager>());
 
         Music("BGM_Menu", "event:/BGM/Menu");
         Seconds(2.1f);
@@ -361,9 +342,7 @@ public class MetaJobTests : GameTest
         LocalizationSettings.SetEntry("zh-CN", "UI", "Seed", "种子：{0}");
         var save = Add<SaveManager>();
         save.NowChosenArchiveIndex = 1;
-        var flow = Inactive<GameFlowManager>("GameFlowManager");
-        flow.NeedRandomSeed = true;
-        flow.gameObject.SetActive(true);
+        var flow = Make<GameFlowManager>(f => f.NeedRandomSeed = true);
         string saved = ES3.Load<string>("Seed", save.ArchiveSavePath);
 
         var show = Inactive<UI_ShowSeed>("UI_ShowSeed");
@@ -400,8 +379,7 @@ public class MetaJobTests : GameTest
         Assert.Equal(1, ES3.Load<int>("Record-PassedTimes_Boss", path));
         Assert.Equal(500, ES3.Load<Dictionary<string, int>>("Record-Dictionary_CardIncome", path)["Plant-1"]);
 
-        EngineLoop.Reset(); // the game is closed, and the run continued later
-        EventManager.Clear();
+        Restart(); // the game is closed, and the run continued later
         Add<SaveManager>().NowChosenArchiveIndex = 1;
         RecordManager resumed = Records();
         Assert.Contains("Plant-1", resumed.EnconteredCardAndPendantID);
@@ -433,9 +411,7 @@ public class MetaJobTests : GameTest
         ES3.Save("Info", new ArchiveInfo { Name = "Farm", TotalGameTime = 100f }, path);
         ES3.Save("SettingInfo", new Class_Setting(), path);
         ES3.Save("StarCount", 4, path);
-        var gameManager = Inactive<GameManager>("GameManager");
-        gameManager.versionText = Add<TextMeshProUGUI>();
-        gameManager.gameObject.SetActive(true);
+        GameManager gameManager = GameScene.Game();
         gameManager.LoadPlayInfo();
         gameManager.BeginEffectID = "StarBag";
         Steam();
@@ -719,26 +695,5 @@ public class MetaJobTests : GameTest
     private static T Field<T>(object owner, string name) =>
         (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
-    private static T Inactive<T>(string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
-    }
-
     private static RectTransform Rect(string name) => new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-
-    private static GameObject Hidden(string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        return go;
-    }
-
-    private static T Under<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
-    }
 }

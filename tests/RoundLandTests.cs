@@ -1,18 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using FMODUnity;
 using Manager;
 using MoreMountains.Feedbacks;
-using MoreMountains.Tools;
-using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Playables;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -35,7 +31,6 @@ public class RoundLandTests : GameTest
     UI_Disp_TimeExplode timeExplode;
     UI_Disp_TimeScale timeScale;
     Disp_DeckPage deckPage;
-    GameObject assets;
 
     static readonly PointerEventData Click = new PointerEventData(null);
 
@@ -347,11 +342,11 @@ public class RoundLandTests : GameTest
     // ----- the game scene's objects, references set as the scene holds them -----
 
     /// <summary>
-    /// The game scene with what these jobs read: the chosen archive, the game settings, the data (cards and the
-    /// year's KPI handed in memory, as the loaders would fill them), the game flow with its health bar and time
-    /// gauge, a 3 x 3 land with its tile and item prefabs (the given origin tiles open; the centre by default), the
-    /// hand, bag and buffs, the end-round button, the KPI and game-over pages, the conclusion with its award prefab and
-    /// the map. Then the first year begins as the map does when its first node is entered.
+    /// The game scene with what these jobs read: the chosen archive, the game settings, the data (cards and the year's
+    /// KPI handed in memory, as the loaders would fill them), the game flow with its health bar, time gauge and its
+    /// explosion, a 3 x 3 land (the given origin tiles open; the centre by default), the bag and buffs, the end-round
+    /// button, the KPI and game-over pages, the conclusion and the map. Then the first year begins as the map does when
+    /// its first node is entered.
     /// </summary>
     void Scene(params int[] originLands)
     {
@@ -361,59 +356,37 @@ public class RoundLandTests : GameTest
         LocalizationSettings.SetEntry("zh-CN", "UI", "HealKPI", "Pay {0} health?");
         LocalizationSettings.SetEntry("zh-CN", "UI", "Conclusion-AwardName-Money", "+{0} coins");
 
-        var save = Add<SaveManager>();
-        save.NowChosenArchiveIndex = 1;
-        ES3.Save("Info", new ArchiveInfo { Name = "farm" }, save.ArchiveSavePath);
-        var gameManager = Inactive<GameManager>("GameManager");
-        gameManager.versionText = Add<TextMeshProUGUI>();
-        gameManager.gameObject.SetActive(true);
+        GameScene.Save();
+        GameScene.Game();
         Add<AddressableAssetManager>();
         Add<RecordManager>();
         Add<AchivementManager>();
-        Images();
-        var message = Inactive<Message>("Message");
-        message.Prefab_Message = Hidden("Prefab_Message").AddComponent<TextMeshProUGUI>();
-        message.Parent_Message = new GameObject("Messages", typeof(RectTransform)).transform;
-        message.gameObject.SetActive(true);
-        var input = Inactive<InputManager>("InputManager");
-        input.BlackBG = Hidden("BlackBG");
-        input.gameObject.SetActive(true);
-
-        var data = Inactive<DataManager>("DataManager");
-        data.CharacterNames = new List<string> { "StrongGrow" };
-        data.CommonName = "Common";
-        data.ValueTypeTable = ScriptableObject.CreateInstance<ValueTableData>();
-        foreach (string name in new[] { "Name", "Type" })
-            data.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = name, type = ValType.String });
-        data.RangeTable = ScriptableObject.CreateInstance<RangeTableData>();
-        data.RangeTable.RangeTable = new List<RangeTableData.RangeAttribute>
+        GameScene.Pictures();
+        Make<Message>(m =>
         {
-            new RangeTableData.RangeAttribute { rangeName = "CardCollection", CanFilter = true },
-        };
-        data.OriginDeckData = ScriptableObject.CreateInstance<OriginDeckData>();
-        data.SellParameter = ScriptableObject.CreateInstance<SellParameterData>();
-        data.SellParameter.BasePrices = new[] { 3, 6, 9, 12, 15 };
-        data._entries.Add(new Class_Entry("Entry-1", "", "")); // the keyword table, which every card text is read against
-        data.KPI = new KPIData { YearDatas = new List<List<int>> { new List<int> { 50, 80 }, new List<int> { 200 }, new List<int> { 400 } } };
-        data.gameObject.SetActive(true);
-        data._cardCollection.Cards.Add(Plant("Plant-1", growPeriod: 2, income: 7));
-        data._cardCollection.Cards.Add(Plant("Plant-2", growPeriod: 3, income: 4));
+            m.Prefab_Message = Hidden("Prefab_Message").AddComponent<TextMeshProUGUI>();
+            m.Parent_Message = new GameObject("Messages", typeof(RectTransform)).transform;
+        });
+        Make<InputManager>(i => i.BlackBG = Hidden("BlackBG"));
+        GameScene.Data(d => d.KPI = new KPIData { YearDatas = new List<List<int>> { new List<int> { 50, 80 }, new List<int> { 200 }, new List<int> { 400 } } },
+            GameScene.Card("Plant-1", "Item", growPeriod: 2, income: 7), GameScene.Card("Plant-2", "Item", growPeriod: 3, income: 4));
 
-        flow = GameFlow();
-        Lands(originLands.Length > 0 ? originLands : new[] { 5 });
+        timeExplode = Make<UI_Disp_TimeExplode>(t =>
+        {
+            t.Director = Add<PlayableDirector>();
+            t.Ani_UI = Add<Animator>();
+        });
+        flow = GameScene.GameFlow(0, f => f.Display_HealthSub = Make<UI_Disp_HealthSub>(h => h.Director = Add<PlayableDirector>()));
+        timeScale = flow.TimeScaleDisplay;
+        lands = GameScene.Lands(set: l => l.OriginLandIndex = originLands.Length > 0 ? originLands : new[] { 5 });
         Add<CardManager>();
-        bag = Inactive<BagManager>("BagManager");
-        bag.skeletonGraphic = Add<SkeletonGraphic>();
-        bag.TMP_ExplodePercent = Add<TextMeshProUGUI>();
-        bag.gameObject.SetActive(true);
-        Buffs();
-        deckPage = Inactive<Disp_DeckPage>("DeckPage");
-        deckPage.ExpandLand = Hidden("ExpandLandTip");
-        deckPage.gameObject.SetActive(true);
-        EndRoundButton();
+        bag = GameScene.Bag();
+        GameScene.Buffs();
+        deckPage = Make<Disp_DeckPage>(d => d.ExpandLand = Hidden("ExpandLandTip"));
+        endRound = GameScene.EndRoundButton();
         Pages();
-        Conclusion();
-        Map();
+        conclusion = GameScene.Conclusion();
+        map = GameScene.Map();
         EngineLoop.Frame(); // the managers' Start
         lands.InitLands(); // as LoadGame starts a new run
         EngineLoop.Frame();
@@ -422,302 +395,16 @@ public class RoundLandTests : GameTest
         Seconds(1f);
     }
 
-    GameFlowManager GameFlow()
-    {
-        var volume = Add<PostProcessVolume>("GameVolume");
-        volume.profile.AddSettings<Vignette>();
-        var gamePost = Inactive<Disp_PostProcess>("GamePostProcess");
-        gamePost.postProcessVolume = volume;
-        gamePost.gameObject.SetActive(true);
-        var displayManager = Inactive<DisplayManager>("DisplayManager");
-        displayManager.GamePostPorcess = gamePost;
-        displayManager.MainCameraScanlines = Add<ScanlinesEffect>("Main Camera");
-        foreach (string name in new[] { "ThisRoundExplodeDie", "HealthDown30" })
-        {
-            var post = Inactive<Disp_PostProcess>(name);
-            post.Name = name;
-            post.postProcessVolume = volume;
-            post.gameObject.SetActive(true);
-            displayManager.PostProcessList.Add(post);
-        }
-        displayManager.gameObject.SetActive(true);
-
-        var health = Inactive<UI_Disp_HealthBar>("HealthBar");
-        health.Bar = Add<MMProgressBar>();
-        health.TMP_Health = Add<TextMeshProUGUI>();
-        health.Green = Add<UI_Disp_KPI_SliderColor>("Green");
-        health.Green.Image_Fill = health.Green.gameObject.AddComponent<Image>();
-        health.BarBG = Add<Image>("BarBG");
-        health.Ani_HealthShield = Add<Animator>("HealthShield");
-        health.isMainDisplay = true;
-        health.gameObject.SetActive(true);
-
-        var kpi = Inactive<UI_ShowGlobalValue>("KPIDisplay");
-        kpi.TMP_Money = Add<TextMeshProUGUI>();
-        kpi.TMP_KPIGoal = Add<TextMeshProUGUI>();
-        kpi.TMP_YearCount = Add<TextMeshProUGUI>();
-        kpi.KPIGoalAni = Add<Animator>();
-        kpi.KPIFloatText = new GameObject("KPIFloatText", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<Display_FloatText>();
-        kpi.Tip_Exclaimination = Hidden("Tip_Exclaimination");
-        kpi.DisplayBar_KPI = Add<MMProgressBar>();
-        kpi.gameObject.SetActive(true);
-
-        var disaster = Inactive<Display_Disaster>("Disaster");
-        disaster.RoundDisplay = Hidden("RoundDisplay");
-        disaster.gameObject.SetActive(true);
-
-        timeScale = Inactive<UI_Disp_TimeScale>("TimeScale");
-        timeScale.Material_TimeScale = new Material(Shader.Find("UI/Default"));
-        timeScale.gameObject.SetActive(true);
-        timeExplode = Inactive<UI_Disp_TimeExplode>("TimeExplode");
-        timeExplode.Director = Add<PlayableDirector>();
-        timeExplode.Ani_UI = Add<Animator>();
-        timeExplode.gameObject.SetActive(true);
-        var healthSub = Inactive<UI_Disp_HealthSub>("HealthSub");
-        healthSub.Director = Add<PlayableDirector>();
-        healthSub.gameObject.SetActive(true);
-
-        var flow = Inactive<GameFlowManager>("GameFlowManager");
-        flow.NeedRandomSeed = false;
-        flow.HealthSlider = health;
-        flow.UI_KPIDisplay = kpi;
-        flow.Display_Disaster = disaster;
-        flow.TimeScaleDisplay = timeScale;
-        flow.Display_HealthSub = healthSub;
-        flow.WholeGameKPIMultiplier = 1f;
-        flow.KPIVerStageMultiplier = new List<float> { 0f, 0f, 0f };
-        flow.GO_IsEnterEndlessMode = Hidden("GO_IsEnterEndlessMode");
-        flow.gameObject.SetActive(true);
-        return flow;
-    }
-
-    void Images()
-    {
-        var images = Inactive<ImageManager>("ImageManager");
-        images.Cursors = Enumerable.Range(0, 8).Select(_ => new Texture2D(4, 4)).ToList();
-        images.MouseDetect = Add<Disp_MouseCursorUpdate>();
-        images.CardPictures = new List<Sprite> { Pic("Card"), Pic("Spell") };
-        images.LandItemDetail_NameBG = Enumerable.Range(0, 5).Select(i => Pic("NameBG" + i)).ToArray();
-        images.LandItemDetail_TypeBG = Enumerable.Range(0, 7).Select(i => Pic("TypeBG" + i)).ToArray();
-        images.TypeDic = new[] { "Plant", "Animal", "Insect", "Fungi", "Mineral", "Nest", "DisasterInsect" };
-        images.LocalizedTypeDic = new LocalizedString[7];
-        images.Conclusion_AwardNodeIcon = Enumerable.Range(0, 35).Select(i => Pic("Award" + i)).ToList();
-        images.gameObject.SetActive(true);
-    }
-
-    /// <summary>The 3 x 3 land from its tile prefab, with the item prefab and the drag's discard tip.</summary>
-    void Lands(int[] originLands)
-    {
-        var tile = new GameObject("Prefab_Land", typeof(SpriteRenderer), typeof(BoxCollider2D));
-        var land = tile.AddComponent<Land>();
-        land.Collider = tile.GetComponent<BoxCollider2D>();
-        land.DownLand = Under<SpriteRenderer>(tile, "DownLand");
-        land.UnactiveSprite = Under<SpriteRenderer>(tile, "Unactive");
-        land.LandDownSprite = Under<SpriteRenderer>(tile, "LandDown");
-        land.LandExpandSprite = Under<SpriteRenderer>(tile, "LandExpand");
-        land.LandSprite = Under<SpriteRenderer>(tile, "LandSprite");
-        land.SeasonSprites = Enumerable.Range(0, 12).Select(i => Pic("Season" + i)).ToArray();
-        land.Shaker = tile.AddComponent<MMPositionShaker>();
-        AsPrefab(tile);
-
-        lands = Inactive<LandManager>("LandManager");
-        lands.rows = 3;
-        lands.columes = 3;
-        lands.OriginLandIndex = originLands;
-        lands.StartPlants = new List<string> { "" };
-        lands.RoundMaxHarvestCount = 10;
-        lands.AllGrowMultiplier = 1;
-        lands.Prefab_Land = land;
-        lands.Parent_Land = new GameObject("Lands").transform;
-        lands.Prefab_LandItem = LandItemPrefab();
-        lands.DiscardTip = Hidden("DiscardTip");
-        lands.DiscardIcon = Add<Animator>("DiscardIcon").transform;
-        lands.VFX_AllGrow = Add<ParticleSystem>("VFX_AllGrow");
-        lands.gameObject.SetActive(true);
-    }
-
-    /// <summary>The land item prefab: its picture and shadow, growth bar, plant info, count-back badge, quick
-    /// sell/discard page, detail page, float text and effects.</summary>
-    Drag_LandItem LandItemPrefab()
-    {
-        var go = new GameObject("Prefab_LandItem", typeof(Animator), typeof(BoxCollider2D));
-        AsPrefab(go);
-        var item = go.AddComponent<Drag_LandItem>();
-        item.Collider = go.GetComponent<BoxCollider2D>();
-        item.Canvas = Under<Canvas>(go, "Canvas");
-        item.MoneyPos = Under<RectTransform>(go, "MoneyPos");
-        item.Picture = Under<Image>(go, "Picture");
-        item.Shadow = Under<RectTransform>(go, "Shadow");
-        item.Picture_Sprite = Under<SpriteRenderer>(go, "PictureSprite");
-        item.CountBack = Under<RectTransform>(go, "CountBack").gameObject;
-        item.TMPPop_CountBack = Under<Disp_TMP_Pop>(go, "CountBackPop");
-        item.TMPPop_CountBack._tmp = item.TMPPop_CountBack.gameObject.AddComponent<TextMeshProUGUI>();
-        item.Slider_Growth = Under<Slider>(go, "Slider_Growth");
-        item.TMP_GrowthSlider = Under<TextMeshProUGUI>(go, "TMP_GrowthSlider");
-        item.DisplayBar_Growth = Under<MMProgressBar>(go, "DisplayBar_Growth");
-        item.Slider_Growth_Marks = Enumerable.Range(0, 5).Select(i => Under<RectTransform>(go, "Mark" + i)).ToList();
-        item.PlantInfo = Under<RectTransform>(go, "PlantInfo").gameObject;
-        item.TMP_PlantInfo_Growth = Under<TextMeshProUGUI>(go, "TMP_PlantInfo_Growth");
-        item.TMP_PlantInfo_HarvestIncome = Under<TextMeshProUGUI>(go, "TMP_PlantInfo_HarvestIncome");
-        item.GO_HarvestNumMax = Under<RectTransform>(go, "HarvestNumMax").gameObject;
-        item.TMP_HarvestNumMax = Under<TextMeshProUGUI>(go, "TMP_HarvestNumMax");
-        item.TMP_HarvestRemain = Under<TextMeshProUGUI>(go, "TMP_HarvestRemain");
-        item.PlantLock = Under<RectTransform>(go, "PlantLock").gameObject;
-        item.PlantGrowthUp = Under<RectTransform>(go, "PlantGrowthUp").gameObject;
-        item.Lock = Under<RectTransform>(go, "Lock").gameObject;
-        item.Trail = Under<RectTransform>(go, "Trail").gameObject;
-        item.Page_FastDiscard = Under<RectTransform>(go, "Page_FastDiscard").gameObject;
-        var fast = Under<FastDiscardAndSell>(go, "FastDiscardAndSell");
-        fast.TMP_SellPrice = Under<TextMeshProUGUI>(fast.gameObject, "TMP_SellPrice");
-        fast.TMP_CannotSell = Under<TextMeshProUGUI>(fast.gameObject, "TMP_CannotSell");
-        fast.CannotSell = Under<RectTransform>(fast.gameObject, "CannotSell").gameObject;
-        fast.Sell = Under<RectTransform>(fast.gameObject, "Sell").gameObject;
-        fast.CannotMove = Under<RectTransform>(fast.gameObject, "CannotMove").gameObject;
-        fast.Discard = Under<RectTransform>(fast.gameObject, "Discard").gameObject;
-        item.Script_FastDiscardAndSell = fast;
-        var detail = Under<Disp_LandItem_DetailPage>(go, "DetailPage");
-        detail.gameObject.AddComponent<CanvasGroup>();
-        detail.TMP_Detail_Name = Under<TextMeshProUGUI>(detail.gameObject, "Name");
-        detail.TMP_Detail_Effect = Under<TextMeshProUGUI>(detail.gameObject, "Effect");
-        detail.TMP_Detail_Type = Under<TextMeshProUGUI>(detail.gameObject, "Type");
-        detail.BG = Under<RectTransform>(detail.gameObject, "BG");
-        detail.Image_NameBG = Under<Image>(detail.gameObject, "NameBG");
-        detail.Image_TypeBG = Under<Image>(detail.gameObject, "TypeBG");
-        detail.EntryParent = Under<RectTransform>(detail.gameObject, "Entries");
-        detail.Prefab_Entry = Under<Disp_Entry>(detail.gameObject, "Prefab_Entry");
-        detail.Prefab_Entry.TMP_Text = detail.Prefab_Entry.gameObject.AddComponent<TextMeshProUGUI>();
-        detail.Prefab_Entry.gameObject.SetActive(false);
-        item.DetailPage = detail;
-        var floatText = new GameObject("FloatText", typeof(RectTransform), typeof(CanvasGroup));
-        floatText.transform.SetParent(go.transform, false);
-        item.Disp_FloatText = floatText.AddComponent<Display_FloatText>();
-        item.Disp_FloatText.TMP_TextUGUI = Under<TextMeshProUGUI>(floatText, "Text");
-        item.VFX_Place = Under<ParticleSystem>(go, "VFX_Place");
-        item.VFX_Grow = Under<ParticleSystem>(go, "VFX_Grow");
-        item.VFX_Harvest = Under<ParticleSystem>(go, "VFX_Harvest");
-        item.VFX_PickUp = Under<ParticleSystem>(go, "VFX_PickUp");
-        item.VFX_Smoke = Under<ParticleSystem>(go, "VFX_Smoke");
-        return item;
-    }
-
-    void Buffs()
-    {
-        var buffs = Inactive<BuffManager>("BuffManager");
-        buffs.BuffDisplayHandler = buffs.gameObject.AddComponent<BuffDisplayHandler>();
-        buffs.gameObject.SetActive(true);
-    }
-
-    void EndRoundButton()
-    {
-        var go = new GameObject("Btn_EndRound", typeof(RectTransform), typeof(StudioEventEmitter));
-        go.SetActive(false);
-        endRound = go.AddComponent<UI_Btn_EndThisRound>();
-        endRound.LightImage = Add<Image>("Light");
-        endRound.TMP_Text = Add<TextMeshProUGUI>();
-        endRound.Tip = Add<UI_Disp_Explain>("Tip");
-        endRound.TMP_TipText = Add<TextMeshProUGUI>();
-        endRound.Btn = Add<Image>("Btn");
-        endRound.Btn_Light = Add<Image>("Btn_Light");
-        endRound.Sprite_EndRound = Pic("EndRound");
-        endRound.Sprite_EndRoundLight = Pic("EndRoundLight");
-        endRound.Sprite_EndYear = Pic("EndYear");
-        endRound.Sprite_EndYearLight = Pic("EndYearLight");
-        endRound.TMP = Add<TextMeshProUGUI>();
-        endRound.Localstr_EndRound = new LocalizedString("UI", "EndRound");
-        endRound.LocalStr_EndYear = new LocalizedString("UI", "EndYear");
-        go.SetActive(true);
-    }
-
     /// <summary>The KPI page (hidden until a year ends short) and the game-over page.</summary>
     void Pages()
     {
-        var go = new GameObject("HealKPI", typeof(RectTransform));
-        go.SetActive(false);
-        healKPI = go.AddComponent<UI_HealKPI>();
+        healKPI = Inactive<UI_HealKPI>("HealKPI", typeof(RectTransform));
         healKPI.YesPage = Hidden("YesPage");
         healKPI.NoPage = Hidden("NoPage");
         healKPI.TMP_NeedHealth = Add<TextMeshProUGUI>();
         healKPI.LocalizedStr_NeedHealthFormat = new LocalizedString("UI", "HealKPI");
-        flow.HealKPI = go;
-
-        gameOver = Inactive<UI_Disp_GameOver>("GameOver");
-        gameOver.GameOverPage = Hidden("GameOverPage");
-        gameOver.gameObject.SetActive(true);
-    }
-
-    /// <summary>The year-end page: its numbers, income list, award row with the award prefab, confirm button and
-    /// the page for awards left behind.</summary>
-    void Conclusion()
-    {
-        conclusion = Inactive<Disp_Conclusion>("Conclusion");
-        conclusion.ConclusionPage = Add<Animator>("ConclusionPage");
-        conclusion.BlurBG = Add<RawImage>("BlurBG");
-        conclusion.SFX_ConclusionAppear = Add<StudioEventEmitter>();
-        conclusion.TMP_KPI = Text("TMP_KPI");
-        conclusion.TMP_Income = Text("TMP_Income");
-        conclusion.TMP_Profit = Text("TMP_Profit");
-        conclusion.NormalAwardMoney = new[] { 40, 60, 80, 100 };
-        conclusion.DisasterAwardMoney = new[] { 50, 70, 90, 110 };
-        conclusion.BossAwardMoney = new[] { 100, 200, 300 };
-        conclusion.Str_Origins = new[] { "", "Cataclysm", "Disaster", "Year bonus" };
-        conclusion.LocalStr_Origins = new LocalizedString[4];
-        conclusion.Str_PackLevels = new[] { "I", "II", "III", "IV", "V" };
-        conclusion.LocalStr_PackLevels = new LocalizedString[5];
-        conclusion.Page_Reamin = Hidden("Page_Remain");
-        conclusion.ConsumeLog = Add<ConsumeLog>();
-        var log = Inactive<Disp_IncomeLog>("IncomeLog");
-        log.scrollRect = Add<ScrollRect>();
-        log.canvasGroup = log.gameObject.AddComponent<CanvasGroup>();
-        log.Prefab_Log = Hidden("Prefab_Log").AddComponent<TextMeshProUGUI>();
-        log.Parent_Log = new GameObject("Logs", typeof(RectTransform)).transform;
-        log.gameObject.SetActive(true);
-        conclusion.IncomeLog = log;
-        conclusion.Prefab_Award = AwardPrefab();
-        conclusion.Parent_Award = new GameObject("Awards", typeof(RectTransform)).transform;
-
-        var confirm = new GameObject("Btn_Confirm", typeof(RectTransform), typeof(Button));
-        confirm.SetActive(false);
-        conclusion.Btn_Confirm = confirm.AddComponent<Btn_ConfirmToShop>();
-        conclusion.Btn_Confirm.Conclusion = conclusion;
-        conclusion.Btn_Confirm.BG = Add<Image>("ConfirmBG");
-        conclusion.Btn_Confirm.SFX_Click = confirm.AddComponent<StudioEventEmitter>();
-        confirm.SetActive(true);
-        conclusion.gameObject.SetActive(true);
-    }
-
-    Btn_ConclusionAward AwardPrefab()
-    {
-        var go = new GameObject("Prefab_Award", typeof(RectTransform), typeof(Animator), typeof(Button), typeof(Display_UI_Hover));
-        AsPrefab(go);
-        var award = go.AddComponent<Btn_ConclusionAward>();
-        award.Icon = Under<Image>(go, "Icon");
-        award.Icon.gameObject.AddComponent<Shadow>();
-        award.Icon.gameObject.AddComponent<Outline>();
-        award.TMP_Name = Under<TextMeshProUGUI>(go, "Name");
-        award.GO_Origin = Under<RectTransform>(go, "Origin").gameObject;
-        award.TMP_Origin = Under<TextMeshProUGUI>(go, "TMP_Origin");
-        award.Names = Enumerable.Repeat("", 7).ToList();
-        award.SFX_Appear = go.AddComponent<StudioEventEmitter>();
-        award.SFX_Click = go.AddComponent<StudioEventEmitter>();
-        award.SFX_Enter = go.AddComponent<StudioEventEmitter>();
-        return award;
-    }
-
-    void Map()
-    {
-        map = Inactive<MapManager>("MapManager");
-        map.gameObject.AddComponent<Animator>();
-        map.NodeNum = new List<int> { 8, 8, 8 };
-        map.UnknownPossibility = new[] { 30, 10, 20, 10 };
-        map.UnknownPossibilityIncrease = new[] { 5, 5, 5, 5 };
-        map.Content = new GameObject("Content").transform;
-        map.TMP_Year = Add<TextMeshProUGUI>();
-        map.Page = Hidden("MapPage");
-        map.Animator_UI = Add<Animator>("UI");
-        map.Btn_Back = Hidden("Btn_Back");
-        map.Btn_BackShop = Hidden("Btn_BackShop");
-        map.EndlessModeHandler = Inactive<Map_EndlessMode>("EndlessMode");
-        map.gameObject.SetActive(true);
+        flow.HealKPI = healKPI.gameObject;
+        gameOver = Make<UI_Disp_GameOver>(g => g.GameOverPage = Hidden("GameOverPage"));
     }
 
     Btn_ExpandLand Shovel()
@@ -759,59 +446,7 @@ public class RoundLandTests : GameTest
         EventManager.Broadcast(evt);
     }
 
-    /// <summary>Unity's mouse message to the object under the pointer.</summary>
-    static void Mouse(Drag_LandItem item, string message) =>
-        typeof(Drag_LandItem).GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(item, null);
-
     static CardInfo Card(string id) => DataManager.instance.GetCardByID(id);
 
     static PointerEventData At(float x, float y) => new PointerEventData(null) { position = new Vector2(x, y) };
-
-    /// <summary>A plant as the card table holds it, initialized as the loader does.</summary>
-    static CardInfo Plant(string id, int growPeriod, int income)
-    {
-        var card = new CardInfo(id, id, "Item", 1, 1, "Plant", "Common", growPeriod, income, "", "", 1);
-        card.Character = "Common";
-        card.EffectParameters = new List<int>();
-        card.OriginEffectParameters = new List<int>();
-        card.Init();
-        return card;
-    }
-
-    /// <summary>A prefab is an asset: its scripts wake only in the copies made of it.</summary>
-    void AsPrefab(GameObject go)
-    {
-        if (assets == null) assets = Hidden("Assets");
-        go.transform.SetParent(assets.transform, false);
-    }
-
-    static TextMeshProUGUI Text(string name) => new GameObject(name, typeof(RectTransform)).AddComponent<TextMeshProUGUI>();
-
-    static T Inactive<T>(string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
-    }
-
-    static GameObject Hidden(string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        return go;
-    }
-
-    static T Under<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
-    }
-
-    static Sprite Pic(string name)
-    {
-        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
-    }
 }

@@ -1,13 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Manager;
-using MoreMountains.Tools;
-using Spine.Unity;
 using TMPro;
 using Unity.Services.Analytics;
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -22,10 +18,7 @@ public class RunFlowTests : GameTest
     static readonly string SeedCode = IntObfuscator.Encode(20240611); // the seed the player typed on the character page
     static readonly int[] OriginLands = { 12, 13, 14 }; // row 2, columns 1 to 3 of the 5 x 5 board
 
-    readonly List<string> exceptions = new List<string>();
-
     // The game scene's objects (set again each time Scene_Game is built).
-    GameObject prefabs;
     LoadGame load;
     GameFlowManager flow;
     LandManager lands;
@@ -34,22 +27,6 @@ public class RunFlowTests : GameTest
     Map_EndlessChooseBuff chooseBuff;
     Disp_Conclusion conclusion;
     UI_Btn_EndEndless endEndless;
-
-    public RunFlowTests()
-    {
-        Debug.MessageLogged += OnLog;
-    }
-
-    public override void Dispose()
-    {
-        Debug.MessageLogged -= OnLog;
-        base.Dispose();
-    }
-
-    void OnLog(LogType type, string text)
-    {
-        if (type == LogType.Exception) exceptions.Add(text);
-    }
 
     // ===== R1: a new run =====
 
@@ -91,7 +68,7 @@ public class RunFlowTests : GameTest
         Seconds(2.5f);
         Assert.Equal(0f, map.Content.localPosition.x);
         Assert.True(map.Slider.MapSlider.interactable);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     // ===== R2: the autosave on entering a map node =====
@@ -102,7 +79,7 @@ public class RunFlowTests : GameTest
         NewRun();
         string path = SaveManager._instance.ArchiveSavePath;
         EventManager.Broadcast(Money(45));
-        Map_NodeDisplay first = Nodes().First(d => d.CoordinateX == 1);
+        Map_NodeDisplay first = GameScene.NodeDisplays(map).First(d => d.CoordinateX == 1);
 
         first.OnMouseDown();
 
@@ -121,7 +98,7 @@ public class RunFlowTests : GameTest
         Assert.Equal((MapNodeType.Normal, false, 0), (ES3.Load<MapNodeType>("LastNodeType", path), ES3.Load<bool>("IsConclusion", path),
             ES3.Load<int>("CharacterIndex", path)));
         Assert.InRange(ES3.Load<float>("ThisGameTime", path), 2f, 10f);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     // ===== R1: a saved run resumed =====
@@ -131,7 +108,7 @@ public class RunFlowTests : GameTest
     {
         NewRun();
         EventManager.Broadcast(Money(45));
-        Nodes().First(d => d.CoordinateX == 1).OnMouseDown(); // the autosave, then the year begins
+        GameScene.NodeDisplays(map).First(d => d.CoordinateX == 1).OnMouseDown(); // the autosave, then the year begins
         Seconds(1f);
         string layout = Layout();
         int goal = flow.GoalNeedMoney;
@@ -149,13 +126,13 @@ public class RunFlowTests : GameTest
         Assert.Equal(random, Common.CommonFunc.state);
         Assert.Equal(layout, Layout());
         Assert.Equal(MapNodeType.Normal, map.NowNodeType);
-        Assert.Equal(1, Nodes().Single(d => d.isPassed).CoordinateX);
+        Assert.Equal(1, GameScene.NodeDisplays(map).Single(d => d.isPassed).CoordinateX);
         Assert.Equal(3, lands.lands.Values.Count(l => l.IsActive));
         Assert.True(CardManager.Instance.CanInteract);
         Seconds(2.2f);
         Assert.False(map.Page.activeSelf);
         Assert.False(load.gameObject.activeSelf);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     // ===== R3: a year begun from the map =====
@@ -184,7 +161,7 @@ public class RunFlowTests : GameTest
         Assert.Equal(new[] { (false, 0) }, years);
         Assert.Equal(new[] { true }, rounds);
         Assert.Equal((0, true, 0L), (flow.NowRoundTimeLabel, BagManager.Instance._canDraw, conclusion.Income));
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     // ===== R8: the campaign finished =====
@@ -207,7 +184,7 @@ public class RunFlowTests : GameTest
         Assert.Equal("Scene_Game", SceneManager.GetActiveScene().name);
         Seconds(0.3f);
         Assert.Equal("Scene_End", SceneManager.GetActiveScene().name);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     // ===== E1-E4: endless mode =====
@@ -262,7 +239,7 @@ public class RunFlowTests : GameTest
         Assert.Contains("游戏结束时间:", ES3.Load<string>("GameNodeLog", path));
         Seconds(1.3f);
         Assert.Equal("Scene_End", SceneManager.GetActiveScene().name);
-        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+        Assert.Empty(Exceptions);
     }
 
     // ----- driving the scene -----
@@ -283,13 +260,6 @@ public class RunFlowTests : GameTest
         return evt;
     }
 
-    /// <summary>The map's node displays (not the hidden entry node, nor the prefab).</summary>
-    List<Map_NodeDisplay> Nodes() =>
-        Enumerable.Range(0, map.Parent_Node.childCount)
-            .Select(i => map.Parent_Node.GetChild(i).GetComponent<Map_NodeDisplay>())
-            .Where(d => d != null && d.CoordinateX > 0 && d.GetComponent<BoxCollider2D>().enabled)
-            .ToList();
-
     string Layout() =>
         string.Join(";", map.Nodes.Select(n => $"{n.Pos}{n.NodeType}")) + "|" +
         string.Join(";", map.BossData.Select(b => b.ID));
@@ -304,9 +274,9 @@ public class RunFlowTests : GameTest
     /// game settings with the difficulty table in memory, input, the asset, achievement and analytics services.</summary>
     void Menu()
     {
-        SaveManager save = On<SaveManager>("SaveManager", s => s.NowChosenArchiveIndex = 1);
+        SaveManager save = Make<SaveManager>("SaveManager", s => s.NowChosenArchiveIndex = 1);
         ES3.Save("Info", new ArchiveInfo { Name = "farm", canUploadData = true }, save.ArchiveSavePath);
-        On<GameManager>("GameManager", g =>
+        Make<GameManager>("GameManager", g =>
         {
             g.versionText = Add<TextMeshProUGUI>("Version");
             g.BGMController = g.gameObject.AddComponent<BGMManager>();
@@ -318,11 +288,11 @@ public class RunFlowTests : GameTest
             g.SetSeed = SeedCode;
             g.BeginEffect = "Global,Money,+30#Global,TimeExplodeShield,+1";
         });
-        On<InputManager>("InputManager", i => i.BlackBG = Hidden("BlackBG"));
+        Make<InputManager>("InputManager", i => i.BlackBG = Hidden("BlackBG"));
         Add<AddressableAssetManager>();
         Add<AchivementManager>();
         Add<AnalyticsIntergration>();
-        SceneManager.Register("Scene_Game", GameScene);
+        SceneManager.Register("Scene_Game", SceneGame);
         EngineLoop.Frame();
     }
 
@@ -347,36 +317,13 @@ public class RunFlowTests : GameTest
     };
 
     /// <summary>Scene_Game: its managers and the views their paths write to, each filled before its Awake.</summary>
-    void GameScene()
+    void SceneGame()
     {
-        prefabs = new GameObject("Prefabs"); // the prefabs' templates, kept out of the scene's life
-        prefabs.SetActive(false);
-        On<ImageManager>("ImageManager", m =>
-        {
-            m.Cursors = new List<Texture2D>(new Texture2D[Enum.GetNames(typeof(CursorType)).Length]);
-            m.MouseDetect = Add<Disp_MouseCursorUpdate>();
-            m.Boss = new[] { Pic("Boss") };
-        });
+        GameScene.Pictures();
         Add<RecordManager>();
-        DataManager data = On<DataManager>("DataManager", d =>
-        {
-            d.CharacterNames = new List<string> { "StrongGrow" };
-            d.CommonName = "Common";
-            d.ValueTypeTable = ScriptableObject.CreateInstance<ValueTableData>();
-            foreach (string name in new[] { "Name", "Type" })
-                d.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = name, type = ValType.String });
-            foreach (string name in new[] { "Money", "TimeLabelLimit", "TimeExplodeShield", "HealthLimit", "GrowPeriod" })
-                d.ValueTypeTable.ValueTable.Add(new ValueTableData.ValueAndType { valName = name, type = ValType.Num });
-            d.RangeTable = ScriptableObject.CreateInstance<RangeTableData>();
-            d.RangeTable.RangeTable = new List<RangeTableData.RangeAttribute>
-            {
-                new RangeTableData.RangeAttribute { rangeName = "CardCollection", CanFilter = true },
-            };
-            d.OriginDeckData = ScriptableObject.CreateInstance<OriginDeckData>();
-        });
-        // The tables the loaders would fill: the stage KPIs (the third stage's tenth year starts endless mode's
-        // KPI), the bosses of each stage and a first-stage disaster.
-        data.KPI = new KPIData
+        // The tables the loaders would fill: the stage KPIs (the third stage's tenth year starts endless mode's KPI),
+        // the bosses of each stage and a first-stage disaster.
+        DataManager data = GameScene.Data(d => d.KPI = new KPIData
         {
             YearDatas = new List<List<int>>
             {
@@ -384,49 +331,33 @@ public class RunFlowTests : GameTest
                 Enumerable.Range(1, 8).Select(i => i * 150).ToList(),
                 Enumerable.Range(1, 10).Select(i => i * 100).ToList(),
             },
-        };
+        });
         for (int stage = 1; stage <= 3; stage++)
             foreach (string v in new[] { "a", "b" })
-                data._disasterCollection.Pendant.Add(Pendant($"Boss-{stage}{v}", "Boss", "Common", stage));
-        data._disasterCollection.Pendant.Add(Pendant("Drought", "Disaster", "All", 1));
+                data._disasterCollection.Pendant.Add(GameScene.Pendant($"Boss-{stage}{v}", combo: "Boss", level: stage));
+        data._disasterCollection.Pendant.Add(GameScene.Pendant("Drought", combo: "Disaster", character: "All"));
 
-        flow = GameFlow();
-        lands = On<LandManager>("LandManager", l =>
-        {
-            l.rows = 5;
-            l.columes = 5;
-            l.StartPlants = new List<string> { "" };
-            l.RoundMaxHarvestCount = 30;
-            l.Prefab_Land = LandPrefab();
-            l.Parent_Land = new GameObject("Lands").transform;
-        });
+        var endAni = Inactive<UI_GameEnd_Ani>("GameEndAni");
+        endAni.Logo = new GameObject("Logo").transform;
+        endAni.Logo.SetParent(endAni.transform, false);
+        endAni.LogoTime = 1f;
+        flow = GameScene.GameFlow(null, f => f.GameEndAni = endAni.gameObject);
+        lands = GameScene.Lands(5, 5, l => l.RoundMaxHarvestCount = 30);
         Add<CardManager>();
-        On<BagManager>("BagManager", b =>
-        {
-            b.skeletonGraphic = Add<SkeletonGraphic>("Bag");
-            b.TMP_ExplodePercent = Add<TextMeshProUGUI>("ExplodePercent");
-        });
+        GameScene.Bag();
         Add<PendantManager>();
-        On<BuffManager>("BuffManager", b =>
-        {
-            b.BuffDisplayHandler = b.gameObject.AddComponent<BuffDisplayHandler>();
-        });
-        On<Shop_SharedItem>("Shop", s =>
+        GameScene.Buffs();
+        Make<Shop_SharedItem>("Shop", s =>
         {
             s.Frog = Add<Frog_InteractHandler>("Frog");
             s.CardPackPrice = new int[3];
             s.PendantPrice = new int[3];
         });
-        conclusion = On<Disp_Conclusion>("Conclusion", c =>
-        {
-            c.BossAwardMoney = new int[3];
-            c.DisasterAwardMoney = new int[3];
-            c.NormalAwardMoney = new int[3];
-        });
+        conclusion = GameScene.Conclusion();
         map = Map();
 
-        var settings = On<SettingPage>("Page_Setting", SettingPage, active: false);
-        load = On<LoadGame>("LoadGame", l =>
+        var settings = GameScene.SettingPage();
+        load = Make<LoadGame>("LoadGame", l =>
         {
             l.canvasGroup = l.gameObject.AddComponent<CanvasGroup>();
             l.SettingPage = settings;
@@ -439,119 +370,18 @@ public class RunFlowTests : GameTest
         });
     }
 
-    /// <summary>GameFlowManager with the views it writes to: the health bar with its shield look, the time scale, the
-    /// KPI display, the disaster display, the end animation and the endless prompts.</summary>
-    static GameFlowManager GameFlow()
-    {
-        var volume = Add<PostProcessVolume>("GameVolume");
-        volume.profile.AddSettings<Vignette>();
-        var post = On<Disp_PostProcess>("GamePostProcess", p => p.postProcessVolume = volume);
-        On<DisplayManager>("DisplayManager", d =>
-        {
-            d.GamePostPorcess = post;
-            d.MainCameraScanlines = Add<ScanlinesEffect>("Main Camera");
-        });
-        var health = On<UI_Disp_HealthBar>("HealthBar", h =>
-        {
-            h.Bar = Add<MMProgressBar>();
-            h.TMP_Health = Add<TextMeshProUGUI>();
-            h.Green = Add<UI_Disp_KPI_SliderColor>();
-            h.Green.Image_Fill = Add<Image>();
-            h.BarBG = Add<Image>();
-            h.Ani_HealthShield = Add<Animator>();
-        });
-        var kpi = On<UI_ShowGlobalValue>("KPIDisplay", k =>
-        {
-            k.TMP_Money = Add<TextMeshProUGUI>();
-            k.TMP_KPIGoal = Add<TextMeshProUGUI>();
-            k.TMP_YearCount = Add<TextMeshProUGUI>();
-            k.KPIGoalAni = Add<Animator>();
-            k.KPIFloatText = new GameObject("KPIFloatText", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<Display_FloatText>();
-            k.Tip_Exclaimination = Hidden("Tip_Exclaimination");
-            k.DisplayBar_KPI = Add<MMProgressBar>();
-        });
-        var disaster = On<Display_Disaster>("Disaster", d =>
-        {
-            d.RoundDisplay = Hidden("RoundDisplay");
-            d.Image_Pic = Add<Image>();
-            d.TMP_Name = Add<TextMeshProUGUI>();
-            d.TMP_Description = Add<TextMeshProUGUI>();
-            d.GO_Boss = Hidden("GO_Boss");
-            d.TMP_BossYear = Add<TextMeshProUGUI>();
-        });
-        var endAni = new GameObject("GameEndAni");
-        endAni.SetActive(false);
-        var ani = endAni.AddComponent<UI_GameEnd_Ani>();
-        ani.Logo = new GameObject("Logo").transform;
-        ani.Logo.SetParent(endAni.transform, false);
-        ani.LogoTime = 1f;
-
-        return On<GameFlowManager>("GameFlowManager", f =>
-        {
-            f.HealthSlider = health;
-            f.TimeScaleDisplay = On<UI_Disp_TimeScale>("TimeScale", t => t.Material_TimeScale = new Material(Shader.Find("UI/Default")));
-            f.UI_KPIDisplay = kpi;
-            f.Display_Disaster = disaster;
-            f.HealKPI = Hidden("HealKPI");
-            f.GameEndAni = endAni;
-            f.GO_IsEnterEndlessMode = Hidden("GO_IsEnterEndlessMode");
-            f.GO_IsEndEndlessMode = Hidden("GO_IsEndEndlessMode");
-            f.WholeGameKPIMultiplier = 1f;
-            f.WholeGameKPIDisasterMultiplier = 1f;
-        });
-    }
-
-    /// <summary>The land prefab: its sprites, collider and season sprites.</summary>
-    Land LandPrefab()
-    {
-        var go = new GameObject("Prefab_Land", typeof(SpriteRenderer), typeof(BoxCollider2D));
-        go.transform.SetParent(prefabs.transform, false);
-        var land = go.AddComponent<Land>();
-        land.Collider = go.GetComponent<BoxCollider2D>();
-        land.DownLand = Under<SpriteRenderer>(go, "DownLand");
-        land.UnactiveSprite = Under<SpriteRenderer>(go, "Unactive");
-        land.LandDownSprite = Under<SpriteRenderer>(go, "LandDown");
-        land.LandSprite = Under<SpriteRenderer>(go, "LandSprite");
-        land.SeasonSprites = Enumerable.Range(0, 12).Select(i => Pic("Season" + i)).ToArray();
-        return land;
-    }
-
-    /// <summary>MapManager with its page and node prefab, the scrolling slider, and the endless map with its nodes,
-    /// track and buff page (hidden until endless mode).</summary>
+    /// <summary>MapManager with the endless map, its nodes, track and buff page (hidden until endless mode).</summary>
     MapManager Map()
     {
-        var content = new GameObject("Content").transform;
-        var slider = On<Map_Slider>("MapSlider", s =>
-        {
-            s.MapSlider = Add<Slider>();
-            s.ScrollContent = content;
-            s.Map1Limit = new[] { 0f, 20000f };
-            s.Btn_BackToCurrentNode = Hidden("Btn_BackToCurrentNode");
-        });
         endless = EndlessMap();
-        var m = On<MapManager>("MapManager", mm =>
+        var m = GameScene.Map(mm =>
         {
-            mm.gameObject.AddComponent<Animator>();
-            mm.NodeNum = new List<int> { 8, 8, 8 };
-            mm.BossData = new List<PendantInfo> { null, null, null };
-            mm.UnknownPossibility = new[] { 30, 10, 20, 10 };
-            mm.UnknownPossibilityIncrease = new[] { 5, 5, 5, 5 };
-            mm.MapNodeSprites = Enumerable.Range(0, 7).Select(i => Pic(((MapNodeType)i).ToString())).ToArray();
-            mm.Prefab_Node = NodePrefab();
-            mm.Parent_Node = new GameObject("Nodes").transform;
-            mm.Content = content;
-            mm.TMP_Year = Add<TextMeshProUGUI>();
-            mm.Page = new GameObject("MapPage");
-            mm.Animator_UI = Add<Animator>("UI");
-            mm.Btn_Back = Hidden("Btn_Back");
-            mm.Btn_BackShop = Hidden("Btn_BackShop");
-            mm.Slider = slider;
             mm.MapCanInteract = true;
             mm.EndlessModeHandler = endless;
             mm.GO_EndlessNeedActive = new List<GameObject> { endless.gameObject };
             mm.GO_EndlessNeedDisactive = new List<GameObject> { mm.Parent_Node.gameObject };
         });
-        endEndless = On<UI_Btn_EndEndless>("Btn_EndEndless", b => b.GameEndAni = flow.GameEndAni);
+        endEndless = Make<UI_Btn_EndEndless>("Btn_EndEndless", b => b.GameEndAni = flow.GameEndAni);
         return m;
     }
 
@@ -572,9 +402,8 @@ public class RunFlowTests : GameTest
         e.RightMiddle = EndlessNode(go, "RightMiddle");
         e.Boss = EndlessNode(go, "Boss");
         e.Boss.isBoss = true;
-        e.Boss.BossDetail = BossDetail(e.Boss.gameObject);
-        var track = new GameObject("Track", typeof(RectTransform));
-        track.transform.SetParent(prefabs.transform, false);
+        e.Boss.BossDetail = GameScene.BossDetail(e.Boss.gameObject);
+        var track = Prefab("Track");
         e.Prefab_Track = track.AddComponent<MapEndlessTrack>();
         e.Prefab_Track.Icon = Under<RectTransform>(track, "Icon").gameObject;
         e.Prefab_Track.Image_Icon = Under<Image>(track, "Image_Icon");
@@ -620,98 +449,4 @@ public class RunFlowTests : GameTest
         buff.GO_Triangle = Under<RectTransform>(buff.gameObject, "Triangle").gameObject;
     }
 
-    static void SettingPage(SettingPage page)
-    {
-        page.DropDown_Language = Add<TMP_Dropdown>("DropDown_Language");
-        page.DropDown_ViewMode = Add<TMP_Dropdown>("DropDown_ViewMode");
-        page.DropDown_Resolution = Add<TMP_Dropdown>("DropDown_Resolution");
-        page.DropDown_MaxFPS = Add<TMP_Dropdown>("DropDown_MaxFPS");
-        page.AllResolutions = new[] { new Vector2Int(1280, 720), new Vector2Int(1920, 1080) };
-        page.Disp_dropDown_Resolution = On<UI_InteractableChange>("Resolution", r =>
-        {
-            r.Type = UIInteractType.Dropdown;
-            r.dropdown = page.DropDown_Resolution;
-            r.canvasGroup = r.gameObject.AddComponent<CanvasGroup>();
-        });
-        page.Toggle_UploadData = Add<Toggle>("Toggle_UploadData");
-        page.Toggle_UploadData.onValueChanged.AddListener(page.OnUploadDataChange);
-        page.Toggle_DrawDependOnSeed = Add<Toggle>("Toggle_DrawDependOnSeed");
-        page.Toggle_FreeDragScreen = Add<Toggle>("Toggle_FreeDragScreen");
-        page.Toggle_ExplosionChance = Add<Toggle>("Toggle_ExplosionChance");
-        page.Toggle_NeedShortcut = Add<Toggle>("Toggle_NeedShortcut");
-        page.Toggle_ShowShortcut = Add<Toggle>("Toggle_ShowShortcut");
-        page.Toggle_CloseMoneyVFX = Add<Toggle>("Toggle_CloseMoneyVFX");
-        page.Toggle_CloseDerivativeBagVFX = Add<Toggle>("Toggle_CloseDerivativeBagVFX");
-        page.Slider_MainVolume = Add<Slider>("Slider_MainVolume");
-        page.Slider_MusicVolume = Add<Slider>("Slider_MusicVolume");
-        page.Slider_SoundVolume = Add<Slider>("Slider_SoundVolume");
-        page.Slider_DerivativeMax = Add<Slider>("Slider_DerivativeMax");
-    }
-
-    /// <summary>The map's node prefab: its sprite, collider, scaled target, passed mark, animator and sounds.</summary>
-    Map_NodeDisplay NodePrefab()
-    {
-        var go = new GameObject("Node", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator));
-        go.transform.SetParent(prefabs.transform, false);
-        var node = go.AddComponent<Map_NodeDisplay>();
-        node._renderer = go.GetComponent<SpriteRenderer>();
-        node.Animator = go.GetComponent<Animator>();
-        node.target = Under<Transform>(go, "Target");
-        node.PassedSignal = Under<Transform>(go, "Passed").gameObject;
-        node.PassedSignal.SetActive(false);
-        node.SFX_Click = go.AddComponent<FMODUnity.StudioEventEmitter>();
-        node.SFX_Enter = go.AddComponent<FMODUnity.StudioEventEmitter>();
-        node.Prefab_BossDetail = BossDetail(prefabs);
-        return node;
-    }
-
-    static Disp_BossDetail BossDetail(GameObject parent)
-    {
-        var detail = Under<CanvasGroup>(parent, "BossDetail").gameObject.AddComponent<Disp_BossDetail>();
-        detail.CanvasGroup = detail.GetComponent<CanvasGroup>();
-        detail.TMP_Name = Under<TextMeshProUGUI>(detail.gameObject, "Name");
-        detail.TMP_Desc = Under<TextMeshProUGUI>(detail.gameObject, "Desc");
-        detail.CardDisplay = Under<CanvasGroup>(detail.gameObject, "Card").gameObject.AddComponent<Disp_Card>();
-        return detail;
-    }
-
-    static PendantInfo Pendant(string id, string combo, string character, int level)
-    {
-        var info = new PendantInfo(id, id, combo, character, level, id + " text", "", "");
-        info.Init();
-        return info;
-    }
-
-    /// <summary>A component on an object made inactive, its fields set before Awake, then activated, as a scene
-    /// loads it.</summary>
-    static T On<T>(string name, Action<T> set = null, bool active = true) where T : Component
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        T component = go.AddComponent<T>();
-        set?.Invoke(component);
-        go.SetActive(active);
-        return component;
-    }
-
-    static GameObject Hidden(string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        return go;
-    }
-
-    static T Under<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
-    }
-
-    static Sprite Pic(string name)
-    {
-        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
-    }
 }

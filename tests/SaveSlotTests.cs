@@ -154,10 +154,10 @@ public class SaveSlotTests : GameTest
         button.RectTransform = button.GetComponent<RectTransform>();
         button.HasSavePos = new Vector2(0, -100);
         button.NoSavePos = new Vector2(0, -50);
-        button.Page_Character = Inactive("Page_Character");
+        button.Page_Character = Hidden("Page_Character");
         button.ObjectEmitter = new GameObject("ObjectEmitter");
         button.UI_Btn_Continue = new GameObject("UI_Btn_Continue");
-        button.OverwriteTip = Inactive("OverwriteTip");
+        button.OverwriteTip = Hidden("OverwriteTip");
         button.OverwriteTip_Yes = Add<Button>("Yes");
         EngineLoop.Frame();
         Assert.Equal(button.HasSavePos, button.RectTransform.anchoredPosition);
@@ -189,14 +189,14 @@ public class SaveSlotTests : GameTest
         Boot();
         GameManager.instance.GenreStr = new[] { "StrongGrow", "Blood", "Animal" };
 
-        var loaderObject = Inactive("SceneLoader");
+        var loaderObject = Hidden("SceneLoader");
         var loader = loaderObject.AddComponent<SceneLoader>();
         loader.Progress = Add<Slider>("Progress");
         loader.Chicken = new GameObject("Chicken", typeof(RectTransform), typeof(Animator)).GetComponent<RectTransform>();
-        loader.LearnTip = Inactive("LearnTip");
+        loader.LearnTip = Hidden("LearnTip");
         loader.Btn_NoLearn = Add<Button>("Btn_NoLearn");
-        loader.GO_NewGameText = Inactive("NewGameText");
-        loader.GO_LoadText = Inactive("LoadText");
+        loader.GO_NewGameText = Hidden("NewGameText");
+        loader.GO_LoadText = Hidden("LoadText");
         loader.SkinDisplay = Add<SkinDisplay>();
         loader.sceneName = "Scene_Game";
         loader.Speed = 1f;
@@ -204,8 +204,8 @@ public class SaveSlotTests : GameTest
         var button = new GameObject("UI_Btn_Continue", typeof(Button)).AddComponent<UI_Btn_Continue>();
         button.ObjectEmitter = new GameObject("ObjectEmitter");
         button.StartGame = loader;
-        button.GO_BtnEndEndless = Inactive("BtnEndEndless");
-        button.GO_LanguageTip = Inactive("LanguageTip");
+        button.GO_BtnEndEndless = Hidden("BtnEndEndless");
+        button.GO_LanguageTip = Hidden("LanguageTip");
         button.TMP_LanguageTip = Add<TextMeshProUGUI>();
         EngineLoop.Frame();
         Assert.True(button.gameObject.activeSelf);
@@ -257,20 +257,20 @@ public class SaveSlotTests : GameTest
         LocalizationSettings.SetEntry("zh-CN", "UI", "BackupBroke", "Backup damaged");
 
         new GameObject("SaveManager").AddComponent<SaveManager>().GameSaveStr = GameSave;
-        var gameManagerObject = Inactive("GameManager");
-        var gameManager = gameManagerObject.AddComponent<GameManager>();
-        gameManager.versionText = Under<TextMeshProUGUI>(gameManager, "Version");
-        gameManager.aspectRatioController = gameManagerObject.AddComponent<AspectRatioController>();
-        gameManagerObject.SetActive(true);
-        var inputObject = Inactive("InputManager");
-        var input = inputObject.AddComponent<InputManager>();
-        input.BlackBG = Under(input, "BlackBG");
-        input.GO_Conflict = Under(input, "Conflict");
-        inputObject.SetActive(true);
+        GameScene.Game(g =>
+        {
+            g.versionText = Under<TextMeshProUGUI>(g, "Version");
+            g.aspectRatioController = g.gameObject.AddComponent<AspectRatioController>();
+        });
+        Make<InputManager>(i =>
+        {
+            i.BlackBG = HiddenUnder(i, "BlackBG");
+            i.GO_Conflict = HiddenUnder(i, "Conflict");
+        });
         Add<AnalyticsIntergration>();
         Add<AddressableAssetManager>();
         var popup = Add<NotificationPopupManager>();
-        popup.Popup = Under(popup, "Popup");
+        popup.Popup = HiddenUnder(popup, "Popup");
         popup.TMP_Title = Under<TextMeshProUGUI>(popup, "Title");
         popup.TMP_Content = Under<TextMeshProUGUI>(popup, "Content");
 
@@ -284,43 +284,22 @@ public class SaveSlotTests : GameTest
     /// scene; each slot's name field calls the slot's OnInputValueChange and its new-slot button HandleNewArchive.</summary>
     private static void BuildMenu()
     {
-        var settings = Inactive("SettingPage").AddComponent<SettingPage>();
-        settings.DropDown_Language = Add<TMP_Dropdown>();
-        settings.DropDown_ViewMode = Add<TMP_Dropdown>();
-        settings.DropDown_Resolution = Add<TMP_Dropdown>();
-        settings.DropDown_MaxFPS = Add<TMP_Dropdown>();
-        settings.Toggle_UploadData = Add<Toggle>();
-        settings.Toggle_DrawDependOnSeed = Add<Toggle>();
-        settings.Toggle_FreeDragScreen = Add<Toggle>();
-        settings.Toggle_ExplosionChance = Add<Toggle>();
-        settings.Toggle_NeedShortcut = Add<Toggle>();
-        settings.Toggle_ShowShortcut = Add<Toggle>();
-        settings.Toggle_CloseMoneyVFX = Add<Toggle>();
-        settings.Toggle_CloseDerivativeBagVFX = Add<Toggle>();
-        settings.Slider_MainVolume = Add<Slider>();
-        settings.Slider_MusicVolume = Add<Slider>();
-        settings.Slider_SoundVolume = Add<Slider>();
-        settings.Slider_DerivativeMax = Add<Slider>();
-        settings.AllResolutions = new[] { new Vector2Int(1920, 1080), new Vector2Int(1280, 720) };
-        settings.Disp_dropDown_Resolution = Add<UI_InteractableChange>();
-        settings.Disp_dropDown_Resolution.Type = UIInteractType.Dropdown;
-        settings.Disp_dropDown_Resolution.dropdown = settings.DropDown_Resolution;
-        settings.Disp_dropDown_Resolution.canvasGroup = Add<CanvasGroup>();
+        var settings = GameScene.SettingPage();
 
         var page = Add<ArchivePage>();
-        page.GO_ArchivePage = Inactive("GO_ArchivePage");
-        page.ArchivePage_BackBtn = Inactive("BackBtn");
-        page.BlackUpperMask = Inactive("BlackUpperMask");
-        page.Mask = Inactive("Mask");
-        page.Logo = Inactive("Logo");
-        page.Emitter = Inactive("Emitter");
+        page.GO_ArchivePage = Hidden("GO_ArchivePage");
+        page.ArchivePage_BackBtn = Hidden("BackBtn");
+        page.BlackUpperMask = Hidden("BlackUpperMask");
+        page.Mask = Hidden("Mask");
+        page.Logo = Hidden("Logo");
+        page.Emitter = Hidden("Emitter");
         page.SettingPage = settings;
         page.LocalStr_ArchiveBroke = new LocalizedString("UI", "ArchiveBroke");
         page.LocalStr_BackupBroke = new LocalizedString("UI", "BackupBroke");
         page.TMP_ArchiveName = Add<TextMeshProUGUI>("ArchiveName");
         page.TMP_GameVersion = Add<TextMeshProUGUI>("GameVersion");
-        page.Page_DeletePage = Inactive("DeletePage");
-        page.Page_NewArchiveName = Inactive("NewArchiveName");
+        page.Page_DeletePage = Hidden("DeletePage");
+        page.Page_NewArchiveName = Hidden("NewArchiveName");
         page.Input_NewArchiveName = Add<TMP_InputField>();
         page.isUploadData = Add<Toggle>();
         for (int i = 1; i <= 3; i++)
@@ -338,25 +317,11 @@ public class SaveSlotTests : GameTest
         }
     }
 
-    /// <summary>A child object of a singleton (so it lives as long as the singleton does), inactive.</summary>
-    private static GameObject Under(Component parent, string name)
+    /// <summary>An inactive child object of a singleton (so it lives as long as the singleton does).</summary>
+    private static GameObject HiddenUnder(Component parent, string name)
     {
-        var go = Inactive(name);
+        GameObject go = Hidden(name);
         go.transform.SetParent(parent.transform);
-        return go;
-    }
-
-    private static T Under<T>(Component parent, string name) where T : Component
-    {
-        var component = new GameObject(name).AddComponent<T>();
-        component.transform.SetParent(parent.transform);
-        return component;
-    }
-
-    private static GameObject Inactive(string name)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
         return go;
     }
 
