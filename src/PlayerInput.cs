@@ -32,9 +32,7 @@ public partial class @PlayerInput : IEnumerable<InputAction>
 }");
         // Player
         m_Player = asset.FindActionMap("Player", throwIfNotFound: true);
-        m_Player_Menu = m_Player.FindAction("Menu", throwIfNotFound: true);
         m_Player_EndRound = m_Player.FindAction("EndRound", throwIfNotFound: true);
-        m_Player_AllPlay = m_Player.FindAction("AllPlay", throwIfNotFound: true);
     }
 
     public IEnumerator<InputAction> GetEnumerator()
@@ -59,21 +57,12 @@ public partial class @PlayerInput : IEnumerable<InputAction>
 
     // Player
     private readonly InputActionMap m_Player;
-    private readonly InputAction m_Player_Menu;
     private readonly InputAction m_Player_EndRound;
-    private readonly InputAction m_Player_AllPlay;
     public struct PlayerActions
     {
         private @PlayerInput m_Wrapper;
         public PlayerActions(@PlayerInput wrapper) { m_Wrapper = wrapper; }
-        public InputAction @Menu => m_Wrapper.m_Player_Menu;
         public InputAction @EndRound => m_Wrapper.m_Player_EndRound;
-        public InputAction @AllPlay => m_Wrapper.m_Player_AllPlay;
-        public InputActionMap Get() { return m_Wrapper.m_Player; }
-        public void Enable() { Get().Enable(); }
-        public void Disable() { Get().Disable(); }
-        public bool enabled => Get().enabled;
-        public static implicit operator InputActionMap(PlayerActions set) { return set.Get(); }
     }
     public PlayerActions @Player => new PlayerActions(this);
 }

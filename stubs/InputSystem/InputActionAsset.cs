@@ -23,16 +23,6 @@ namespace UnityEngine.InputSystem
 
         public IReadOnlyList<InputAction> actions => _actions;
 
-        public bool enabled
-        {
-            get
-            {
-                foreach (var action in _actions)
-                    if (action.enabled) return true;
-                return false;
-            }
-        }
-
         internal void AddAction(InputAction action)
         {
             action.actionMap = this;
