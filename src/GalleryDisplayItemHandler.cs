@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NaughtyAttributes;
 using UnityEngine;
-using UnityEngine.Localization.Components;
 
 /// <summary>
 /// Gallery page for cards filtered as "Item", sortable by level or growth period.

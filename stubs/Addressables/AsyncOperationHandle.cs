@@ -9,8 +9,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     public enum AsyncOperationStatus
     {
         None,
-        Succeeded,
-        Failed
+        Succeeded
     }
 
     public struct AsyncOperationHandle<TObject>
@@ -25,8 +24,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public TObject Result => _op != null ? _op.Result : default;
 
         public AsyncOperationStatus Status => _op != null ? _op.Status : AsyncOperationStatus.None;
-
-        public bool IsDone => _op != null;
 
         public Exception OperationException => _op?.Exception;
 
@@ -52,15 +49,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             {
                 Result = result,
                 Status = AsyncOperationStatus.Succeeded
-            });
-        }
-
-        internal static AsyncOperationHandle<TObject> FromException(Exception exception)
-        {
-            return new AsyncOperationHandle<TObject>(new Operation
-            {
-                Status = AsyncOperationStatus.Failed,
-                Exception = exception
             });
         }
 

@@ -11,7 +11,6 @@ namespace Unity.Services.Core
     public enum ServicesInitializationState
     {
         Uninitialized,
-        Initializing,
         Initialized
     }
 
@@ -60,11 +59,6 @@ namespace Unity.Services.Analytics
             set => SetParameter(key, value);
         }
 
-        public void Add(string key, object value)
-        {
-            SetParameter(key, value);
-        }
-
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => Parameters.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -76,7 +70,6 @@ namespace Unity.Services.Analytics
         void StopDataCollection();
         void RecordEvent(Event evt);
         void RecordEvent(string eventName);
-        void CustomData(string eventName, IDictionary<string, object> eventParams);
         void Flush();
     }
 
@@ -120,11 +113,6 @@ namespace Unity.Services.Analytics
             public void RecordEvent(string eventName)
             {
                 Record(eventName, new Dictionary<string, object>());
-            }
-
-            public void CustomData(string eventName, IDictionary<string, object> eventParams)
-            {
-                Record(eventName, eventParams ?? new Dictionary<string, object>());
             }
 
             // Nothing is sent.

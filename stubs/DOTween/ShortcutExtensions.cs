@@ -180,7 +180,5 @@ namespace DG.Tweening
         // ---- Kill by target ----
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
-
-        public static int DOKill(this Material target, bool complete = false) => DOTween.Kill(target, complete);
     }
 }

@@ -26,8 +26,6 @@ namespace FMOD
             Data4 = BitConverter.ToInt32(bytes, 12);
         }
 
-        public bool IsNull => Data1 == 0 && Data2 == 0 && Data3 == 0 && Data4 == 0;
-
         public bool Equals(GUID other) =>
             Data1 == other.Data1 && Data2 == other.Data2 && Data3 == other.Data3 && Data4 == other.Data4;
 

@@ -15,8 +15,6 @@ namespace FMODUnity
         public FMOD.GUID Guid;
         public string Path;
 
-        public bool IsNull => Guid.IsNull;
-
         // The banks are not here, so an event's GUID is made from its path: the same path gives the same GUID.
         public static EventReference Find(string path)
         {

@@ -91,8 +91,6 @@ namespace UnityEngine.InputSystem
             }
 
             public InputAction action { get; }
-
-            public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
         }
     }
 }

@@ -167,14 +167,6 @@ namespace UnityEngine.InputSystem
                 return true;
             }
 
-            public void Cancel()
-            {
-                if (!started || completed || canceled) return;
-                canceled = true;
-                if (Pending == this) Pending = null;
-                _onCancel?.Invoke(this);
-            }
-
             public void Dispose()
             {
                 if (Pending == this) Pending = null;

@@ -60,21 +60,9 @@ namespace TMPro
             }
         }
 
-        public DropdownEvent onValueChanged
-        {
-            get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
-        }
-
         public void AddOptions(List<string> options)
         {
             foreach (string option in options) m_Options.Add(new OptionData(option));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<OptionData> options)
-        {
-            m_Options.AddRange(options);
             RefreshShownValue();
         }
 

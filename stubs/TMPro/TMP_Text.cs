@@ -41,16 +41,6 @@ namespace TMPro
             }
         }
 
-        public float fontSize
-        {
-            get => m_fontSize;
-            set
-            {
-                m_fontSize = value;
-                m_textInfoDirty = true;
-            }
-        }
-
         /// <summary>The layout of the current text: rebuilt when the text changed since the last layout.</summary>
         public TMP_TextInfo textInfo
         {

@@ -52,12 +52,6 @@ namespace UnityEngine.Playables
             played?.Invoke(this);
         }
 
-        public void Pause()
-        {
-            state = PlayState.Paused;
-            Playing.RemoveAll(d => ReferenceEquals(d, this));
-        }
-
         public void Stop()
         {
             bool wasStarted = _started;

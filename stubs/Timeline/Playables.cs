@@ -50,26 +50,6 @@ namespace UnityEngine.Playables
 
     public struct PlayableGraph
     {
-        private bool _valid;
-
-        public static PlayableGraph Create() => new PlayableGraph { _valid = true };
-
-        public static PlayableGraph Create(string name) => Create();
-
-        public bool IsValid() => _valid;
-
-        // Connects source's output to destination's input port, which must exist.
-        public bool Connect<U, V>(U source, int sourceOutputPort, V destination, int destinationInputPort)
-            where U : struct, IPlayable
-            where V : struct, IPlayable
-        {
-            var to = destination.GetHandle().Node;
-            var from = source.GetHandle().Node;
-            if (to == null || from == null || destinationInputPort < 0 || destinationInputPort >= to.Inputs.Count)
-                return false;
-            to.Inputs[destinationInputPort] = from;
-            return true;
-        }
     }
 
     public struct FrameData
@@ -93,8 +73,6 @@ namespace UnityEngine.Playables
         }
 
         public PlayableHandle GetHandle() => _handle;
-
-        public bool IsNull() => !_handle.IsValid();
     }
 
     public struct ScriptPlayable<T> : IPlayable where T : class, IPlayableBehaviour, new()
@@ -149,12 +127,6 @@ namespace UnityEngine.Playables
         {
             var node = Node(playable);
             return inputIndex >= 0 && inputIndex < node.Weights.Count ? node.Weights[inputIndex] : 0f;
-        }
-
-        public static void SetInputWeight<U>(this U playable, int inputIndex, float weight) where U : struct, IPlayable
-        {
-            var node = Node(playable);
-            if (inputIndex >= 0 && inputIndex < node.Weights.Count) node.Weights[inputIndex] = weight;
         }
 
         private static PlayableHandle.PlayableNode Node<U>(U playable) where U : struct, IPlayable

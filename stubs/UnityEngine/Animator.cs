@@ -17,8 +17,6 @@ namespace UnityEngine
         // Plays a state from the start; a state that is already playing goes on.
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
 
-        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
-
         public void Play(string stateName, int layer, float normalizedTime)
         {
             if (float.IsNegativeInfinity(normalizedTime))

@@ -103,32 +103,14 @@ namespace UnityEngine
     // An operation that completes on a later frame (scene loads); coroutines wait on it until isDone.
     public class AsyncOperation : YieldInstruction
     {
-        Action<AsyncOperation> m_Completed;
-
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) value?.Invoke(this);
-                else m_Completed += value;
-            }
-            remove => m_Completed -= value;
-        }
 
         internal void Complete()
         {
             progress = 1f;
             isDone = true;
-            Action<AsyncOperation> handlers = m_Completed;
-            m_Completed = null;
-            if (handlers != null)
-                foreach (Action<AsyncOperation> h in handlers.GetInvocationList())
-                    Engine.Guard(() => h(this));
         }
     }
 
@@ -255,13 +237,6 @@ namespace UnityEngine
         internal static void Stop(Coroutine co)
         {
             if (co != null) Finish(co);
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            if (routine == null) return;
-            foreach (Coroutine co in s_Running)
-                if (ReferenceEquals(co.m_Owner, owner) && co.m_Routine == routine) Finish(co);
         }
 
         internal static void StopAll(MonoBehaviour owner)

@@ -69,8 +69,6 @@ namespace UnityEngine
             if (was != now) Engine.ActivationChanged(this, now);
         }
 
-        public Scene scene => new Scene(m_Transform.root.m_GameObject.m_SceneHandle);
-
         // ---- Components -------------------------------------------------------------------------------
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -124,32 +122,10 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray();
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            foreach (GameObject go in Hierarchy(includeInactive))
-            {
-                T found = go.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
             => Hierarchy(includeInactive).SelectMany(go => go.GetComponents<T>()).ToArray();
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
         public T GetComponentInParent<T>(bool includeInactive)
         {
@@ -175,26 +151,6 @@ namespace UnityEngine
                 yield return t.m_GameObject;
                 for (int i = t.m_Children.Count - 1; i >= 0; i--) stack.Push(t.m_Children[i]);
             }
-        }
-
-        // ---- Find ----------------------------------------------------------------------------------------
-
-        public static GameObject Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            bool rootOnly = name.StartsWith("/");
-            string path = name.TrimStart('/');
-            int slash = path.IndexOf('/');
-            string first = slash < 0 ? path : path.Substring(0, slash);
-            foreach (GameObject go in Engine.LiveGameObjects())
-            {
-                if (go.name != first || !go.activeInHierarchy) continue;
-                if (rootOnly && go.m_Transform.m_Parent != null) continue;
-                if (slash < 0) return go;
-                Transform t = go.m_Transform.Find(path.Substring(slash + 1));
-                if (t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
-            }
-            return null;
         }
     }
 }

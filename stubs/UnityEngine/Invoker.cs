@@ -52,9 +52,6 @@ namespace UnityEngine
                     call.Cancelled = true;
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-            => s_Calls.Any(c => !c.Cancelled && ReferenceEquals(c.Owner, owner) && (methodName == null || c.Method == methodName));
-
         internal static void Clear() => s_Calls.Clear();
     }
 }

@@ -47,8 +47,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         static Matrix4x4 Translate(Vector3 v)

@@ -25,8 +25,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() => m_InstanceID;
-
         public override int GetHashCode() => m_InstanceID;
         public override bool Equals(object other)
         {
@@ -61,12 +59,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsAlive(obj)) return;
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.m_GameObject;
@@ -97,30 +89,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
             => (T)Cloner.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Cloner.Instantiate(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Cloner.Instantiate(original, null, false, true, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Instantiate(original, parent, false, true, position, rotation);
-
-        public static Object Instantiate(Object original)
-            => Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
-
-        public static Object Instantiate(Object original, Transform parent)
-            => Cloner.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-            => Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-            => Cloner.Instantiate(original, null, false, true, position, rotation);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-            => Cloner.Instantiate(original, parent, false, true, position, rotation);
 
         // A fresh copy of this object with its own id (used by the cloner for objects that are not GameObjects).
         internal Object CloneShallow()

@@ -20,9 +20,6 @@ namespace UnityEngine
         public void Play() { _playing = true; }
         public void Stop() { _playing = false; }
 
-        // Removes the live particles (there are none).
-        public void Clear() { }
-
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public ExternalForcesModule externalForces => new ExternalForcesModule(this);

@@ -23,16 +23,7 @@ namespace UnityEngine
             set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get => m_LocalPosition;
-            set => m_LocalPosition = value;
-        }
-
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
 
         public Vector2 offsetMin
         {

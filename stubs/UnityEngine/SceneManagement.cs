@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
     public enum LoadSceneMode
     {
         Single = 0,
-        Additive = 1
     }
 
     public struct Scene : IEquatable<Scene>
@@ -21,10 +20,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { m_Handle = handle; }
 
         public string name => SceneManager.Record(m_Handle)?.Name;
-        public int buildIndex => SceneManager.Record(m_Handle)?.BuildIndex ?? -1;
-
-        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
-        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public bool Equals(Scene other) => m_Handle == other.m_Handle;
         public override bool Equals(object other) => other is Scene s && Equals(s);
         public override int GetHashCode() => m_Handle;
@@ -69,22 +64,11 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) => s_Pending.Add(new PendingLoad { Name = sceneName });
 
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(NameOf(sceneBuildIndex));
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
             s_Pending.Add(new PendingLoad { Name = sceneName, Operation = op });
             return op;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex));
-
-        static string NameOf(int buildIndex)
-        {
-            if (buildIndex >= 0 && buildIndex < s_Builders.Count) return s_Builders[buildIndex].Key;
-            Debug.LogError("Cannot load scene: Invalid scene index " + buildIndex + ".");
-            return null;
         }
 
         internal static SceneRecord Record(int handle) => s_Scenes.TryGetValue(handle, out SceneRecord r) ? r : null;

@@ -49,10 +49,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 q = m_LocalRotation * Vector3.Scale(p, m_LocalScale) + m_LocalPosition;
@@ -65,8 +61,6 @@ namespace UnityEngine
             q = Quaternion.Inverse(m_LocalRotation) * (q - m_LocalPosition);
             return new Vector3(Div(q.x, m_LocalScale.x), Div(q.y, m_LocalScale.y), Div(q.z, m_LocalScale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
@@ -150,19 +144,6 @@ namespace UnityEngine
 
         List<Transform> Siblings => m_Parent != null ? m_Parent.m_Children : null;
 
-        public int GetSiblingIndex()
-        {
-            if (m_Parent != null) return m_Parent.m_Children.IndexOf(this);
-            int i = 0;
-            foreach (GameObject go in Engine.LiveGameObjects())
-            {
-                if (go.m_Transform.m_Parent != null || go.m_SceneHandle != m_GameObject.m_SceneHandle) continue;
-                if (go == m_GameObject) return i;
-                i++;
-            }
-            return 0;
-        }
-
         public void SetSiblingIndex(int index)
         {
             List<Transform> siblings = Siblings;
@@ -170,8 +151,6 @@ namespace UnityEngine
             siblings.Remove(this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
         }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public IEnumerator GetEnumerator() => new ChildEnumerator(this);

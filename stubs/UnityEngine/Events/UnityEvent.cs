@@ -32,8 +32,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) { _calls.Add(call); }
 
-        public void RemoveAllListeners() { _calls.Clear(); }
-
         public void Invoke(T0 arg0)
         {
             foreach (var call in _calls.ToArray()) call(arg0);
