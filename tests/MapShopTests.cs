@@ -9,9 +9,10 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The map and the shop of the game scene, each job from its entry point: the map generated on a seed and a node
-/// entered, a map event resolved, a disaster and a boss year chosen on the map, the shop opened, bought from (a card,
-/// and a scratch card that opens the lottery) and refreshed, the frog poked to chat, and cards and land items sold.
+/// The map and the shop of the game scene, each job from its entry point: the map generated on a seed, a map event
+/// resolved, the shop opened, bought from (a card, and a scratch card that opens the lottery) and refreshed, the frog
+/// poked to chat, and cards and land items sold. (A node entered and a disaster or boss year begun from the map are
+/// in RunFlowTests, whose new run reaches the autosave and the year's start.)
 /// </summary>
 public class MapShopTests : GameTest
 {
@@ -49,36 +50,6 @@ public class MapShopTests : GameTest
     }
 
     [Fact]
-    public void Map_EnteringAFirstNode_SavesThere_OpensItsNextNodesAndBeginsTheYear()
-    {
-        Scene();
-        Seed(99);
-        map.GenerateMap();
-        map.OpenMap(false);
-        EngineLoop.Frame();
-        var years = new List<YearBegin>();
-        EventManager.AddListener<YearBegin>(years.Add);
-
-        var first = GameScene.NodeDisplays(map).Where(d => d.CoordinateX == 1).ToList();
-        first[0].OnMouseDown();
-        Seconds(1f);
-
-        Assert.True(first[0].isPassed);
-        Assert.All(first.Skip(1), d => Assert.False(d.CanInteract));
-        Assert.All(first[0].NextNodes, d => Assert.True(d.CanInteract));
-        Assert.Equal(MapNodeType.Normal, Assert.Single(map.NodeRecords).Type);
-        string path = SaveManager._instance.ArchiveSavePath;
-        Assert.Equal(MapNodeType.Normal, ES3.Load<MapNodeType>("LastNodeType", path));
-        Assert.True(ES3.KeyExists("MapManager", path));
-        Assert.Single(years);
-        Assert.Equal(1, flow.PassedYears);
-        Assert.Equal(120, flow.GoalNeedMoney);
-        Assert.False(map.Page.activeSelf);
-        Assert.True(CardManager.Instance.CanInteract);
-        Assert.Empty(Exceptions);
-    }
-
-    [Fact]
     public void MapEvent_OfTheStage_TurnsToItsNextPageByChoice_AndItsExitChoiceClosesThePageForTheMap()
     {
         Scene();
@@ -111,39 +82,6 @@ public class MapShopTests : GameTest
         Assert.Empty(data.GetMapEventsByStage(0)); // used: not drawn again
         Assert.Contains("Well选择了选项[1]", map.GameNodeLog);
         Assert.Contains("Well-1选择了选项[1]", map.GameNodeLog);
-        Assert.Empty(Exceptions);
-    }
-
-    [Fact]
-    public void DisasterNode_DrawsAStageDisasterForTheYear_BossNodeSetsTheStageBossForThreeTimesTheKPI()
-    {
-        Scene();
-        Seed(11);
-        map.GenerateMap();
-        map.OpenMap(false);
-        EngineLoop.Frame();
-        var node = GameScene.NodeDisplays(map).First(d => d.CoordinateX == 1);
-
-        node.MapNodeClickHandler(MapNodeType.Debuff);
-        Seconds(0.5f);
-        PendantInfo disaster = flow.Disaster;
-        Assert.Equal(("Disaster", 1), (disaster.Combo, disaster.Level));
-        Assert.True(disaster.HaveGain);
-        Assert.DoesNotContain(disaster, data.GetDisaster()); // not drawn again this run
-        Assert.True(flow.isDisasterYear);
-        Assert.Same(disaster, flow.Display_Disaster.NowDisaster);
-        Assert.Equal(170, flow.GoalNeedMoney); // 100 × (1 + 0.2 stage + 0.5 disaster)
-        Assert.Equal(MapNodeType.Debuff, map.NodeRecords.Last().Type);
-        Assert.Contains(disaster.ID, map.NodeRecords.Last().Log);
-
-        flow.HandleConclusionAndDisaster(); // the year ends
-        node.MapNodeClickHandler(MapNodeType.Boss);
-        Seconds(0.5f);
-        Assert.Same(map.BossData[0], flow.Disaster);
-        Assert.True(flow.isBoss);
-        Assert.Equal(1, flow.BossYear);
-        Assert.True(flow.Display_Disaster.GO_Boss.activeSelf);
-        Assert.Equal(720, flow.GoalNeedMoney); // 200 × 3 × (1 + 0.2)
         Assert.Empty(Exceptions);
     }
 
@@ -335,10 +273,7 @@ public class MapShopTests : GameTest
         for (int i = 1; i <= 3; i++) data._pendantCollection.Pendant.Add(GameScene.Pendant("P-" + i));
         for (int stage = 1; stage <= 3; stage++)
             foreach (string v in new[] { "a", "b" })
-            {
                 data._disasterCollection.Pendant.Add(GameScene.Pendant($"Boss-{stage}{v}", combo: "Boss", level: stage));
-                data._disasterCollection.Pendant.Add(GameScene.Pendant($"Disaster-{stage}{v}", combo: "Disaster", character: "All", level: stage));
-            }
         data._MapEvents.AddRange(new[]
         {
             Event("Well", "1", "Turn", "Exit"),
@@ -347,11 +282,7 @@ public class MapShopTests : GameTest
             Event("Box", "0", "Exit"),
         });
 
-        flow = GameScene.GameFlow(set: f =>
-        {
-            f.KPIVerStageMultiplier = new List<float> { 0.2f, 0.4f, 0.6f };
-            f.KPIDisasterMultiplier = new List<float> { 0.5f, 0.5f, 0.5f };
-        });
+        flow = GameScene.GameFlow(set: f => f.KPIVerStageMultiplier = new List<float> { 0.2f, 0.4f, 0.6f });
         foreach (Land plot in GameScene.Lands(landRows, 2).lands.Values) plot.Active();
         Add<CardManager>();
         GameScene.Bag();

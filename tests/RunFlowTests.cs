@@ -10,8 +10,9 @@ using Xunit;
 
 /// <summary>
 /// The run's flow in the game scene, each job from its entry point: a run started new and resumed from its save
-/// (LoadGame), the autosave on entering a map node, a year begun from the map, the campaign finished, and endless mode
-/// entered, its node picked, its buff and debuff chosen and the endless run ended.
+/// (LoadGame), a map node entered (the autosave, its next nodes opened, the year begun), a disaster or boss year begun
+/// from its map node, the campaign finished, and endless mode entered, its node picked, its buff and debuff chosen and
+/// the endless run ended.
 /// </summary>
 public class RunFlowTests : GameTest
 {
@@ -71,15 +72,18 @@ public class RunFlowTests : GameTest
         Assert.Empty(Exceptions);
     }
 
-    // ===== R2: the autosave on entering a map node =====
+    // ===== R2 and the map's node entry: the autosave, the map opened on, the year begun =====
 
     [Fact]
-    public void EnteringAMapNode_BacksUpTheArchive_ThenSavesEveryManagerTheNodeAndThePlayTime()
+    public void EnteringAFirstMapNode_BacksUpTheArchive_SavesEveryManagerTheNodeAndThePlayTime_OpensItsNextNodesAndBeginsTheYear()
     {
         NewRun();
         string path = SaveManager._instance.ArchiveSavePath;
         EventManager.Broadcast(Money(45));
-        Map_NodeDisplay first = GameScene.NodeDisplays(map).First(d => d.CoordinateX == 1);
+        var years = new List<YearBegin>();
+        EventManager.AddListener<YearBegin>(years.Add);
+        var column = GameScene.NodeDisplays(map).Where(d => d.CoordinateX == 1).ToList();
+        Map_NodeDisplay first = column[0];
 
         first.OnMouseDown();
 
@@ -98,6 +102,17 @@ public class RunFlowTests : GameTest
         Assert.Equal((MapNodeType.Normal, false, 0), (ES3.Load<MapNodeType>("LastNodeType", path), ES3.Load<bool>("IsConclusion", path),
             ES3.Load<int>("CharacterIndex", path)));
         Assert.InRange(ES3.Load<float>("ThisGameTime", path), 2f, 10f);
+        // The node passed, its column's others locked, its next nodes opened; the map closes on the year begun.
+        Seconds(1f);
+        Assert.True(first.isPassed);
+        Assert.All(column.Skip(1), d => Assert.False(d.CanInteract));
+        Assert.All(first.NextNodes, d => Assert.True(d.CanInteract));
+        Assert.Equal(MapNodeType.Normal, Assert.Single(map.NodeRecords).Type);
+        Assert.Single(years);
+        Assert.Equal(1, flow.PassedYears);
+        Assert.Equal(120, flow.GoalNeedMoney); // 100 × (1 + 0.2 stage)
+        Assert.False(map.Page.activeSelf);
+        Assert.True(CardManager.Instance.CanInteract);
         Assert.Empty(Exceptions);
     }
 
@@ -135,10 +150,10 @@ public class RunFlowTests : GameTest
         Assert.Empty(Exceptions);
     }
 
-    // ===== R3: a year begun from the map =====
+    // ===== R3 and the map's disaster and boss nodes: a disaster or boss year begun from the map =====
 
     [Fact]
-    public void DisasterYear_BegunFromTheMap_SetsItsKPIAndShield_BroadcastsYearBegin_AndStartsItsFirstRound()
+    public void DisasterNode_DrawsAStageDisasterAndBeginsItsYear_KPIShieldYearBeginAndFirstRound_BossNodeSetsTheStageBossForThreeTimesTheKPI()
     {
         NewRun();
         var years = new List<(bool boss, int bossYear)>();
@@ -150,10 +165,17 @@ public class RunFlowTests : GameTest
         flow.NowRoundTimeLabel = 5;
         BagManager.Instance._canDraw = false;
         conclusion.Income = 500;
+        Map_NodeDisplay node = GameScene.NodeDisplays(map).First(d => d.CoordinateX == 1);
 
-        map.RandomDisaster(); // the disaster node's draw
-        map.CloseMap(1);
+        node.MapNodeClickHandler(MapNodeType.Debuff); // draws the disaster, saves, then CloseMap(1)
 
+        PendantInfo disaster = flow.Disaster;
+        Assert.Equal(("Drought", "Disaster", 1), (disaster.ID, disaster.Combo, disaster.Level)); // not the second stage's
+        Assert.True(disaster.HaveGain);
+        Assert.DoesNotContain(disaster, DataManager.instance.GetDisaster()); // not drawn again this run
+        Assert.Same(disaster, flow.Display_Disaster.NowDisaster);
+        Assert.Equal(MapNodeType.Debuff, map.NodeRecords.Last().Type);
+        Assert.Contains(disaster.ID, map.NodeRecords.Last().Log);
         Assert.Equal((1, 0, true), (flow.PassedYears, flow.PassedRounds, flow.isDisasterYear));
         Assert.Equal(170, flow.GoalNeedMoney); // 100 × (1 + 0.2 stage + 0.5 disaster)
         Assert.True(flow.isYearTimeExplodeShiled);
@@ -161,6 +183,15 @@ public class RunFlowTests : GameTest
         Assert.Equal(new[] { (false, 0) }, years);
         Assert.Equal(new[] { true }, rounds);
         Assert.Equal((0, true, 0L), (flow.NowRoundTimeLabel, BagManager.Instance._canDraw, conclusion.Income));
+
+        flow.HandleConclusionAndDisaster(); // the year ends
+        node.MapNodeClickHandler(MapNodeType.Boss);
+        Assert.Same(map.BossData[0], flow.Disaster);
+        Assert.True(flow.isBoss);
+        Assert.Equal(1, flow.BossYear);
+        Assert.True(flow.Display_Disaster.GO_Boss.activeSelf);
+        Assert.Equal(720, flow.GoalNeedMoney); // 200 × 3 × (1 + 0.2)
+        Assert.Equal((true, 0), years.Last());
         Assert.Empty(Exceptions);
     }
 
@@ -322,7 +353,7 @@ public class RunFlowTests : GameTest
         GameScene.Pictures();
         Add<RecordManager>();
         // The tables the loaders would fill: the stage KPIs (the third stage's tenth year starts endless mode's KPI),
-        // the bosses of each stage and a first-stage disaster.
+        // the bosses of each stage and a disaster of the first and of the second stage.
         DataManager data = GameScene.Data(d => d.KPI = new KPIData
         {
             YearDatas = new List<List<int>>
@@ -336,6 +367,7 @@ public class RunFlowTests : GameTest
             foreach (string v in new[] { "a", "b" })
                 data._disasterCollection.Pendant.Add(GameScene.Pendant($"Boss-{stage}{v}", combo: "Boss", level: stage));
         data._disasterCollection.Pendant.Add(GameScene.Pendant("Drought", combo: "Disaster", character: "All"));
+        data._disasterCollection.Pendant.Add(GameScene.Pendant("Flood", combo: "Disaster", character: "All", level: 2));
 
         var endAni = Inactive<UI_GameEnd_Ani>("GameEndAni");
         endAni.Logo = new GameObject("Logo").transform;
