@@ -711,42 +711,17 @@ public static class EffectHandle
 
     private static int GetCardInt(CardInfo card, string name)
     {
+        // 带临时值的数值读属性（基础值加临时值），其余数值读 CardNumField 的字段。
         switch (name)
         {
-            case "Level": return card.Level;
-            case "Disable": return card.Disable;
             case "TimeLabel": return card.TimeLabel;
             case "Thorns": return card.Thorns;
             case "GrowPeriod": return card.GrowPeriod;
             case "GrowMultiplier": return card.GrowMultiplier;
             case "HarvestIncome": return card.HarvestIncome;
-            case "CanGainByPack": return card.CanGainByPack;
-            case "SpecialVal": return card.SpecialVal;
-            case "CountVal": return card.CountVal;
-            case "LabelVal": return card.LabelVal;
-            case "Growth": return card.Growth;
-            case "PlacedCounter": return card.PlacedCounter;
-            case "HarvestCounter": return card.HarvestCounter;
-            case "TempHarvestIncome": return card.TempHarvestIncome;
-            case "TempTimeLabel": return card.TempTimeLabel;
-            case "TempThorns": return card.TempThorns;
-            case "TempGrowPeriod": return card.TempGrowPeriod;
-            case "TempGrowMultiplier": return card.TempGrowMultiplier;
-            case "HealthCostNum": return card.HealthCostNum;
-            case "DrawTimes": return card.DrawTimes;
-            case "PlayTimes": return card.PlayTimes;
-            case "ConsumeTimes": return card.ConsumeTimes;
-            case "RoundEndTimes": return card.RoundEndTimes;
-            case "RoundBeginTimes": return card.RoundBeginTimes;
-            case "TimeExplodeTimes": return card.TimeExplodeTimes;
-            case "TimeSafeTimes": return card.TimeSafeTimes;
-            case "PlaceTimes": return card.PlaceTimes;
-            case "DestroyTimes": return card.DestroyTimes;
-            case "GrowTimes": return card.GrowTimes;
-            case "HarvestTimes": return card.HarvestTimes;
-            case "YearBeginTimes": return card.YearBeginTimes;
-            case "YearEndTimes": return card.YearEndTimes;
         }
+        int value = CardNumField(card, name, out bool found);
+        if (found) return value;
         if (TryEffectParIndex(name, out int index))
         {
             if (card.EffectParameters != null && index >= 0 && index < card.EffectParameters.Count)
@@ -806,13 +781,8 @@ public static class EffectHandle
 
     private static int GetPendantInt(PendantInfo pendant, string name)
     {
-        switch (name)
-        {
-            case "SpecialVal": return pendant.SpecialVal;
-            case "CountVal": return pendant.CountVal;
-            case "Level": return pendant.Level;
-            case "CanGainByPack": return pendant.CanGainByPack;
-        }
+        int value = PendantNumField(pendant, name, out bool found);
+        if (found) return value;
         Debug.LogError("[EffectHandle]未知的挂件数值：" + name);
         return 0;
     }
