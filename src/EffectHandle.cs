@@ -1096,6 +1096,16 @@ public static class EffectHandle
     }
 
     /// <summary>
+    /// 改一个整数全局值；有变化时把变化量交给 broadcast，由它发这个值的 On…Change 事件（GlobalDataListener 再转成 Plus/Sub）。
+    /// </summary>
+    private static void ChangeWatched(ref int field, NumMode mode, float value, Action<int> broadcast)
+    {
+        int delta = NewInt(field, mode, value) - field;
+        field += delta;
+        if (delta != 0) broadcast(delta);
+    }
+
+    /// <summary>
     /// 改全局数值。需要通知的数值广播对应的 Change 事件（GlobalDataListener 再转成 Plus/Sub 给 Watcher）。
     /// </summary>
     private static void ChangeGlobalNum(string name, NumMode mode, float value, string trigger, Vector3 sourcePos, CardInfo self, out int moneyChange)
@@ -1154,25 +1164,11 @@ public static class EffectHandle
                 else gfm.ChangeHealthLimit(NewInt(gfm.HealthLimit, mode, value) - gfm.HealthLimit, trigger);
                 return;
             case "TimeExplodeShield":
-                {
-                    delta = NewInt(gfm.ProtectTimeExplode, mode, value) - gfm.ProtectTimeExplode;
-                    gfm.ProtectTimeExplode += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnTimeExplodeShieldChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.ProtectTimeExplode, mode, value, d => { var evt = GlobalDataEvents.OnTimeExplodeShieldChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "RemainTempTimeLabelLimit":
-                {
-                    delta = NewInt(gfm.RemainTempTimeLabelLimit, mode, value) - gfm.RemainTempTimeLabelLimit;
-                    gfm.RemainTempTimeLabelLimit += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnRemainTempTimeLabelLimitChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.RemainTempTimeLabelLimit, mode, value, d => { var evt = GlobalDataEvents.OnRemainTempTimeLabelLimitChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "KPIMultiplier":
                 {
                     float old = gfm.KPIMultiplier;
@@ -1191,139 +1187,47 @@ public static class EffectHandle
                 gfm.CanSubHealth = NewInt(gfm.CanSubHealth, mode, value);
                 return;
             case "DrawTimes":
-                {
-                    delta = NewInt(gfm.DrawTimes, mode, value) - gfm.DrawTimes;
-                    gfm.DrawTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnDrawTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.DrawTimes, mode, value, d => { var evt = GlobalDataEvents.OnDrawTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "PlayTimes":
-                {
-                    delta = NewInt(gfm.PlayTimes, mode, value) - gfm.PlayTimes;
-                    gfm.PlayTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnPlayTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.PlayTimes, mode, value, d => { var evt = GlobalDataEvents.OnPlayTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "ConsumeTimes":
-                {
-                    delta = NewInt(gfm.ConsumeTimes, mode, value) - gfm.ConsumeTimes;
-                    gfm.ConsumeTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnConsumeTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.ConsumeTimes, mode, value, d => { var evt = GlobalDataEvents.OnConsumeTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "RoundEndTimes":
-                {
-                    delta = NewInt(gfm.RoundEndTimes, mode, value) - gfm.RoundEndTimes;
-                    gfm.RoundEndTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnRoundEndTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.RoundEndTimes, mode, value, d => { var evt = GlobalDataEvents.OnRoundEndTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "RoundBeginTimes":
-                {
-                    delta = NewInt(gfm.RoundBeginTimes, mode, value) - gfm.RoundBeginTimes;
-                    gfm.RoundBeginTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnRoundBeginTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.RoundBeginTimes, mode, value, d => { var evt = GlobalDataEvents.OnRoundBeginTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "TimeExplodeTimes":
-                {
-                    delta = NewInt(gfm.TimeExplodeTimes, mode, value) - gfm.TimeExplodeTimes;
-                    gfm.TimeExplodeTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnTimeExplodeTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.TimeExplodeTimes, mode, value, d => { var evt = GlobalDataEvents.OnTimeExplodeTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "TimeSafeTimes":
                 gfm.TimeSafeTimes = NewInt(gfm.TimeSafeTimes, mode, value);
                 return;
             case "PlaceTimes":
-                {
-                    delta = NewInt(gfm.PlaceTimes, mode, value) - gfm.PlaceTimes;
-                    gfm.PlaceTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnPlaceTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.PlaceTimes, mode, value, d => { var evt = GlobalDataEvents.OnPlaceTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "DestroyTimes":
-                {
-                    delta = NewInt(gfm.DestroyTimes, mode, value) - gfm.DestroyTimes;
-                    gfm.DestroyTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnDestroyTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.DestroyTimes, mode, value, d => { var evt = GlobalDataEvents.OnDestroyTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "GrowTimes":
-                {
-                    delta = NewInt(gfm.GrowTimes, mode, value) - gfm.GrowTimes;
-                    gfm.GrowTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnGrowTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.GrowTimes, mode, value, d => { var evt = GlobalDataEvents.OnGrowTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "HarvestTimes":
-                {
-                    delta = NewInt(gfm.HarvestTimes, mode, value) - gfm.HarvestTimes;
-                    gfm.HarvestTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnHarvestTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.HarvestTimes, mode, value, d => { var evt = GlobalDataEvents.OnHarvestTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "YearBeginTimes":
-                {
-                    delta = NewInt(gfm.YearBeginTimes, mode, value) - gfm.YearBeginTimes;
-                    gfm.YearBeginTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnYearBeginTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.YearBeginTimes, mode, value, d => { var evt = GlobalDataEvents.OnYearBeginTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "YearEndTimes":
-                {
-                    delta = NewInt(gfm.YearEndTimes, mode, value) - gfm.YearEndTimes;
-                    gfm.YearEndTimes += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnYearEndTimesChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref gfm.YearEndTimes, mode, value, d => { var evt = GlobalDataEvents.OnYearEndTimesChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "AllGrowMultiplier":
-                {
-                    LandManager lm = LandManager.instance;
-                    delta = NewInt(lm.AllGrowMultiplier, mode, value) - lm.AllGrowMultiplier;
-                    lm.AllGrowMultiplier += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnAllGrowMultiplierChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref LandManager.instance.AllGrowMultiplier, mode, value, d => { var evt = GlobalDataEvents.OnAllGrowMultiplierChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "GlobalGrowPeriod":
                 LandManager.instance.GlobalGrowPeriod = NewInt(LandManager.instance.GlobalGrowPeriod, mode, value);
                 return;
@@ -1334,16 +1238,8 @@ public static class EffectHandle
                 LandManager.instance.RoundMaxHarvestCount = NewInt(LandManager.instance.RoundMaxHarvestCount, mode, value);
                 return;
             case "CannotPlayCard":
-                {
-                    CardManager cm = CardManager.Instance;
-                    delta = NewInt(cm.CannotPlayCard, mode, value) - cm.CannotPlayCard;
-                    cm.CannotPlayCard += delta;
-                    if (delta == 0) return;
-                    var evt = GlobalDataEvents.OnCannotPlayCardChange;
-                    evt.Value = delta;
-                    EventManager.Broadcast(evt);
-                    return;
-                }
+                ChangeWatched(ref CardManager.Instance.CannotPlayCard, mode, value, d => { var evt = GlobalDataEvents.OnCannotPlayCardChange; evt.Value = d; EventManager.Broadcast(evt); });
+                return;
             case "NextSpellPlayTimesPlus":
                 if (mode == NumMode.Set) BuffManager.instance.ChangeNextSpellPlayTimesPlus(CommonFunc.RoundToInt(value), true);
                 else BuffManager.instance.ChangeNextSpellPlayTimesPlus(NewInt(BuffManager.instance.NextSpellPlayTimesPlus, mode, value) - BuffManager.instance.NextSpellPlayTimesPlus, false);
