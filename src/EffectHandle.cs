@@ -230,10 +230,10 @@ public static class EffectHandle
     /// <summary>
     /// 行为条件（四段式 "域,数值名,比较符,目标"，可用 &amp;&amp; 与 || 连接）。空条件或 "None" 总是成立。
     /// </summary>
-    public static bool CheckIf(string condition, CardInfo self = null, Vector2Int coordinate = default)
+    public static bool CheckIf(string condition, CardInfo self = null, Vector2Int coordinate = default, PendantInfo pendant = null)
     {
         if (string.IsNullOrWhiteSpace(condition) || condition.Trim() == "None") return true;
-        return IfExpressionCache.CheckIf(condition, self, coordinate, null);
+        return IfExpressionCache.CheckIf(condition, self, coordinate, pendant);
     }
 
     /// <summary>

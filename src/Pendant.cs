@@ -189,7 +189,7 @@ public class Pendant : Watcher, IPointerEnterHandler, IPointerExitHandler
                 continue;
             foreach (BehaviourInfo behaviour in effect.Behaviours)
             {
-                if (!CheckIf(behaviour.If))
+                if (!EffectHandle.CheckIf(behaviour.If, null, default, thisPendantInfo))
                     continue;
                 for (int j = 0; j < behaviour.Result.Count; j++)
                 {
@@ -201,17 +201,6 @@ public class Pendant : Watcher, IPointerEnterHandler, IPointerExitHandler
                 }
             }
         }
-    }
-
-    /// <summary>
-    /// EffectHandle.CheckIf takes no pendant, so a SelfPendant condition is checked here against
-    /// this pendant; an empty or "None" condition holds, as there.
-    /// </summary>
-    private bool CheckIf(string condition)
-    {
-        if (string.IsNullOrWhiteSpace(condition) || condition.Trim() == "None")
-            return true;
-        return IfExpressionCache.CheckIf(condition, null, default, thisPendantInfo);
     }
 
     public override void OnDestroy()
