@@ -56,7 +56,7 @@ public class Display_UIText_Reveal : MonoBehaviour
         int index = 0;
         while (index < text.Length)
         {
-            index = Step(text, index);
+            index = TypewriterWithRichText.NextIndex(text, index);
             count++;
         }
         return count;
@@ -70,32 +70,8 @@ public class Display_UIText_Reveal : MonoBehaviour
         int index = 0;
         for (int i = 0; i < count && index < text.Length; i++)
         {
-            index = Step(text, index);
+            index = TypewriterWithRichText.NextIndex(text, index);
         }
         return text.Substring(0, index);
-    }
-
-    /// <summary>
-    /// Index after the next visible character, with the tags before and right after it.
-    /// </summary>
-    private static int Step(string text, int index)
-    {
-        index = SkipTags(text, index);
-        if (index < text.Length)
-            index++;
-        return SkipTags(text, index);
-    }
-
-    private static int SkipTags(string text, int index)
-    {
-        while (index < text.Length && text[index] == '<')
-        {
-            int close = text.IndexOf('>', index + 1);
-            int nextOpen = text.IndexOf('<', index + 1);
-            if (close < 0 || (nextOpen >= 0 && nextOpen < close))
-                break;
-            index = close + 1;
-        }
-        return index;
     }
 }

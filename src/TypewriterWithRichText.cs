@@ -88,7 +88,7 @@ public class TypewriterWithRichText : MonoBehaviour
     /// <summary>
     /// The end of the next visible character after index, with the tags before and right after it.
     /// </summary>
-    private static int NextIndex(string content, int index)
+    internal static int NextIndex(string content, int index)
     {
         index = SkipTags(content, index);
         if (index < content.Length)
