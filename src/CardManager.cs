@@ -18,6 +18,8 @@ public class CardManager : MonoBehaviour
     [Header("数据")]
     public List<Drag_HandCard> HandCards = new List<Drag_HandCard>();
     public List<CardInfo> DiscardCards = new List<CardInfo>();
+    [Tooltip("本局打出后被消耗的卡牌，不存档")]
+    public List<CardInfo> ConsumeCards = new List<CardInfo>();
     [Tooltip("为1时不能打出法术")]
     public int CannotPlayCard = 0;
     [Tooltip("打出后回到背包的卡牌数量")]
@@ -189,7 +191,7 @@ public class CardManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 打出手牌：isPlace为true时是物品放到了地上；否则不消耗的牌进入弃牌堆并飞过去。
+    /// 打出手牌：isPlace为true时是物品放到了地上；否则不消耗的牌进入弃牌堆并飞过去，消耗的牌记入消耗牌堆。
     /// 已经不在手牌中的牌（例如回合结束已弃掉）不处理
     /// </summary>
     public void PlayHandCard(Drag_HandCard card, bool isPlace)
@@ -202,6 +204,10 @@ public class CardManager : MonoBehaviour
         {
             DiscardCards.Add(card.thisCardInfo);
             card.DiscardMove();
+        }
+        else if (!isPlace)
+        {
+            ConsumeCards.Add(card.thisCardInfo);
         }
         UpdateHandCard();
     }

@@ -184,7 +184,7 @@ public class AwardTests : GameTest
 
     /// <summary>
     /// The managers the awards read: game, save, pictures, data (six level 1 cards and five level 1 pendants, as
-    /// the loaders leave them), game flow in its first year, map, deck page and records.
+    /// the loaders leave them), game flow in its first year, map, the card piles, the deck page and records.
     /// </summary>
     private static GameFlowManager Scene()
     {
@@ -200,6 +200,7 @@ public class AwardTests : GameTest
         GameFlowManager flow = GameScene.GameFlow();
         flow.PassedYears = 1;
         GameScene.Map();
+        Add<CardManager>();
         Add<Disp_DeckPage>();
         Add<RecordManager>();
         return flow;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Manager;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
@@ -11,7 +12,8 @@ using Xunit;
 /// The run's card jobs through CardManager and BagManager as the game scene joins them: drawing from the bag into the
 /// hand, playing a spell (dragged, or with the play-all button to each pile it goes to), placing an item on a land, the
 /// round's end and the year's start moving the piles, deleting an origin card, saving and loading the piles, the
-/// empty bag, the deck page with a pick of cards for an effect, and the details shown on hover.
+/// empty bag, the deck page with its discard and consumed piles and a pick of cards for an effect, and the details
+/// shown on hover.
 /// </summary>
 public class CardTests : GameTest
 {
@@ -275,7 +277,7 @@ public class CardTests : GameTest
     public void DeckPage_ShowsThePiles_AndAnEffectsPickTakesTheClickedHandAndDiscardCards_UntilCancelled()
     {
         Scene(Deck);
-        var page = Make<Disp_DeckPage>("DeckPage", d => d.ExpandLand = Hidden("ExpandLand"), active: false);
+        var page = DeckPage();
         var shown = new List<bool>();
         page.OnActiveChange += shown.Add;
         EngineLoop.Frame();
@@ -286,7 +288,7 @@ public class CardTests : GameTest
         Drag_HandCard[] hand = CardManager.Instance.HandCards.ToArray();
 
         page.gameObject.SetActive(true); // the deck button
-        Disp_DiscardCard discarded = DiscardPileCard(page, CardManager.Instance.DiscardCards.Single());
+        Disp_DiscardCard discarded = page.DiscardCards.Single();
         Assert.Equal(new[] { true }, shown);
         Assert.Equal(BagManager.Instance.allCardsInBag.Select(c => c.Name),
             BagManager.Instance.BagCards.Where(c => c.gameObject.activeSelf).Select(c => c.TMP_Name.text));
@@ -313,6 +315,27 @@ public class CardTests : GameTest
         Assert.Empty(CardManager.Instance.ChosenHandCards.Concat<Component>(CardManager.Instance.ChosenDiscardCards));
         Assert.False(hand[1].IsChosen || discarded.Chosen_Outline.activeSelf);
         Assert.Equal(new[] { true, false }, shown);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void DeckPage_WhenOpened_ShowsTheDiscardPileAndEachConsumedKindWithItsCount()
+    {
+        Scene("Spell-Rain", "Spell-Burn", "Spell-Burn");
+        var page = DeckPage();
+        EngineLoop.Frame();
+        BagManager.Instance.OnPointerClick(null);
+        Seconds(0.5f);
+        foreach (Drag_HandCard card in CardManager.Instance.HandCards.ToList()) card.UseCard();
+        Seconds(1f);
+
+        page.gameObject.SetActive(true); // the deck button
+        page.gameObject.SetActive(false);
+        page.gameObject.SetActive(true); // opened again: built again, not added to
+        // Each face shows its card's name: the name's key, as no string table is filled here.
+        Assert.Equal("Spell-Rain-Name", Assert.Single(page.DiscardCards).Disp_Card.TMP_Name.text);
+        Disp_Discard_ConsumeCard burnt = Assert.Single(page.ConsumeCards);
+        Assert.Equal(("Spell-Burn-Name", "x 2"), (burnt.Disp_Card.TMP_Name.text, burnt.TMP_ConsumeNum.text));
         Assert.Empty(Exceptions);
     }
 
@@ -373,14 +396,24 @@ public class CardTests : GameTest
     /// <summary>The keyword entry's tooltip as Disp_Entry writes it.</summary>
     private const string EntryTip = "<b><size=23><color=#290D01>Thorn</color></size></b>\nPricks whoever touches it.";
 
-    /// <summary>A card of the deck page's discard pile as the page lays it out: its face and chosen outline.</summary>
-    private static Disp_DiscardCard DiscardPileCard(Component page, CardInfo card)
+    /// <summary>The deck page, closed, with the prefabs of its discard and consumed piles (a card face, a chosen outline
+    /// and, for a consumed kind, its count) and their parents.</summary>
+    private static Disp_DeckPage DeckPage() => Make<Disp_DeckPage>("DeckPage", d =>
     {
-        var view = Under<Disp_DiscardCard>(page, "DiscardCard");
+        d.ExpandLand = Hidden("ExpandLand");
+        d.Prefab_DiscardCard = PileCard<Disp_DiscardCard>("DiscardCard");
+        d.Parent_DiscardCard = Under(d, "DiscardCards").transform;
+        d.Prefab_ConsumeCard = PileCard<Disp_Discard_ConsumeCard>("ConsumeCard");
+        d.Prefab_ConsumeCard.TMP_ConsumeNum = Under<TextMeshProUGUI>(d.Prefab_ConsumeCard, "ConsumeNum");
+        d.Parent_ConsumeCard = Under(d, "ConsumeCards").transform;
+    }, active: false);
+
+    private static T PileCard<T>(string name) where T : Disp_DiscardCard
+    {
+        var view = Prefab(name).AddComponent<T>();
         view.Disp_Card = GameScene.CardFace(Under(view, "Disp_Card"));
         view.Chosen_Outline = Under(view, "Chosen_Outline");
         view.Chosen_Outline.SetActive(false);
-        view.SetData(card);
         return view;
     }
 
