@@ -78,7 +78,7 @@ public class Test_Local_Card : MonoBehaviour
     /// </summary>
     public void OnShowcardClick()
     {
-        CardInfo card = DataManager.instance.GetCardByID(InputField.text, true);
+        CardInfo card = DataManager.instance.GetCardByID(InputField.text, false);
 
         // Set before the null check. An unknown ID leaves Index at -1, so Next then moves to the
         // first card.

@@ -8,7 +8,20 @@ using Manager;
 public class Test_OutputGame : MonoBehaviour
 {
     public bool BeginRecord;
-    private string path;
+    public string path;
+
+    void Start()
+    {
+        EventManager.AddListener<YearEnd>(OnYearEnd);
+        EventManager.AddListener<RoundBegin>(OnRoundBegin);
+    }
+
+    void OnDestroy()
+    {
+        EventManager.RemoveListener<YearEnd>(OnYearEnd);
+        EventManager.RemoveListener<RoundBegin>(OnRoundBegin);
+    }
+
     public void AppendToFile(string content)
     {
         // Returns before the file is touched, so nothing is written while recording is off.
@@ -60,7 +73,7 @@ public class Test_OutputGame : MonoBehaviour
     /// <summary>
     /// Same dump as OnYearEnd, but headed by the round count.
     /// </summary>
-    public void OnRoundBegin(YearEnd evt)
+    public void OnRoundBegin(RoundBegin evt)
     {
         this.AppendToFile($"\n---第{GameFlowManager.instance.PassedRounds}回合结束有{GameFlowManager.instance.Money}金币---");
         this.AppendToFile($"\n当年KPI:{GameFlowManager.instance.ThisYearNeedMoney}");
