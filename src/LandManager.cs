@@ -530,9 +530,9 @@ public class LandManager : MonoBehaviour
     public void RandomForcePlace(CardInfo cardInfo, int num)
     {
         var lands = GetAllActiveLands();
-        // The random indices stop at Count - 2, so the last active plot in the list is never
-        // picked; num above the available range depends on GenerateRandomInt's handling.
-        var randomList = CommonFunc.GenerateRandomInt(0, lands.Count - 2, num);
+        // Distinct random indices over every active plot; num above the plot count places one
+        // copy on each.
+        var randomList = CommonFunc.GenerateRandomInt(0, lands.Count, num);
         foreach (var randomNum in randomList)
         {
             // Each placement gets its own deep clone, so effects and lists track every copy

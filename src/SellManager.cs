@@ -125,9 +125,10 @@ public class SellManager : MonoBehaviour
 
         BagCards.Clear();//初始化
         List<CardInfo> cardsInBag = BagManager.Instance.allCardsInBag;
-        BagCount = cardsInBag.Count;
-        // Bag cards come first and discard cards follow. BagCount marks the boundary between the
-        // two.
+        BagCount = cardsInBag.Count(c => c.Category != "Derivative")
+            + cardsInBag.Where(c => c.Category == "Derivative").Select(c => c.Name).Distinct().Count();
+        // Bag cards come first and discard cards follow. BagCount, the number of rows built from
+        // the bag (a derivative's copies share one), marks the boundary between the two.
         cardsInBag.AddRange(CardManager.Instance.DiscardCards);
         int validaIndex = 0;
         for (int i = 0; i < cardsInBag.Count; i++)

@@ -24,6 +24,7 @@ public class Summary_Exp : MonoBehaviour
     public float Duration_ShowSelf;
     public float Duration_ShowSlider;
     private int OriginIndex;
+    private int OriginExp;
     private Coroutine expRoutine;
     private int Score;
     private Sequence Seq_Self;
@@ -117,6 +118,7 @@ public class Summary_Exp : MonoBehaviour
         }
         //更新指数
         OriginIndex = index;
+        OriginExp = nowExp;
         hasDisplay = true;
         Score = score;
 
@@ -233,8 +235,8 @@ public class Summary_Exp : MonoBehaviour
 
     }
     /// <summary>
-    /// Finishes instantly by replaying the gain from the level saved at Display. Unlocks are
-    /// cleared first so they are not queued twice.
+    /// Finishes instantly by replaying the gain from the level and experience saved at Display.
+    /// Unlocks are cleared first so they are not queued twice.
     /// </summary>
     public void CompleteAni()
     {
@@ -245,6 +247,7 @@ public class Summary_Exp : MonoBehaviour
         SkipAnimation();
         Unlock.Clear();
         index = OriginIndex;
+        nowExp = OriginExp;
         int score = Score;
         while (score > 0 && index < UnlockLevelData.Count)
         {

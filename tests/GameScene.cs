@@ -49,12 +49,13 @@ internal static class GameScene
         {
             m.Cursors = Enum.GetNames(typeof(CursorType)).Select(_ => new Texture2D(4, 4)).ToList();
             m.MouseDetect = Add<Disp_MouseCursorUpdate>();
-            m.Card_Outside = Pics("Outside", 1);
-            m.Card_Out = Pics("Out", 1);
+            m.Card_Outside = Pics("Outside", 2); // a derivative's frame by its level
+            m.Card_Out = Pics("Out", 2);
             m.Card_Middle = Pics("Middle", 2);
             m.Card_EffectBG = Pics("EffectBG", 2);
             m.Card_Item_BG = Pics("ItemBG", types);
             m.Card_NameBG = Pics("NameBG", 5);
+            m.Card_NameDerivativeBG = Pics("NameDerivativeBG", 5);
             m.Card_Item_TypeColor = new Color[types];
             m.TypeDic = Enum.GetNames(typeof(CardType));
             m.LocalizedTypeDic = new LocalizedString[types];
@@ -63,6 +64,7 @@ internal static class GameScene
             m.LocalizedCategoryDic = new LocalizedString[categories];
             m.Card_Spell_TimeLabelBG = Pics("SpellTimeLabel", 5);
             m.Card_Item_TimeLabelBG = Pics("ItemTimeLabel", 5);
+            m.Card_Derivative_TimeLabelBG = Pics("DerivativeTimeLabel", 5);
             m.LandItemDetail_NameBG = Pics("DetailName", 5);
             m.LandItemDetail_TypeBG = Pics("DetailType", types);
             m.CardPictures = new List<Sprite> { Pic("Card"), Pic("Spell") };

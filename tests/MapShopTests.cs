@@ -50,6 +50,16 @@ public class MapShopTests : GameTest
     }
 
     [Fact]
+    public void Map_PutsItsNodesOnlyOnItsRows()
+    {
+        Scene();
+        Seed(777);
+        Generate();
+
+        Assert.All(map.Nodes, n => Assert.InRange(n.Pos.y, 1, map.YearMaxNum));
+    }
+
+    [Fact]
     public void MapEvent_OfTheStage_TurnsToItsNextPageByChoice_AndItsExitChoiceClosesThePageForTheMap()
     {
         Scene();
@@ -248,6 +258,32 @@ public class MapShopTests : GameTest
         Assert.DoesNotContain(crop, LandManager.instance.Items);
         Assert.Equal("0", sell.TMP_SumPrice.text);
         Assert.Contains("出售获得了9金币", map.GameNodeLog);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void SellPage_ShowsADerivativesCopiesAsOneRow_AndSellsADiscardedCardFromTheDiscardPile()
+    {
+        Scene();
+        UI_Shop shop = Shop();
+        OpenShop();
+        flow.Money = 10;
+        CardInfo seedling = GameScene.Card("Derivative-1", "Derivative");
+        data._cardCollection.Cards.Add(seedling);
+        seedling.Init();
+        BagManager.Instance.AddCard(seedling, 3);
+        CardManager.Instance.DiscardCards.Add(data.GetCardByID("Spell-2"));
+
+        shop.OpenSellPage();
+        Seconds(0.5f);
+        SellManager sell = SellManager.instance;
+        Assert.Equal(new[] { "Derivative-1", "Spell-2" }, sell.BagCards.Select(c => c.Card.ID));
+        sell.BagCards[1].OnPointerClick(null);
+        sell.SellCard();
+
+        Assert.Equal(13, flow.Money);
+        Assert.Empty(CardManager.Instance.DiscardCards);
+        Assert.Equal(3, BagManager.Instance.DerivativeNum);
         Assert.Empty(Exceptions);
     }
 

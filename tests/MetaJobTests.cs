@@ -84,6 +84,39 @@ public class MetaJobTests : GameTest
         Assert.True(summary.Main.Btn_Confirm.gameObject.activeSelf);
     }
 
+    [Fact]
+    public void ExperienceBar_SkippedByADoubleClick_KeepsTheLevelAndExperienceTheScoreReached()
+    {
+        string path = FinishedRun();
+        ES3.Save("Unlock-Animal-Index", 0, path);
+        ES3.Save("Unlock-Animal-nowExp", 600, path);
+        Summary summary = SummaryScene(needExp: true);
+        Seconds(6);
+
+        Click();
+        Click();
+
+        Assert.Equal(1, ES3.Load<int>("Unlock-Animal-Index", path));
+        Assert.Equal(2035, ES3.Load<int>("Unlock-Animal-nowExp", path));
+        Assert.Equal("2035/3000", summary.Exp.TMP_Exp.text);
+    }
+
+    [Fact]
+    public void UnlockRows_SkippedByADoubleClick_AreShownOnce()
+    {
+        string path = FinishedRun();
+        ES3.Save("Unlock-Animal-Index", 0, path);
+        ES3.Save("Unlock-Animal-nowExp", 600, path);
+        Summary summary = SummaryScene(needExp: true);
+        Seconds(2); // level 1 reached and its card row added, the bar still filling towards level 2
+
+        Click();
+        Click();
+
+        Assert.Equal(3, summary.Main.Summary_Unlock.Parent.childCount);
+        Assert.Equal(new[] { "Skin: Starry Night", "Begin effect: No KPI in the first year", "Card: Cauliflower" }, UnlockTexts(summary));
+    }
+
     // ===== Y4: the menu's plot extras =====
 
     [Fact]

@@ -235,6 +235,17 @@ public class RoundLandTests : GameTest
         Assert.Same(lands.GetLand(1, 1).transform, cornItem.transform.parent);
     }
 
+    [Fact]
+    public void RandomForcePlace_CanDropACopyOnEveryOpenLand()
+    {
+        Scene(4, 5); // (1,0), (1,1) open
+
+        lands.RandomForcePlace(Card("Plant-1"), 2);
+        Seconds(0.5f);
+
+        Assert.All(lands.GetAllActiveLands(), land => Assert.Equal("Plant-1", land.thisItem?.thisCardInfo.ID));
+    }
+
     // ----- L2 -----
 
     [Fact]

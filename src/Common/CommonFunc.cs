@@ -113,12 +113,12 @@ namespace Common
         }
 
         /// <summary>
-        /// 在 [min, max] 中取 count 个互不相同的整数（按抽取顺序）。count 超过区间大小时只返回区间内的全部数。
+        /// 在 [min, max) 中取 count 个互不相同的整数（按抽取顺序，不含 max）。count 超过区间大小时只返回区间内的全部数。
         /// </summary>
         public static int[] GenerateRandomInt(int min, int max, int count)
         {
-            if (max < min || count <= 0) return new int[0];
-            long size = (long)max - min + 1;
+            if (max <= min || count <= 0) return new int[0];
+            long size = (long)max - min;
             int n = (int)Math.Min(count, size);
 
             // 部分洗牌：只记录被换过位置的数，区间再大也不用铺开整个数组
