@@ -185,13 +185,17 @@ public class Archive : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// Also removes the slot's record file; the .bak copy is left in place.
+    /// Also removes the slot's record file and its .bak copy, so that LoadArchive cannot bring the slot back.
     /// </summary>
     public void DeleteArchive()
     {
         hasInfo = false;
         Info = null;
         ES3.DeleteFile(path);
+        if (ES3.FileExists(path + ".bak"))
+        {
+            ES3.DeleteFile(path + ".bak");
+        }
         if (ES3.FileExists(recordPath))
         {
             ES3.DeleteFile(recordPath);

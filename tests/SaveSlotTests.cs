@@ -104,6 +104,25 @@ public class SaveSlotTests : GameTest
     }
 
     [Fact]
+    public void ADeletedSlot_ThatWasAutosaved_IsNotBackWhenTheMenuLoadsAgain()
+    {
+        SaveSlot(1, "Farm");
+        ES3.Save("ArchiveIndex", 1, GameSave);
+        ArchivePage page = Boot();
+        SaveManager._instance.BackupArchive(); // before an autosave
+
+        page.Archives[0].TryDelete();
+        page.ConfirmDelete();
+        SceneManager.LoadScene("Scene_Begin");
+        EngineLoop.Frame();
+
+        page = Object.FindObjectOfType<ArchivePage>();
+        Assert.False(page.Archives[0].hasInfo);
+        Assert.False(ES3.FileExists("Archive1.rc.bak"));
+        Assert.True(page.GO_ArchivePage.activeSelf && page.BlackUpperMask.activeSelf);
+    }
+
+    [Fact]
     public void ABrokenSlot_IsRestoredFromTheBackupThatTheLastGoodSaveLeft()
     {
         SaveSlot(1, "Farm");
