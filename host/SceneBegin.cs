@@ -34,7 +34,7 @@ public sealed class SceneBegin
     public BeginEffectDisplay BeginEffectDisplay;
     public SkinDisplay SkinDisplay;
     public SceneLoader SceneLoader;
-    // Page_Character: what the first commit holds of it (see README, "Start").
+    // Page_Character: the first commit's displays of it (see README, "Start").
     public GameObject PageCharacter;
     public Display_Difficulty Difficulty;
     public Button[] Btn_Characters;
@@ -293,8 +293,10 @@ public sealed class SceneBegin
         return loader;
     }
 
-    // What the first commit holds of Page_Character: the difficulty picker. Its character buttons tell the picker
-    // the character (Display_Difficulty.LoadLastDifficulty) and its confirm opens the loading screen.
+    // Page_Character: the first commit's displays of the page, joined as the scene's events would join them (its
+    // controller is not in the first commit). When the page opens, the picker is built and every display is set to
+    // the current character and slides in; a character button moves every display to that character and tells the
+    // picker; the confirm hands the character to the loading screen and opens it.
     GameObject CreatePageCharacter(Transform canvas, Transform prefabs)
     {
         PageCharacter = UI("Page_Character", canvas, false);
@@ -318,13 +320,102 @@ public sealed class SceneBegin
         Difficulty.Prefab_Explain = UI("Difficulty_Explain", prefabs);
         Difficulty.Prefab_Explain.AddComponent<TextMeshProUGUI>();
 
+        // The tapes, one per character, wait below the page and slide up in turn.
+        go = UI("Display_Tapes", page);
+        var tapes = go.AddComponent<Display_Tapes>();
+        tapes.Tapes = new Genre_Tape[Genres.Length];
+        for (int i = 0; i < Genres.Length; i++)
+        {
+            tapes.Tapes[i] = UI("Tape_" + Genres[i], go.transform).AddComponent<Genre_Tape>();
+            tapes.Tapes[i].InPos = Vector2.zero;
+            tapes.Tapes[i].OutPos = new Vector2(0, -800);
+        }
+        tapes.NowTape = tapes.Tapes[0];
+        tapes.Delay = 0.3f;
+        tapes.SFX_TapeLeave = go.AddComponent<StudioEventEmitter>();
+        tapes.SFX_TapeEnter = go.AddComponent<StudioEventEmitter>();
+        var tapeGear = UI("Display_TapeGear", page).AddComponent<Display_TapeGear>();
+        tapeGear.targetRect = (RectTransform)UI("TapeGear", tapeGear.transform).transform;
+
+        // The character's cards (the scene names none that are here: the card data are not) and its name and
+        // introduction, each on two scrolls that take turns.
+        go = UI("Display_GenreCards", page);
+        var cards = go.AddComponent<Display_GenreCards>();
+        cards.RectTransform = (RectTransform)go.transform;
+        cards.GoalX = 1200f;
+        cards.Duration = 0.4f;
+        go = UI("Display_GenreName", page);
+        var genreName = go.AddComponent<Display_GenreName>();
+        genreName.Content = (RectTransform)UI("Content", go.transform).transform;
+        genreName.Scrolls = new RectTransform[2];
+        genreName.ScrollTexts = new TextMeshProUGUI[2];
+        genreName.NameStr = new string[Genres.Length];
+        genreName.IdlePos = new Vector2(600, 0);
+        genreName.ScrollGoalPosX = -600f;
+        genreName.ScrollDuration = 0.3f;
+        go = UI("Display_GenreControduction", page);
+        var introduction = go.AddComponent<Display_GenreControduction>();
+        introduction.Content = (RectTransform)UI("Content", go.transform).transform;
+        introduction.Scrolls = new RectTransform[2];
+        introduction.ScrollTextNames = new TextMeshProUGUI[2];
+        introduction.ScrollTextContents = new TextMeshProUGUI[2];
+        introduction.NameStr = new string[Genres.Length];
+        introduction.ControductionStr = new string[Genres.Length];
+        introduction.IdlePos = new Vector2(0, -400);
+        introduction.ScrollGoalPosY = 400f;
+        introduction.ScrollDuration = 0.3f;
+        for (int i = 0; i < 2; i++)
+        {
+            genreName.Scrolls[i] = (RectTransform)UI("Scroll" + i, genreName.Content).transform;
+            genreName.ScrollTexts[i] = Text("Text", genreName.Scrolls[i]);
+            introduction.Scrolls[i] = (RectTransform)UI("Scroll" + i, introduction.Content).transform;
+            introduction.ScrollTextNames[i] = Text("Name", introduction.Scrolls[i]);
+            introduction.ScrollTextContents[i] = Text("Content", introduction.Scrolls[i]);
+        }
+        genreName.Scrolls[1].localPosition = genreName.IdlePos;
+        introduction.Scrolls[1].localPosition = introduction.IdlePos;
+        var gears = UI("Display_GenreGears", page).AddComponent<Display_GenreGears>();
+        gears.YellowGear = (RectTransform)UI("YellowGear", gears.transform).transform;
+        gears.BlueGear = (RectTransform)UI("BlueGear", gears.transform).transform;
+        gears.YellowIntervalAngle = 120f;
+        gears.BlueIntervalAngle = -90f;
+        gears.Duration = 0.4f;
+
+        // Last in the page, so that the displays' own OnEnable has run when the page's opening event fires.
+        var onOpen = UI("OnOpen", page).AddComponent<UnityEventLifecycle>();
+        onOpen.onEnableEvent.AddListener(() =>
+        {
+            Difficulty.Init();
+            int character = GameManager.instance.CharacterIndex;
+            tapes.Init(character);
+            cards.Init(character);
+            genreName.Init(character);
+            introduction.Init(character);
+            tapes.OriginAni();
+            cards.OriginAni();
+            genreName.OriginAni();
+            introduction.OriginAni();
+        });
+
         Btn_Characters = new Button[Genres.Length];
         for (int i = 0; i < Genres.Length; i++)
         {
             int index = i;
-            Btn_Characters[i] = Btn("Btn_" + Genres[i], page, () => Difficulty.LoadLastDifficulty(index));
+            Btn_Characters[i] = Btn("Btn_" + Genres[i], page, () =>
+            {
+                tapes.ChangeToIndex(index);
+                cards.ChangeToIndex(index);
+                genreName.ChangeToIndex(index);
+                introduction.ChangeToIndex(index);
+                gears.Rotate();
+                Difficulty.LoadLastDifficulty(index);
+            });
         }
-        Btn_ConfirmCharacter = Btn("Btn_Confirm", page, () => SceneLoader.gameObject.SetActive(true));
+        Btn_ConfirmCharacter = Btn("Btn_Confirm", page, () =>
+        {
+            SceneLoader.CharacterIndex = GameManager.instance.CharacterIndex;
+            SceneLoader.gameObject.SetActive(true);
+        });
         return PageCharacter;
     }
 

@@ -31,19 +31,29 @@ public class HostTests : GameTest
     }
 
     [Fact]
-    public void NewGame_ThroughTheCharacterPage_LoadsTheGameScene()
+    public void NewGame_ThroughTheCharacterPage_HandsTheChosenCharacterAndDifficultyToTheRunAndLoadsTheGameScene()
     {
         SceneBegin menu = BootMenu();
+        GameManager.instance.DifficultyList = new System.Collections.Generic.List<DifficultyDataClass>();
+        for (int i = 0; i < 5; i++)
+            GameManager.instance.DifficultyList.Add(new DifficultyDataClass { ID = i.ToString() });
+        var tapes = menu.PageCharacter.GetComponentsInChildren<Display_Tapes>(true)[0];
 
         menu.NewGame.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.True(menu.PageCharacter.activeSelf);
+        Assert.Equal(7, menu.Difficulty.Parent.childCount); // the five difficulties between two blank ends
+        Assert.Same(tapes.Tapes[0], tapes.NowTape);
         menu.Btn_Characters[2].onClick.Invoke();
+        menu.Difficulty.Btn_Right.onClick.Invoke();
+        Assert.Same(tapes.Tapes[2], tapes.NowTape);
         menu.Btn_ConfirmCharacter.onClick.Invoke();
         Seconds(3);
         menu.SceneLoader.Btn_NoLearn.onClick.Invoke();
         Seconds(3);
 
+        Assert.Equal(2, menu.SceneLoader.CharacterIndex);
         Assert.Equal(2, GameManager.instance.CharacterIndex);
+        Assert.Equal(2, GameManager.instance.Difficulty);
         Assert.False(SaveManager._instance.NeedLoad);
         Assert.Equal("Scene_Game", SceneManager.GetActiveScene().name);
     }
@@ -84,7 +94,6 @@ public class HostTests : GameTest
             GameManager.instance.DifficultyList.Add(new DifficultyDataClass { ID = i.ToString(), Description = "D" + i });
 
         menu.NewGame.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        menu.Difficulty.Init();
         menu.Btn_Characters[1].onClick.Invoke();
         Assert.Equal(1, GameManager.instance.Difficulty);
         for (int click = 0; click < 3; click++)
