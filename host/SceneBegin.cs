@@ -154,6 +154,14 @@ public sealed class SceneBegin
         Logo.BtnsDelay = 1.5f;
 
         SkinDisplay = UI("Page_BagSkin", canvas.transform, false).AddComponent<SkinDisplay>();
+        // The skins that the code names: the default one, unlocked, and StarNight, which a passed run unlocks
+        // (Summary_Main).
+        foreach (string skin in new[] { SkinDisplay.DefaultSkinName, "StarNight" })
+        {
+            var bagSkin = new Class_BagSkin();
+            bagSkin.Init(skin, skin, skin == SkinDisplay.DefaultSkinName ? 1 : 0, false, "", 0, "");
+            SkinDisplay.BagSkins.Add(bagSkin);
+        }
         SceneLoader = CreateSceneLoader(canvas.transform);
 
         go = UI("UI_Btn_NewGame", canvas.transform, false);

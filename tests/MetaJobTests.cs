@@ -65,6 +65,24 @@ public class MetaJobTests : GameTest
     }
 
     [Fact]
+    public void Summary_OfAPassedRunOnASlotMadeFromTheMenu_UnlocksItsSkinAndBeginEffect()
+    {
+        SceneBegin menu = Menu(beforeStart: scene => scene.BeginEffectDisplay.JsonBeginEffectData =
+            new List<Class_BeginEffect> { new Class_BeginEffect { ID = "FirstNoKPI" } }); // what the bonus file would hold
+        menu.NewGame.GetComponent<Button>().onClick.Invoke();
+        menu.Btn_ConfirmCharacter.onClick.Invoke();
+        Seconds(3);
+        string path = SaveManager._instance.ArchiveSavePath;
+        PassedRun(path);
+
+        SummaryScene(needExp: false);
+        EngineLoop.Frame(); // Start: the unlocks of a pass
+
+        Assert.Equal(1, ES3.Load<List<Class_BagSkin>>("BagSkin", path).Single(s => s.SkinName == "StarNight").UnLocked);
+        Assert.Equal(1, ES3.Load<List<Class_BeginEffect>>("BeginEffect", path).Single(e => e.ID == "FirstNoKPI").UnLocked);
+    }
+
+    [Fact]
     public void ExperienceBar_FillsWithTheScore_ReachesALevel_ShowsItsUnlocks_AndSavesTheLevel()
     {
         string path = FinishedRun();
@@ -415,7 +433,26 @@ public class MetaJobTests : GameTest
         gameManager.LoadPlayInfo();
         gameManager.BeginEffectID = "StarBag";
         Steam();
+        PassedRun(path);
+        var skin = new Class_BagSkin();
+        skin.Init("StarNight", "StarNight", 0, false, "", 0, "");
+        ES3.Save("BagSkin", new List<Class_BagSkin> { skin }, path);
+        ES3.Save("BeginEffect", new List<Class_BeginEffect> { new Class_BeginEffect { ID = "FirstNoKPI" } }, path);
 
+        LocalizationSettings.SetEntry("zh-CN", "Card", "Plant-2-Name", "Pumpkin");
+        LocalizationSettings.SetEntry("zh-CN", "Card", "Plant-9-Name", "Cauliflower");
+        LocalizationSettings.SetEntry("zh-CN", "BagSkin", "StarNight", "Starry Night");
+        LocalizationSettings.SetEntry("zh-CN", "BeginEffect", "FirstNoKPI", "No KPI in the first year");
+        LocalizationSettings.SetEntry("zh-CN", "BeginEffect", "StarBag", "Golden Bell");
+        LocalizationSettings.SetEntry("zh-CN", "Summary", "Unlock-Card", "Card: ");
+        LocalizationSettings.SetEntry("zh-CN", "Summary", "Unlock-Skin", "Skin: ");
+        LocalizationSettings.SetEntry("zh-CN", "Summary", "Unlock-BeginEffect", "Begin effect: ");
+        return path;
+    }
+
+    /// <summary>The keys that the game scene leaves in the slot's file for a run that was just passed.</summary>
+    private static void PassedRun(string path)
+    {
         ES3.Save("GameFlowManager", new Class_GameFlowManagerSave { PassedYears = 12, IsPassed = true, DerivativeNum = 40, TimeExplodeNum = 3 }, path);
         ES3.Save("ThisGameTime", 1500f, path);
         ES3.Save("Record-PassedTimes_Disaster", 2, path);
@@ -451,20 +488,6 @@ public class MetaJobTests : GameTest
             HandCards = new List<CardInfo> { new CardInfo { ID = "Plant-2" } },
             DiscardCards = new List<CardInfo> { new CardInfo { ID = "Plant-2" }, new CardInfo { ID = "Plant-3" } },
         }, path);
-        var skin = new Class_BagSkin();
-        skin.Init("StarNight", "StarNight", 0, false, "", 0, "");
-        ES3.Save("BagSkin", new List<Class_BagSkin> { skin }, path);
-        ES3.Save("BeginEffect", new List<Class_BeginEffect> { new Class_BeginEffect { ID = "FirstNoKPI" } }, path);
-
-        LocalizationSettings.SetEntry("zh-CN", "Card", "Plant-2-Name", "Pumpkin");
-        LocalizationSettings.SetEntry("zh-CN", "Card", "Plant-9-Name", "Cauliflower");
-        LocalizationSettings.SetEntry("zh-CN", "BagSkin", "StarNight", "Starry Night");
-        LocalizationSettings.SetEntry("zh-CN", "BeginEffect", "FirstNoKPI", "No KPI in the first year");
-        LocalizationSettings.SetEntry("zh-CN", "BeginEffect", "StarBag", "Golden Bell");
-        LocalizationSettings.SetEntry("zh-CN", "Summary", "Unlock-Card", "Card: ");
-        LocalizationSettings.SetEntry("zh-CN", "Summary", "Unlock-Skin", "Skin: ");
-        LocalizationSettings.SetEntry("zh-CN", "Summary", "Unlock-BeginEffect", "Begin effect: ");
-        return path;
     }
 
     /// <summary>Scene_End's summary page: six entries, the income, rank, score and unlock panels, and with needExp
