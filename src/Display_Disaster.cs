@@ -6,6 +6,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Shows this year's disaster or boss on the round display: picture, name, effect and, for a boss,
 /// which of its years is running. GameFlowManager shows it at year begin and removes it at year end.
+/// While it is on show its effect triggers run as an owned pendant's do, through a Pendant on a
+/// child object (not under the pointer, so hovering opens no pendant detail).
 /// </summary>
 public class Display_Disaster : MonoBehaviour
 {
@@ -24,6 +26,13 @@ public class Display_Disaster : MonoBehaviour
     public PendantInfo NowDisaster;
     private bool isDisplaying;
     private Tweener tweener_Scale;
+    private Pendant effect;
+
+    void Awake()
+    {
+        effect = new GameObject("Effect").AddComponent<Pendant>();
+        effect.transform.SetParent(transform, false);
+    }
 
     /// <summary>
     /// needAni pops the display in from zero scale; otherwise it is shown at once.
@@ -32,6 +41,7 @@ public class Display_Disaster : MonoBehaviour
     {
         NowDisaster = disaster;
         isDisplaying = true;
+        RunEffect(disaster);
 
         Image_Pic.sprite = ImageManager.instance.GetPictureByID(disaster.ID);
         TMP_Name.text = disaster.Name;
@@ -60,6 +70,7 @@ public class Display_Disaster : MonoBehaviour
         KillTween();
         isDisplaying = false;
         NowDisaster = null;
+        RunEffect(null);
         RoundDisplay.SetActive(false);
     }
 
@@ -73,6 +84,7 @@ public class Display_Disaster : MonoBehaviour
 
         isDisplaying = false;
         NowDisaster = null;
+        RunEffect(null);
         KillTween();
         tweener_Scale = RoundDisplay.transform.DOScale(Vector3.zero, DisappearDuration).SetEase(Ease.InSine)
             .OnComplete(() => RoundDisplay.SetActive(false));
@@ -93,6 +105,16 @@ public class Display_Disaster : MonoBehaviour
         {
             HideRoundDisplay();
         }
+    }
+
+    /// <summary>
+    /// Binds the effect pendant as PendantManager binds an owned one and registers its triggers
+    /// (Pendant.Start clears the previous ones first); null only removes them.
+    /// </summary>
+    private void RunEffect(PendantInfo disaster)
+    {
+        effect.thisPendantInfo = disaster;
+        effect.Start();
     }
 
     private void KillTween()
