@@ -431,7 +431,7 @@ public class BagManager : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
         }
         CardInfo card = TakeOutCard(cards[index]);
 
-        // 下次抽牌的条件和峰值按次数消耗
+        // 下次抽牌的条件、峰值和抽牌buff按次数消耗
         if (!isAutoDerivative && BuffManager.instance != null)
         {
             if (BuffManager.instance.NextDrawCondition.Item2 > 0)
@@ -441,6 +441,10 @@ public class BagManager : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
             if (BuffManager.instance.NextDrawPeak.Item3 > 0)
             {
                 BuffManager.instance.SubstractDrawPeak();
+            }
+            if (BuffManager.instance.DrawBuffs.Count > 0)
+            {
+                BuffManager.instance.SubstractDrawCount();
             }
         }
 

@@ -288,18 +288,23 @@ public class BuffManager : MonoBehaviour
         UpdateView();
     }
 
+    /// <summary>
+    /// Applied at once, as AddBuffThisRound is; the effect lasts until its draws are counted down.
+    /// </summary>
     public void AddBuffWithDrawCount(BuffInfo buff, int drawCount)
     {
         // Drops any draw buff with the same valueName, so a new count replaces the old one instead
-        // of stacking.
+        // of stacking; the dropped buff's effect is reverted.
         for (int i = DrawBuffs.Count - 1; i >= 0; i--)
         {
             if (DrawBuffs[i].Item1.BuffString.valueName == buff.BuffString.valueName)
             {
+                RevertDrawBuff(DrawBuffs[i].Item1);
                 DrawBuffs.RemoveAt(i);
             }
         }
         DrawBuffs.Add((buff, drawCount));
+        ChangeBuffEffect(buff.BuffString.condition, buff.BuffString.valueName, buff.BuffString.goalValue, true, buff.BuffString.rangeString);
         UpdateView();
     }
 
@@ -312,10 +317,22 @@ public class BuffManager : MonoBehaviour
             DrawBuffs[i] = (DrawBuffs[i].Item1, DrawBuffs[i].Item2 - 1);
             if (DrawBuffs[i].Item2 == 0)
             {
+                RevertDrawBuff(DrawBuffs[i].Item1);
                 DrawBuffs.RemoveAt(i);
             }
         }
         UpdateView();
+    }
+
+    /// <summary>
+    /// Reverted as RoundEndSettle reverts an expiring round buff.
+    /// </summary>
+    private void RevertDrawBuff(BuffInfo buff)
+    {
+        if (buff.IsChangeVal && buff.BuffString.valueName != "TempTimeLabelLimit")
+        {
+            ChangeBuffEffect(buff.BuffString.condition, buff.BuffString.valueName, buff.BuffString.goalValue, false, buff.BuffString.rangeString);
+        }
     }
 
     public void AddNextDrawCondition(string condition, int num)

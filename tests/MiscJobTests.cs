@@ -12,8 +12,8 @@ using Xunit;
 
 /// <summary>
 /// The smaller jobs of a run, each from its entry point: a box opened at a chest node (W1), a pendant's effect
-/// running while it is owned and its save and load (W4), a buff's lifetime in rounds (W5), the tutorial's first
-/// steps (U1), a developer tool's button and a hand card quick-sold (C5).
+/// running while it is owned and its save and load (W4), a buff's lifetime in rounds and in draws (W5), the
+/// tutorial's first steps (U1), a developer tool's button and a hand card quick-sold (C5).
 /// </summary>
 public class MiscJobTests : GameTest
 {
@@ -150,6 +150,30 @@ public class MiscJobTests : GameTest
         Assert.Empty(BuffManager.instance.RoundBuffs);
         Assert.False(line.gameObject.activeSelf);
         Assert.Equal(3, flow.PassedRounds);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void DrawBuff_AddedForTwoDraws_TakesHoldAtOnce_AndIsUndoneByTheSecondDraw()
+    {
+        GameFlowManager flow = Scene("Spell-Rain", "Spell-Sun", "Spell-Wind");
+        TextMeshProUGUI line = BuffManager.instance.BuffDisplayHandler.TMP_Lines[0];
+        EngineLoop.Frame();
+
+        // A played card's effect: two more time labels for the next two draws.
+        EffectHandle.ExecuteResult("AddBuffWithDrawCount(Global,None,TimeLabelLimit,2;2)", "[Play]Card", out _);
+        Assert.Equal(5, flow.TimeLabelLimit);
+        Assert.EndsWith("TimeLabelLimit 2 (2)", line.text);
+
+        BagManager.Instance.DrawCard(false, ""); // the bag clicked
+        Assert.Equal(5, flow.TimeLabelLimit);
+        Assert.EndsWith("TimeLabelLimit 2 (1)", line.text);
+
+        BagManager.Instance.DrawCard(false, "");
+        Assert.Equal(3, flow.TimeLabelLimit);
+        Assert.Empty(BuffManager.instance.DrawBuffs);
+        Assert.False(line.gameObject.activeSelf);
+        Assert.Equal(2, CardManager.Instance.HandCards.Count);
         Assert.Empty(Exceptions);
     }
 
