@@ -9,8 +9,8 @@ using Xunit;
 
 /// <summary>
 /// The display parts the jobs rest on, each through the game's own caller: the lottery card scratched off and paid
-/// out, the year's disaster shown, its effect run each round and removed, a plot email typed to its end, the gallery
-/// sorting its cells and the loading screen picking the run's bag skin.
+/// out, the year's disaster shown and removed, a plot email typed to its end, the gallery sorting its cells and the
+/// loading screen picking the run's bag skin.
 /// </summary>
 public class ComponentTests : GameTest
 {
@@ -78,29 +78,6 @@ public class ComponentTests : GameTest
         Assert.False(display.RoundDisplay.activeSelf);
         Assert.Null(display.NowDisaster);
         Assert.False(flow.DisasterHandler());
-    }
-
-    [Fact]
-    public void DisasterYear_RunsTheDisastersEffectAtEachRoundBegin_UntilTheYearEnds()
-    {
-        Add<AddressableAssetManager>();
-        GameScene.Pictures();
-        GameScene.Data();
-        var flow = GameScene.GameFlow();
-        GameScene.Hand();
-        EngineLoop.Frame();
-        flow.Money = 20;
-
-        flow.SetDisaster(GameScene.Pendant("Locusts", "RoundBegin<Global,Money,-7>", "Disaster")); // the map's disaster node
-        flow.DisasterHandler(); // the year begins
-        flow.TriggerRoundBegin(true);
-        flow.TriggerRoundBegin(false);
-        Assert.Equal(6, flow.Money);
-
-        flow.HandleConclusionAndDisaster(); // the year ends
-        flow.TriggerRoundBegin(true);
-        Assert.Equal(6, flow.Money);
-        Assert.Empty(Exceptions);
     }
 
     [Fact]

@@ -12,8 +12,9 @@ using Xunit;
 
 /// <summary>
 /// The smaller jobs of a run, each from its entry point: a box opened at a chest node (W1), a pendant's effect
-/// running while it is owned and its save and load (W4), a buff's lifetime in rounds and in draws (W5), the
-/// tutorial's first steps (U1), a developer tool's button and a hand card quick-sold (C5).
+/// running while it is owned and its save and load, and a disaster's while it is shown (W4), a buff's lifetime in
+/// rounds and in draws (W5), the tutorial's first steps (U1), a developer tool's button and a hand card quick-sold
+/// (C5).
 /// </summary>
 public class MiscJobTests : GameTest
 {
@@ -115,6 +116,25 @@ public class MiscJobTests : GameTest
         Assert.True(DataManager.instance.GetPendantInfoByID("P-Coin").HaveGain);
         flow.TriggerRoundBegin(false);
         Assert.Equal(5, flow.Money);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void DisasterYear_RunsTheDisastersEffectAtEachRoundBegin_UntilTheYearEnds()
+    {
+        GameFlowManager flow = Scene();
+        EngineLoop.Frame();
+        flow.Money = 20;
+
+        flow.SetDisaster(GameScene.Pendant("Locusts", "RoundBegin<Global,Money,-7>", "Disaster")); // the map's disaster node
+        flow.DisasterHandler(); // the year begins
+        flow.TriggerRoundBegin(true);
+        flow.TriggerRoundBegin(false);
+        Assert.Equal(6, flow.Money);
+
+        flow.HandleConclusionAndDisaster(); // the year ends
+        flow.TriggerRoundBegin(true);
+        Assert.Equal(6, flow.Money);
         Assert.Empty(Exceptions);
     }
 
