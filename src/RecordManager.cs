@@ -230,6 +230,8 @@ public class RecordManager : MonoBehaviour
     public void AppendLine(string text)
     {
         string time = DateTime.Now.ToString("HH:mm:ss");
+        sb.AppendLine($"[{time}] {text}");
+        TMP_Log.text = sb.ToString();
     }
 
     public void OnYearBegin(YearBegin evt)

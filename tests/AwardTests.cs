@@ -201,7 +201,7 @@ public class AwardTests : GameTest
         flow.PassedYears = 1;
         GameScene.Map();
         Add<Disp_DeckPage>();
-        Add<RecordManager>();
+        GameScene.Records();
         return flow;
     }
 

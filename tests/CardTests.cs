@@ -11,7 +11,8 @@ using Xunit;
 /// The run's card jobs through CardManager and BagManager as the game scene joins them: drawing from the bag into the
 /// hand, playing a spell (dragged, or with the play-all button to each pile it goes to), placing an item on a land, the
 /// round's end and the year's start moving the piles, deleting an origin card, saving and loading the piles, the
-/// empty bag, the deck page with a pick of cards for an effect, and the details shown on hover.
+/// empty bag, the deck page with a pick of cards for an effect, the details shown on hover, and the in-run log of a
+/// round.
 /// </summary>
 public class CardTests : GameTest
 {
@@ -48,7 +49,7 @@ public class CardTests : GameTest
     {
         Scene("Spell-Gold");
         GameScene.Buffs();
-        Make<RecordManager>();
+        GameScene.Records();
         Make<LandManager>();
         var played = new List<CardInfo>();
         EventManager.AddListener<PlayCard>(e => played.Add(e.Card));
@@ -82,7 +83,7 @@ public class CardTests : GameTest
     {
         Scene("Spell-Gold", "Spell-Back", "Spell-Burn");
         GameScene.Buffs();
-        Make<RecordManager>();
+        GameScene.Records();
         Make<InputManager>(i => i.BlackBG = Hidden("BlackBG"));
         var allPlay = Make<UI_Bag_AllPlay>(a => a.animator = Add<Animator>());
         EngineLoop.Frame();
@@ -108,7 +109,7 @@ public class CardTests : GameTest
     public void ItemCard_UsedOnAnEmptyLand_IsPlacedThereAndLeavesTheHand()
     {
         Scene("Item-Cow");
-        Make<RecordManager>();
+        GameScene.Records();
         GameScene.Lands();
         var placedAt = new List<Vector2Int>();
         EventManager.AddListener<PlaceItem>(e => placedAt.Add(e.Coordinate));
@@ -158,6 +159,35 @@ public class CardTests : GameTest
         Assert.True(yearEnded);
         Assert.Equal(4, GameFlowManager.instance.PassedRounds);
         Assert.All(handCards, card => Assert.False(card.gameObject.activeSelf));
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void InRunLog_AfterARoundWithACardPlayed_ShowsItsLinesInOrder_EachWithItsTime()
+    {
+        LocalizationSettings.SetEntry("zh-CN", "Card", "Spell-Gold-Name", "Gold coin");
+        LocalizationSettings.SetEntry("zh-CN", "Log", "LocalStr_CardPlay", "Played {cardName}");
+        LocalizationSettings.SetEntry("zh-CN", "Log", "LocalStr_MoneyAdd", "{reason} +{num}");
+        LocalizationSettings.SetEntry("zh-CN", "Log", "LocalStr_RoundEnd", "Round ends");
+        LocalizationSettings.SetEntry("zh-CN", "Log", "LocalStr_RoundBegin", "Round begins");
+        Scene("Spell-Gold");
+        GameScene.Buffs();
+        RecordManager record = GameScene.Records();
+        UI_Btn_EndThisRound endRound = EndRoundButton();
+        var allPlay = Make<UI_Bag_AllPlay>(a => a.animator = Add<Animator>());
+        EngineLoop.Frame();
+        BagManager.Instance.OnPointerClick(null);
+        Seconds(0.5f);
+
+        allPlay.OnClick();
+        Seconds(2f);
+        endRound.OnClick(); // the round ends and the next begins
+        Seconds(1f);
+
+        string log = record.TMP_Log.text;
+        Assert.Matches(@"^(\[\d\d:\d\d:\d\d\] .+\r?\n){4}$", log);
+        Assert.Equal(new[] { "Played Gold coin", "Gold coin +5", "Round ends", "Round begins" },
+            log.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Substring(11)));
         Assert.Empty(Exceptions);
     }
 
@@ -324,7 +354,7 @@ public class CardTests : GameTest
         LocalizationSettings.SetEntry("zh-CN", "Card", "Item-Cow-EffectDescription", "Grazes by the Thorn hedge.");
         LocalizationSettings.SetEntry("zh-CN", "Pendant", "P-Rose-EffectDescription", "A Thorn for the bar.");
         Scene("Item-Cow");
-        Make<RecordManager>();
+        GameScene.Records();
         GameScene.Lands();
         PendantManager pendants = GameScene.PendantBar();
         Disp_Pendant_DetailPage detail = pendants.DetailPage;

@@ -246,6 +246,14 @@ internal static class GameScene
         return flow;
     }
 
+    /// <summary>RecordManager with the in-run log's text and its log lines, as the scene holds them.</summary>
+    public static RecordManager Records() => Make<RecordManager>(r =>
+    {
+        r.TMP_Log = Add<TextMeshProUGUI>("TMP_Log");
+        foreach (var field in typeof(RecordManager).GetFields().Where(f => f.FieldType == typeof(LocalizedString)))
+            field.SetValue(r, new LocalizedString("Log", field.Name));
+    });
+
     public static Display_FloatText FloatText() => Make<Display_FloatText>("FloatText", t =>
     {
         t.gameObject.AddComponent<RectTransform>();

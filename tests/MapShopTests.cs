@@ -261,7 +261,7 @@ public class MapShopTests : GameTest
         GameScene.Save();
         GameScene.Game();
         Add<AddressableAssetManager>();
-        Add<RecordManager>();
+        GameScene.Records();
         GameScene.Pictures();
         data = GameScene.Data(d =>
             {

@@ -362,7 +362,7 @@ public class MetaJobTests : GameTest
         const string path = "Archive1.rc";
         ES3.Save("Info", new ArchiveInfo { Name = "Farm" }, path);
         Add<SaveManager>().NowChosenArchiveIndex = 1;
-        RecordManager record = Records();
+        RecordManager record = GameScene.Records();
         EngineLoop.Frame();
         record.TotalIncome += 1200; // the year-end conclusion, a boss passed, card and pendant income, a card met
         record.TotalKPI += 800;
@@ -381,7 +381,7 @@ public class MetaJobTests : GameTest
 
         Restart(); // the game is closed, and the run continued later
         Add<SaveManager>().NowChosenArchiveIndex = 1;
-        RecordManager resumed = Records();
+        RecordManager resumed = GameScene.Records();
         Assert.Contains("Plant-1", resumed.EnconteredCardAndPendantID);
         EngineLoop.Frame();
         GameLoad load = Events.GameLoad;
@@ -663,16 +663,6 @@ public class MetaJobTests : GameTest
         player.eventReference = EventReference.Find(eventPath);
         player.gameObject.SetActive(true);
         return player;
-    }
-
-    /// <summary>The game scene's RecordManager with its log lines set, as the scene holds it.</summary>
-    private static RecordManager Records()
-    {
-        var record = Inactive<RecordManager>("RecordManager");
-        foreach (FieldInfo field in typeof(RecordManager).GetFields().Where(f => f.FieldType == typeof(LocalizedString)))
-            field.SetValue(record, new LocalizedString("Log", field.Name));
-        record.gameObject.SetActive(true);
-        return record;
     }
 
     private static TextMeshProUGUI Line(string text)

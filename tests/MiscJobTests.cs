@@ -313,7 +313,7 @@ public class MiscJobTests : GameTest
         GameScene.Game();
         Add<AddressableAssetManager>();
         Add<AchivementManager>();
-        Make<RecordManager>();
+        GameScene.Records();
         GameScene.Pictures();
         Data(originDeck);
         GameFlowManager flow = GameScene.GameFlow();

@@ -359,7 +359,7 @@ public class RoundLandTests : GameTest
         GameScene.Save();
         GameScene.Game();
         Add<AddressableAssetManager>();
-        Add<RecordManager>();
+        GameScene.Records();
         Add<AchivementManager>();
         GameScene.Pictures();
         Make<Message>(m =>

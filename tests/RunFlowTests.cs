@@ -351,7 +351,7 @@ public class RunFlowTests : GameTest
     void SceneGame()
     {
         GameScene.Pictures();
-        Add<RecordManager>();
+        GameScene.Records();
         // The tables the loaders would fill: the stage KPIs (the third stage's tenth year starts endless mode's KPI),
         // the bosses of each stage and a disaster of the first and of the second stage.
         DataManager data = GameScene.Data(d => d.KPI = new KPIData
