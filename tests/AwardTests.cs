@@ -202,7 +202,7 @@ public class AwardTests : GameTest
         GameScene.Map();
         Add<CardManager>();
         Add<Disp_DeckPage>();
-        Add<RecordManager>();
+        GameScene.Records();
         return flow;
     }
 

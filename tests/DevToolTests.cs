@@ -242,7 +242,7 @@ public class DevToolTests : GameTest
         GameScene.Save();
         GameScene.Game();
         Add<AddressableAssetManager>();
-        Make<RecordManager>();
+        GameScene.Records();
         GameScene.Pictures();
         foreach (var (id, name) in new[] { ("Item-Flower", "Flower"), ("Spell-Rain", "Rain"), ("Spell-Sun", "Sun") })
             LocalizationSettings.SetEntry("zh-CN", "Card", id + "-Name", name);
