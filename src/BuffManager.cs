@@ -190,12 +190,7 @@ public class BuffManager : MonoBehaviour
                 RoundBuffs[i] = (RoundBuffs[i].Item1, RoundBuffs[i].Item2 - 1, RoundBuffs[i].Item3);
                 if (RoundBuffs[i].Item2 == 0)
                 {
-                    // Only IsChangeVal buffs are reverted on expiry. A TempTimeLabelLimit change
-                    // is dropped without undoing it here.
-                    if (RoundBuffs[i].Item1.IsChangeVal && RoundBuffs[i].Item1.BuffString.valueName != "TempTimeLabelLimit")
-                    {
-                        ChangeBuffEffect(RoundBuffs[i].Item1.BuffString.condition, RoundBuffs[i].Item1.BuffString.valueName, RoundBuffs[i].Item1.BuffString.goalValue, false, RoundBuffs[i].Item1.BuffString.rangeString);
-                    }
+                    RevertExpiredBuff(RoundBuffs[i].Item1);
                     RoundBuffs.RemoveAt(i);
                 }
             }
@@ -299,7 +294,7 @@ public class BuffManager : MonoBehaviour
         {
             if (DrawBuffs[i].Item1.BuffString.valueName == buff.BuffString.valueName)
             {
-                RevertDrawBuff(DrawBuffs[i].Item1);
+                RevertExpiredBuff(DrawBuffs[i].Item1);
                 DrawBuffs.RemoveAt(i);
             }
         }
@@ -317,7 +312,7 @@ public class BuffManager : MonoBehaviour
             DrawBuffs[i] = (DrawBuffs[i].Item1, DrawBuffs[i].Item2 - 1);
             if (DrawBuffs[i].Item2 == 0)
             {
-                RevertDrawBuff(DrawBuffs[i].Item1);
+                RevertExpiredBuff(DrawBuffs[i].Item1);
                 DrawBuffs.RemoveAt(i);
             }
         }
@@ -325,9 +320,10 @@ public class BuffManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Reverted as RoundEndSettle reverts an expiring round buff.
+    /// Undoes an expiring round or draw buff. Only IsChangeVal buffs are reverted on expiry. A
+    /// TempTimeLabelLimit change is dropped without undoing it here.
     /// </summary>
-    private void RevertDrawBuff(BuffInfo buff)
+    private void RevertExpiredBuff(BuffInfo buff)
     {
         if (buff.IsChangeVal && buff.BuffString.valueName != "TempTimeLabelLimit")
         {
