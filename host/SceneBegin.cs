@@ -302,9 +302,9 @@ public sealed class SceneBegin
     }
 
     // Page_Character: the first commit's displays of the page, joined as the scene's events would join them (its
-    // controller is not in the first commit). When the page opens, the picker is built and every display is set to
-    // the current character and slides in; a character button moves every display to that character and tells the
-    // picker; the confirm hands the character to the loading screen and opens it.
+    // controller is not in the first commit). When the page opens, the picker is built and told the current
+    // character, and every display is set to that character and slides in; a character button moves every display
+    // to that character and tells the picker; the confirm hands the character to the loading screen and opens it.
     GameObject CreatePageCharacter(Transform canvas, Transform prefabs)
     {
         PageCharacter = UI("Page_Character", canvas, false);
@@ -318,6 +318,7 @@ public sealed class SceneBegin
         Difficulty.Parent = UI("Scrolls", go.transform).transform;
         Difficulty.Parent_Expain = UI("Explains", go.transform).transform;
         Difficulty.Offset = 155f; // the step that Move and the bounce use
+        Difficulty.BeginPos = new Vector2(-155f, 0); // the blank end, so that entry NowIndex is at the centre
         Difficulty.ExpainOffset = 800f;
         Difficulty.TMP_Explain = Text("TMP_Explain", go.transform);
         Difficulty.SFX_Move = go.AddComponent<StudioEventEmitter>();
@@ -337,6 +338,7 @@ public sealed class SceneBegin
             tapes.Tapes[i] = UI("Tape_" + Genres[i], go.transform).AddComponent<Genre_Tape>();
             tapes.Tapes[i].InPos = Vector2.zero;
             tapes.Tapes[i].OutPos = new Vector2(0, -800);
+            ((RectTransform)tapes.Tapes[i].transform).anchoredPosition = tapes.Tapes[i].OutPos;
         }
         tapes.NowTape = tapes.Tapes[0];
         tapes.Delay = 0.3f;
@@ -395,6 +397,7 @@ public sealed class SceneBegin
         {
             Difficulty.Init();
             int character = GameManager.instance.CharacterIndex;
+            if (GameManager.instance.NeedUnlockProcess) Difficulty.LoadLastDifficulty(character); // Init does not
             tapes.Init(character);
             cards.Init(character);
             genreName.Init(character);

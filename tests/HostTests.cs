@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -39,15 +40,23 @@ public class HostTests : GameTest
             GameManager.instance.DifficultyList.Add(new DifficultyDataClass { ID = i.ToString() });
         var tapes = menu.PageCharacter.GetComponentsInChildren<Display_Tapes>(true)[0];
 
+        System.Action<Genre_Tape> tapesUp = up => Assert.All(tapes.Tapes, tape =>
+            Assert.Equal(tape == up ? tape.InPos : tape.OutPos, ((RectTransform)tape.transform).anchoredPosition));
+
         menu.NewGame.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.True(menu.PageCharacter.activeSelf);
         Assert.Equal(7, menu.Difficulty.Parent.childCount); // the five difficulties between two blank ends
         Assert.Same(tapes.Tapes[0], tapes.NowTape);
+        tapesUp(null); // all below; the current one slides up from there
         menu.Btn_Characters[2].onClick.Invoke();
         menu.Difficulty.Btn_Right.onClick.Invoke();
         Assert.Same(tapes.Tapes[2], tapes.NowTape);
         menu.Btn_ConfirmCharacter.onClick.Invoke();
         Seconds(3);
+        tapesUp(tapes.Tapes[2]);
+        Transform strip = menu.Difficulty.Parent; // the centre scroll shows the centre explanation's ID ("2.")
+        Assert.Contains(strip.Cast<Transform>(),
+            s => s.localPosition.x == -strip.localPosition.x && s.GetComponent<Difficulty_Scroll>().Text.text == "2");
         menu.SceneLoader.Btn_NoLearn.onClick.Invoke();
         Seconds(3);
 
@@ -92,8 +101,10 @@ public class HostTests : GameTest
         GameManager.instance.DifficultyList = new System.Collections.Generic.List<DifficultyDataClass>();
         for (int i = 0; i < 5; i++)
             GameManager.instance.DifficultyList.Add(new DifficultyDataClass { ID = i.ToString(), Description = "D" + i });
+        GameManager.instance.CharacterIndex = 1; // the character the page opens on
 
         menu.NewGame.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal(1, menu.Difficulty.nowCharacterIndex);
         menu.Btn_Characters[1].onClick.Invoke();
         Assert.Equal(1, GameManager.instance.Difficulty);
         for (int click = 0; click < 3; click++)
