@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Common;
 using Manager;
 using TMPro;
 using UnityEngine;
@@ -11,7 +12,8 @@ using Xunit;
 /// <summary>
 /// The developer tools (the Test_* scripts) whose buttons, click handlers and listeners do work of their own, each
 /// through its own class in the scene that it reads, the data handed in memory: the effect analyser, the condition
-/// checker, the random buttons, the card and pendant draws, the part loader, the game output and the text pages.
+/// checker, the random buttons, the card and pendant draws, the part loader, the game output, the text pages, the
+/// screen tools and the text editor.
 /// </summary>
 public class DevToolTests : GameTest
 {
@@ -50,7 +52,7 @@ public class DevToolTests : GameTest
     }
 
     [Fact]
-    public void MouseTest_PeekButton_LogsTheNumberTheRandomButtonDrawsNext()
+    public void MouseTest_PeekButton_LogsTheNumberTheRandomButtonDrawsNext_AndTheCsvButtonWritesTheSeededDraws()
     {
         var tool = Add<Test_MouseTest>();
 
@@ -59,6 +61,62 @@ public class DevToolTests : GameTest
         tool.TestRandom();
 
         Assert.Single(Logged.Select(l => l.Text).Distinct());
+
+        int next = CommonFunc.PeekRandomInt(0, 100);
+        Test_MouseTest.Test(); // its CSV button: a hundred seeded draws
+        string[] rows = File.ReadAllLines("RandomNumbers.csv");
+        File.Delete("RandomNumbers.csv");
+        Assert.Equal(new[] { "Index,Random Number", "1," + next }, rows.Take(2));
+        Assert.Equal("100,", rows[100][..4]);
+    }
+
+    [Fact]
+    public void ResolutionAndFullscreen_ListTheDisplaysModes_AndSetTheModeAndSize()
+    {
+        var keys = Make<Test_Resolution>(t => t.TMP = Add<TextMeshProUGUI>());
+        void Press(KeyCode key) { Input.SetKey(key, true); EngineLoop.Frame(); Input.SetKey(key, false); }
+        Press(KeyCode.S);
+        Assert.Equal("当前可用分辨率列表如下：\nx1920y1080\n", keys.TMP.text);
+        Press(KeyCode.D);
+        Assert.Equal(FullScreenMode.ExclusiveFullScreen, Screen.fullScreenMode);
+        Press(KeyCode.Q);
+        Press(KeyCode.A);
+        Assert.Equal("当前分辨率:2560-1440", keys.TMP.text);
+
+        var menu = Make<Test_UI_Fullscreen>(m => m.DropDown_Resolution = Add<TMP_Dropdown>());
+        EngineLoop.Frame(); // Start fills the dropdown
+        Assert.Equal("1920 x 1080 @ 60Hz", Assert.Single(menu.DropDown_Resolution.options).text);
+        menu.SetResolution(0);
+        Assert.Equal((1920, 1080, 60), (Screen.width, Screen.height, Application.targetFrameRate));
+        menu.ChangeFullScreen(2);
+        Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void TextEditor_BoldAndColourButtonsWrapOrUnwrapTheSelection_InTheSlidersColour()
+    {
+        var editor = Make<TextEditor>(e =>
+        {
+            (e.tmpText, e.inputField, e.colorPreview) = (Add<TextMeshProUGUI>(), Add<TMP_InputField>(), Add<Image>());
+            (e.boldButton, e.colorButton) = (Add<Button>(), Add<Button>());
+            (e.redSlider, e.greenSlider, e.blueSlider) = (Add<Slider>(), Add<Slider>(), Add<Slider>());
+        });
+        EngineLoop.Frame();
+        editor.redSlider.value = 1;
+        Assert.Equal(Color.red, editor.colorPreview.color);
+        editor.inputField.text = "Grow corn";
+        string Click(Button button, int anchor, int focus)
+        {
+            (editor.inputField.selectionStringAnchorPosition, editor.inputField.selectionStringFocusPosition) = (anchor, focus);
+            button.onClick.Invoke();
+            return editor.tmpText.text;
+        }
+
+        Assert.Equal("Grow <b>corn</b>", Click(editor.boldButton, 9, 5));
+        Assert.Equal("Grow corn", Click(editor.boldButton, 5, 16));
+        Assert.Equal("<color=#FF0000>Grow</color> corn", Click(editor.colorButton, 0, 4));
+        Assert.Equal("Grow corn", Click(editor.colorButton, 0, 27));
     }
 
     [Fact]
