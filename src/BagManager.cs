@@ -431,7 +431,7 @@ public class BagManager : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
         }
         CardInfo card = TakeOutCard(cards[index]);
 
-        // 下次抽牌的条件、峰值和抽牌buff按次数消耗
+        // 下次抽牌的条件和峰值按次数消耗
         if (!isAutoDerivative && BuffManager.instance != null)
         {
             if (BuffManager.instance.NextDrawCondition.Item2 > 0)
@@ -441,10 +441,6 @@ public class BagManager : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
             if (BuffManager.instance.NextDrawPeak.Item3 > 0)
             {
                 BuffManager.instance.SubstractDrawPeak();
-            }
-            if (BuffManager.instance.DrawBuffs.Count > 0)
-            {
-                BuffManager.instance.SubstractDrawCount();
             }
         }
 
@@ -472,6 +468,12 @@ public class BagManager : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
             timeEvt.Source = card.Name;
             timeEvt.ChangeValue = card.TimeLabel;
             EventManager.Broadcast(timeEvt);
+        }
+
+        // 抽牌buff在这次抽牌的广播之后按次数消耗，每次抽牌都在buff之下
+        if (!isAutoDerivative && BuffManager.instance != null && BuffManager.instance.DrawBuffs.Count > 0)
+        {
+            BuffManager.instance.SubstractDrawCount();
         }
 
         SetUpdateViewDirty();

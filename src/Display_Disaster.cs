@@ -30,8 +30,11 @@ public class Display_Disaster : MonoBehaviour
 
     void Awake()
     {
-        effect = new GameObject("Effect").AddComponent<Pendant>();
+        var go = new GameObject("Effect");
+        go.SetActive(false); // the Pendant and its Listener_GlobalValue both on it before their Awake, as on a prefab
+        effect = go.AddComponent<Pendant>();
         effect.transform.SetParent(transform, false);
+        go.SetActive(true);
     }
 
     /// <summary>

@@ -129,16 +129,18 @@ public class SellManager : MonoBehaviour
             + cardsInBag.Where(c => c.Category == "Derivative").Select(c => c.Name).Distinct().Count();
         // Bag cards come first and discard cards follow. BagCount, the number of rows built from
         // the bag (a derivative's copies share one), marks the boundary between the two.
+        int bagCardNum = cardsInBag.Count;
         cardsInBag.AddRange(CardManager.Instance.DiscardCards);
         int validaIndex = 0;
         for (int i = 0; i < cardsInBag.Count; i++)
         {
             Sell_Card bagCard;
-            if (cardsInBag[i].Category == "Derivative")
+            if (i < bagCardNum && cardsInBag[i].Category == "Derivative")
             {
-                // Derivatives with the same name merge into the first Sell_Card as a count.
-                // validaIndex only advances for created cards, so it matches the card's position
-                // in BagCards.
+                // The bag's derivatives with the same name merge into the first Sell_Card as a
+                // count; a discarded card is its own row, so discard row r is DiscardCards[r -
+                // BagCount]. validaIndex only advances for created cards, so it matches the
+                // card's position in BagCards.
                 Sell_Card _bagCard = BagCards.FirstOrDefault(b => b.Card.Name == cardsInBag[i].Name);
                 if (_bagCard != null)
                 {

@@ -122,7 +122,7 @@ public class Summary_Unlock : MonoBehaviour
         {
             if (AllUnlockUnits[i].unlockType == UnlockType.Card || AllUnlockUnits[i].unlockType == UnlockType.Pendant)
             {
-                Destroy(AllUnlockUnits[i].gameObject);
+                Destroy(AllUnlockUnits[i]);
                 AllUnlockUnits.RemoveAt(i);
             }
         }

@@ -272,17 +272,17 @@ public class MapShopTests : GameTest
         data._cardCollection.Cards.Add(seedling);
         seedling.Init();
         BagManager.Instance.AddCard(seedling, 3);
-        CardManager.Instance.DiscardCards.Add(data.GetCardByID("Spell-2"));
+        CardManager.Instance.DiscardCards.AddRange(new[] { seedling, data.GetCardByID("Spell-2") });
 
         shop.OpenSellPage();
         Seconds(0.5f);
         SellManager sell = SellManager.instance;
-        Assert.Equal(new[] { "Derivative-1", "Spell-2" }, sell.BagCards.Select(c => c.Card.ID));
-        sell.BagCards[1].OnPointerClick(null);
+        Assert.Equal(new[] { "Derivative-1", "Derivative-1", "Spell-2" }, sell.BagCards.Select(c => c.Card.ID));
+        sell.BagCards[2].OnPointerClick(null);
         sell.SellCard();
 
         Assert.Equal(13, flow.Money);
-        Assert.Empty(CardManager.Instance.DiscardCards);
+        Assert.Equal(new[] { seedling }, CardManager.Instance.DiscardCards);
         Assert.Equal(3, BagManager.Instance.DerivativeNum);
         Assert.Empty(Exceptions);
     }

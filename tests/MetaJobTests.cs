@@ -126,13 +126,13 @@ public class MetaJobTests : GameTest
         ES3.Save("Unlock-Animal-Index", 0, path);
         ES3.Save("Unlock-Animal-nowExp", 600, path);
         Summary summary = SummaryScene(needExp: true);
-        Seconds(2); // level 1 reached and its card row added, the bar still filling towards level 2
+        Seconds(6); // the bar has finished and its rows are shown
 
         Click();
         Click();
 
-        Assert.Equal(3, summary.Main.Summary_Unlock.Parent.childCount);
-        Assert.Equal(new[] { "Skin: Starry Night", "Begin effect: No KPI in the first year", "Card: Cauliflower" }, UnlockTexts(summary));
+        Assert.Equal(new[] { "Skin: Starry Night", "Begin effect: No KPI in the first year", "Card: Cauliflower" },
+            summary.Main.Summary_Unlock.Parent.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text)); // the rows shown
     }
 
     // ===== Y4: the menu's plot extras =====

@@ -126,7 +126,7 @@ public class MiscJobTests : GameTest
         EngineLoop.Frame();
         flow.Money = 20;
 
-        flow.SetDisaster(GameScene.Pendant("Locusts", "RoundBegin<Global,Money,-7>", "Disaster")); // the map's disaster node
+        flow.SetDisaster(GameScene.Pendant("Locusts", "RoundBegin<Global,Money,-7>#Watch(Type,Animal)<Global,Money,-3>", "Disaster")); // the map's disaster node
         flow.DisasterHandler(); // the year begins
         flow.TriggerRoundBegin(true);
         flow.TriggerRoundBegin(false);
@@ -176,7 +176,7 @@ public class MiscJobTests : GameTest
     [Fact]
     public void DrawBuff_AddedForTwoDraws_TakesHoldAtOnce_AndIsUndoneByTheSecondDraw()
     {
-        GameFlowManager flow = Scene("Spell-Rain", "Spell-Sun", "Spell-Wind");
+        GameFlowManager flow = Scene("Item-Flower", "Item-Flower");
         TextMeshProUGUI line = BuffManager.instance.BuffDisplayHandler.TMP_Lines[0];
         EngineLoop.Frame();
 
@@ -189,7 +189,8 @@ public class MiscJobTests : GameTest
         Assert.Equal(5, flow.TimeLabelLimit);
         Assert.EndsWith("TimeLabelLimit 2 (1)", line.text);
 
-        BagManager.Instance.DrawCard(false, "");
+        BagManager.Instance.DrawCard(false, ""); // its 4 time labels land under the buff's limit of 5
+        Assert.True(BagManager.Instance._canDraw);
         Assert.Equal(3, flow.TimeLabelLimit);
         Assert.Empty(BuffManager.instance.DrawBuffs);
         Assert.False(line.gameObject.activeSelf);
