@@ -90,9 +90,11 @@ public class ArchivePage : MonoBehaviour
         // ===================读档===================
         else
         {
-            // The stored index is 1-based, so the lookups below use index - 1; this assumes the
-            // chosen slot still loaded.
+            // The stored index is 1-based, so the lookups below use index - 1; if the chosen
+            // slot is empty, the first slot with data is used instead.
             SaveManager._instance.NowChosenArchiveIndex = ES3.Load<int>("ArchiveIndex", SaveManager._instance.GameSaveStr);
+            if (!Archives[SaveManager._instance.NowChosenArchiveIndex - 1].hasInfo)
+                SaveManager._instance.NowChosenArchiveIndex = Archives.FindIndex(a => a.hasInfo) + 1;
             SaveManager._instance.InitLoadTimes();
             GameManager.instance.LoadPlayInfo();
             this.SettingPage.OriginSet();

@@ -145,6 +145,23 @@ public class SaveSlotTests : GameTest
     }
 
     [Fact]
+    public void TheChosenSlotDeleted_WhileAnotherHoldsData_TheMenuOpensOnTheOtherAfterARestart()
+    {
+        SaveSlot(1, "Farm");
+        SaveSlot(2, "Orchard");
+        ES3.Save("ArchiveIndex", 1, GameSave);
+        ArchivePage page = Boot();
+        page.Archives[0].TryDelete();
+        page.ConfirmDelete();
+        EngineLoop.Reset(); // the game is closed and started again
+
+        page = Boot();
+        Assert.Equal(2, SaveManager._instance.NowChosenArchiveIndex);
+        Assert.Equal("Orchard", page.TMP_ArchiveName.text);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
     public void ASlotFileWithoutItsInfoKey_ShowsTheSlotEmptyWithATip_AndTheMenuStartsAsAFirstRun()
     {
         ES3.Save("StarCount", 3, "Archive1.rc");
