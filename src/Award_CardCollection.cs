@@ -155,6 +155,7 @@ public class Award_CardCollection : MonoBehaviour
         Pack.SetData(NowGuaranteeLevel,choiceNum == AwardManager.instance.BigCardNum);
         Pack.gameObject.SetActive(true);
 
+        chosenCards.Clear();
         SellPrice = 0;
         TMP_Sell.text = $"({chosenCards.Count}/{NowNeedChooseNums})";
         TMP_Take.text = TMP_Sell.text;
@@ -207,7 +208,7 @@ public class Award_CardCollection : MonoBehaviour
                     guaranteeCounter--;
                 }
 
-                if (guaranteeCounter > 0)
+                if (guaranteeCounter > 0 && thisCardInfo.Level < NowGuaranteeLevel)
                 {
                     // From slot NowChoiceNums-1-NowNeedChooseNums onward, any shortfall is forced.
                     // For example, with 5 cards and 1 pick, slots 3 and 4 are drawn straight at
@@ -255,7 +256,7 @@ public class Award_CardCollection : MonoBehaviour
                     guaranteeCounter--;
                 }
 
-                if (guaranteeCounter > 0)
+                if (guaranteeCounter > 0 && thisCardInfo.Level < NowGuaranteeLevel)
                 {
                     if (i >= NowChoiceNums - 1 - NowNeedChooseNums || NowGuaranteeLevel == 5)
                     {

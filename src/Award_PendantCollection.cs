@@ -173,7 +173,7 @@ public class Award_PendantCollection : MonoBehaviour
                                         remindGuarantee--;
                                 }
 
-                                if (remindGuarantee > 0)
+                                if (remindGuarantee > 0 && info.Level < NowGuaranteeLevel)
                                 {
                                         // Once the roll reaches the last NowNeedChooseNums + 1
                                         // slots and guarantees are still owed, the roll is
@@ -221,7 +221,7 @@ public class Award_PendantCollection : MonoBehaviour
                                         remindGuarantee--;
                                 }
 
-                                if (remindGuarantee > 0)
+                                if (remindGuarantee > 0 && info.Level < NowGuaranteeLevel)
                                 {
                                         if (i >= NowChoiceNums - 1 - NowNeedChooseNums || NowGuaranteeLevel ==5)
                                         {

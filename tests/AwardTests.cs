@@ -61,6 +61,33 @@ public class AwardTests : GameTest
     }
 
     [Fact]
+    public void CardPack_ChosenThenSkipped_TheNextPackStartsWithNoPick()
+    {
+        Scene();
+        var collection = CardCollection();
+        GameScene.Bag(b => b.LocalizedStr_ThisRoundExplode = new LocalizedString("UI", "ThisRoundExplode"));
+        EngineLoop.Frame();
+        AwardManager.instance.AwardCard(1);
+        Seconds(1.1f);
+        collection.Pack.OnMouseDown();
+        Seconds(WaitTime + UpTime + 2 * ExpandTime + TurnTime + 0.1f);
+        Choice_Card[] choices = collection.Parent_Choice.GetComponentsInChildren<Choice_Card>();
+        choices[1].OnMouseDown();
+        collection.Skip();
+        Seconds(0.5f);
+
+        AwardManager.instance.AwardCard(1); // the same three choices are filled again
+        Assert.Equal("(0/1)", collection.TMP_Take.text);
+        Seconds(1.1f);
+        collection.Pack.OnMouseDown();
+        Seconds(WaitTime + UpTime + 2 * ExpandTime + TurnTime + 0.1f);
+        choices[1].OnMouseDown();
+        Assert.Equal("(1/1)", collection.TMP_Take.text);
+        Assert.Equal("3<sprite=0>", collection.TMP_NowPrice.text);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
     public void PendantPack_TakenGoesToThePendantBar_SkippedPaysTheSkipMoney_SoldPaysItsPrice()
     {
         GameFlowManager flow = Scene();
