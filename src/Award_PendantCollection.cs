@@ -119,8 +119,13 @@ public class Award_PendantCollection : MonoBehaviour
                 Btns.SetActive(false);
                 Pack.SetData(NowGuaranteeLevel,choiceNum==AwardManager.instance.BigPendantNum);
                 Pack.gameObject.SetActive(true);
+                for (int i = chosenPendants.Count-1; i >= 0; i--)
+                {
+                        chosenPendants[i].ChangeChoose(false);
+                }
+                chosenPendants.Clear();
                 SellPrice = 0;
-                // The pick counter starts from whatever selection is still held.
+                // The pick counter starts from an empty selection.
                 TMP_Take.text = string.Format( "({0}/{1})", chosenPendants.Count, NowNeedChooseNums);
 
         }
@@ -304,7 +309,7 @@ public class Award_PendantCollection : MonoBehaviour
                         remindGuarantee = NowChoiceNums;
                 }
 
-                for (int i = 0; i < NowChoiceNums; i++)
+                for (int i = 0; i < choices.Count; i++)
                 {
                         PendantInfo info = RandomPendantInfo(NowGuaranteeLevel, HaveIndex);
                         while (HaveIndex.Contains(info.ID) && info.Repeat == false)

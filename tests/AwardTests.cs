@@ -125,6 +125,45 @@ public class AwardTests : GameTest
     }
 
     [Fact]
+    public void PendantPack_ChosenThenSkipped_TheNextPackStartsWithNoPick()
+    {
+        Scene();
+        var collection = PendantCollection();
+        GameScene.PendantBar();
+        EngineLoop.Frame();
+        OpenPendantPackAndChoose(collection, 0);
+        collection.Skip();
+        Seconds(0.6f);
+
+        OpenPendantPackAndChoose(collection, 1); // the price shown is that pendant's alone
+        Assert.Equal("(1/1)", collection.TMP_Take.text);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
+    public void BigLevel5PendantPack_OneTaken_ThenRerolled_RerollsTheRest()
+    {
+        Scene();
+        for (int i = 1; i <= 10; i++) DataManager.instance._pendantCollection.Pendant.Add(GameScene.Pendant("P5-" + i, level: 5));
+        var collection = PendantCollection();
+        GameScene.PendantBar();
+        EngineLoop.Frame();
+        collection.AwardPendant(5, 2, 5); // a big pack of guarantee level 5: five shown, two taken
+        Seconds(1.1f);
+        collection.Pack.OnMouseDown();
+        Seconds(WaitTime + UpTime + 2 * ExpandTime + 0.1f);
+        Choice_Pendant[] choices = collection.Parent_Choice.GetComponentsInChildren<Choice_Pendant>();
+        Assert.True(collection.Btn_Update.activeSelf);
+        choices[0].OnMouseDown();
+        collection.Take();
+        collection.Refresh(); // the reroll button
+        Seconds(1f);
+
+        Assert.Equal(4, collection.Parent_Choice.GetComponentsInChildren<Choice_Pendant>().Length);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
     public void Achievement_UnlockedOnceThroughSteam_AndReportedAsUnlocked_NothingBeforeSteamStarts()
     {
         GameScene.Game();
