@@ -299,7 +299,7 @@ public class BeginEffectDisplay : MonoBehaviour
     /// </summary>
     private void UpdateView()
     {
-        bool hasNoEffect = NowChooseID == "";//判断没有效果
+        bool hasNoEffect = NowChooseID == "" || NowChooseEffect == null;//判断没有效果
         Btn_Cancel.SetActive(!hasNoEffect);
         /*当前效果说明*/
         TMP_NowEffect.text = hasNoEffect ? str_None : NowChooseEffect.EffectData.EffectDescription;

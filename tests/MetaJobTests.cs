@@ -284,6 +284,19 @@ public class MetaJobTests : GameTest
         Assert.Equal(new[] { 1, 0 }, ES3.Load<List<Class_BeginEffect>>("BeginEffect", path).Select(e => e.UnLocked));
     }
 
+    [Fact]
+    public void BeginEffect_SavedChoiceNoLongerOffered_ShowsNoneAndTheRunHasNoBonus()
+    {
+        ES3.Save("BeginEffect", new List<Class_BeginEffect> { new Class_BeginEffect { ID = "OldBonus", UnLocked = 1 } }, "Archive1.rc");
+        ES3.Save("BeginEffect-NowChooseID", "OldBonus", "Archive1.rc");
+        SceneBegin menu = Menu(beforeStart: scene => scene.BeginEffectDisplay.JsonBeginEffectData = new List<Class_BeginEffect>
+            { new Class_BeginEffect { ID = "RichStart", EffectString = "Money+100", StarCount = 3 } });
+
+        Assert.Equal(("", ""), (GameManager.instance.BeginEffect, GameManager.instance.BeginEffectID));
+        Assert.False(menu.BeginEffectDisplay.Btn_Cancel.activeSelf);
+        Assert.Empty(Exceptions);
+    }
+
     // ===== M9, T3, X3, X4, X5 =====
 
     [Fact]
