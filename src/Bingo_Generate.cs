@@ -354,23 +354,29 @@ public class Bingo_Generate : MonoBehaviour
             // DisplayMoney adds a cell once per line it lies on, so its draw is taken from the
             // pool times-fold; total/2 keeps one cell from taking everything. Example: pool 100,
             // cell on two lines draws at most 50, and a draw of 20 removes 40.
-            int coins = Math.Min(Common.CommonFunc.RandomInt(1, Math.Max(1, totalCoins / times)), totalCoins / 2);
+            int coins = Math.Min(Common.CommonFunc.RandomInt(1, Math.Max(1, totalCoins / times)), Math.Min(totalCoins / 2, totalCoins / times));
             Coins[symbolPos.Item1, symbolPos.Item2] += coins;
             totalCoins -= coins * times;
 
         }
 
-        // Deals out what is left in random chunks until the pool is used up.
+        // Deals out what is left in random chunks, charged times-fold like above, until the pool
+        // is used up or no cell can take a whole share.
         while (totalCoins > 0)
         {
+            bool placed = false;
             foreach (var symbol in symbolCount)
             {
                 if (totalCoins <= 0) break;
                 var symbolPos = symbol.Key;
-                int extraCoins = Common.CommonFunc.RandomInt(1, totalCoins);
+                int times = symbol.Value;
+                if (totalCoins < times) continue;
+                int extraCoins = Common.CommonFunc.RandomInt(1, totalCoins / times);
                 Coins[symbolPos.Item1, symbolPos.Item2] += extraCoins;
-                totalCoins -= extraCoins;
+                totalCoins -= extraCoins * times;
+                placed = true;
             }
+            if (!placed) break;
         }
 
         // 处理没有在连线中的位置

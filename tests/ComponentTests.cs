@@ -53,6 +53,24 @@ public class ComponentTests : GameTest
     }
 
     [Fact]
+    public void Bingo_FullGridJackpot_PaysNoMoreThanItsPrize()
+    {
+        var bingo = Inactive<Bingo_Generate>();
+        bingo.Prize = new[] { 0, 10, 20, 30, 40, 100, 200 };
+        bingo.PrizePossibilities = new[] { 0f, 0f, 0f, 0f, 0f, 100f, 0f }; // always the full-grid tier
+        var lines = new List<(int, int)[]>();
+        for (int i = 0; i < 3; i++) { lines.Add(new[] { (i, 0), (i, 1), (i, 2) }); lines.Add(new[] { (0, i), (1, i), (2, i) }); }
+        lines.Add(new[] { (0, 0), (1, 1), (2, 2) });
+        lines.Add(new[] { (0, 2), (1, 1), (2, 0) });
+        for (int round = 0; round < 50; round++)
+        {
+            bingo.Generate();
+            int paid = lines.Sum(line => line.Sum(c => bingo.Coins[c.Item1, c.Item2])); // as DisplayMoney counts
+            Assert.InRange(paid, 99, 100); // a coin that no cell can take whole may stay
+        }
+    }
+
+    [Fact]
     public void Disaster_ShownAtYearBeginAndShrunkAwayAtYearEnd()
     {
         Add<AddressableAssetManager>();
