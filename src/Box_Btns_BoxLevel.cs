@@ -27,12 +27,13 @@ public class Box_Btns_BoxLevel : MonoBehaviour
     }
 
     private Sequence seq;
+    private bool seqHides;
     public float duration;
     public void SetState(bool isShow, float delay = 0)
     {
         // Calling again with the same state is ignored so a running show or hide tween is not
         // restarted.
-        if (gameObject.activeInHierarchy == isShow)
+        if (gameObject.activeInHierarchy == isShow && !(isShow && seqHides && seq != null && seq.IsActive()))
             return;
         if (isShow)
             gameObject.SetActive(true);
@@ -42,6 +43,7 @@ public class Box_Btns_BoxLevel : MonoBehaviour
         foreach (var a in BtnsImage)
             a.transform.localScale = new Vector3(1 - scaleIndex, 1, 1);
         seq = DOTween.Sequence();
+        seqHides = !isShow;
         seq.AppendInterval(delay);
         // Exactly three buttons are animated; BtnsImage needs at least three entries.
         seq.Append(BtnsImage[0].transform.DOScaleX(scaleIndex, duration));
