@@ -390,6 +390,7 @@ public class CardInfo
         TemplateEffectDescription = EffectDescription;
         TemplateEffectString = EffectString;
         originHarvestIncome = HarvestIncome;
+        originSpecialVal = SpecialVal;
         AnalyseEntry();
         AnalyseEffect();
         InitEffectTimes();
@@ -571,6 +572,11 @@ public class CardInfo
         TemplateEffectDescription = goal.TemplateEffectDescription;
         TemplateEffectString = goal.TemplateEffectString;
         originHarvestIncome = goal.originHarvestIncome;
+        originSpecialVal = goal.originSpecialVal;
+        isMushroom = goal.isMushroom;
+        isRaindrop = goal.isRaindrop;
+        isRice = goal.isRice;
+        isRiceField = goal.isRiceField;
         // Re-parses from the copied strings so derived lists and the description match the source
         // card.
         AnalyseEntry();
