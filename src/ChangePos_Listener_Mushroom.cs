@@ -44,7 +44,7 @@ public class ChangePos_Listener_Mushroom : MonoBehaviour
                 else
                 {
                     // Releasing over its own tile is not a position change.
-                    if(nowLand.thisItem == this)
+                    if(nowLand.thisItem == drag_LandItem)
                     {
                         return;
                     }
@@ -54,7 +54,7 @@ public class ChangePos_Listener_Mushroom : MonoBehaviour
             }
             else if (raycastHit.collider.CompareTag("Item"))
             {
-                if(raycastHit.collider.GetComponent<Drag_LandItem>() == this)
+                if(raycastHit.collider.GetComponent<Drag_LandItem>() == drag_LandItem)
                 {
                     return;
                 }
