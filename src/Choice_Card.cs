@@ -128,6 +128,7 @@ public class Choice_Card : MonoBehaviour
 
         // Interaction stays off until Turn completes.
         canMouseInteract = false;
+        isChosen = false;
 
         isBack = true;
         Display_GlowOut.SetActive(false);
