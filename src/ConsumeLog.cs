@@ -124,8 +124,8 @@ public class ConsumeLog : MonoBehaviour
     /// </summary>
     public ConsumeLog_Log GetFromPool()
     {
-        // Capacity caps how many logs are ever instantiated; returned logs are reused first.
-        if (pool.Count == 0 && _count < Capacity)
+        // Returned logs are reused first; a new log is instantiated only when the pool is empty.
+        if (pool.Count == 0)
         {
             AddObjects(1);
             _count++;

@@ -40,6 +40,32 @@ public class EngineJobTests : GameTest
     }
 
     [Fact]
+    public void ConsumeLog_MoreDerivativesThanSlots_WaitInLine_WithTheDefaultCapacity()
+    {
+        Add<AddressableAssetManager>();
+        GameScene.Pictures();
+        var prefab = Prefab("ConsumeLog_Log").AddComponent<ConsumeLog_Log>();
+        prefab.TMP_Content = Under<TextMeshProUGUI>(prefab, "Content");
+        prefab.TMP_Number = Under<TextMeshProUGUI>(prefab, "Number");
+        prefab.DerivativeImage = Under<Image>(prefab, "Image");
+        prefab.MMF_Shaker = prefab.gameObject.AddComponent<MoreMountains.Feedbacks.MMScaleShaker>();
+        prefab.RarityColor = new[] { Color.white };
+        var log = Make<ConsumeLog>(l =>
+        {
+            l.Prefab_Log = prefab;
+            l.Parent_Log = new GameObject("Logs", typeof(RectTransform)).transform;
+            l.LogPos = new Vector3[2];
+            l.IsUsed = new bool[2];
+        });
+
+        for (int i = 1; i <= 3; i++) log.HandleDerivativePlay(GameScene.Card("Derivative-" + i, "Derivative"));
+
+        Assert.Single(log.WaitLog);
+        Assert.Equal(3, log.Parent_Log.childCount);
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
     public void NewGameButton_ClickWithoutASaveOpensTheCharacterPage()
     {
         var save = Add<SaveManager>();
