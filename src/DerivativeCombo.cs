@@ -143,9 +143,8 @@ public class DerivativeCombo : MonoBehaviour
     //对象池
     public Disp_DerivativeComboCard GetDerivativeFromPool()
     {
-        // The pool grows one object at a time up to Capacity; past that, a call on an empty pool
-        // throws from Dequeue.
-        if(Pool.Count==0 && _Count<Capacity)
+        // The pool grows one object at a time whenever it is empty; _Count tracks how many were made.
+        if(Pool.Count==0)
         {
         AddDerivativeObjects(1);
 

@@ -547,9 +547,8 @@ public class SellManager : MonoBehaviour
     /// </summary>
     public Sell_WaitSell GetWaitSellFromPool()
     {
-        // WaitSellCapacity caps how many instances are ever created. When the queue is empty at
-        // the cap, Dequeue throws InvalidOperationException.
-        if (waitSellPool.Count == 0 && _waitSellCount < WaitSellCapacity) // 如果池中没有可用对象
+        // The pool grows one object at a time whenever it is empty; _waitSellCount tracks how many were made.
+        if (waitSellPool.Count == 0) // 如果池中没有可用对象
         {
             AddObjects(1); // 创建新的对象
             _waitSellCount++;
@@ -583,8 +582,8 @@ public class SellManager : MonoBehaviour
 
     public Sell_Card GetCardFromPool()
     {
-        // Same cap rule, using BagCardCapacity.
-        if (bagCardPool.Count == 0 && _bagCardCount < BagCardCapacity) // 如果池中没有可用对象
+        // Same growth rule, counted in _bagCardCount.
+        if (bagCardPool.Count == 0) // 如果池中没有可用对象
         {
             AddBagCardObjects(1); // 创建新的对象
             _bagCardCount++;
@@ -619,8 +618,8 @@ public class SellManager : MonoBehaviour
 
     public Sell_LandItem GetLandItemFromPool()
     {
-        // Same cap rule, using LandItemCapacity.
-        if (landItemPool.Count == 0 && _landItemCount < LandItemCapacity) // 如果池中没有可用对象
+        // Same growth rule, counted in _landItemCount.
+        if (landItemPool.Count == 0) // 如果池中没有可用对象
         {
             AddLandItemObjects(1); // 创建新的对象
             _landItemCount++;

@@ -40,6 +40,17 @@ public class EngineJobTests : GameTest
     }
 
     [Fact]
+    public void DerivativeCombo_MoreCardsOutThanItsCapacity_StillHandsOneOut()
+    {
+        var combo = Add<DerivativeCombo>();
+        combo.Prefab = Prefab("Derivative").AddComponent<Disp_DerivativeComboCard>();
+        combo.ParentTransform = new GameObject("Parent").transform;
+        combo.Capacity = 1;
+
+        Assert.NotSame(combo.GetDerivativeFromPool(), combo.GetDerivativeFromPool());
+    }
+
+    [Fact]
     public void ConsumeLog_MoreDerivativesThanSlots_WaitInLine_WithTheDefaultCapacity()
     {
         Add<AddressableAssetManager>();
