@@ -38,6 +38,7 @@ public class Disp_Appear_Scale : MonoBehaviour
     {
         if (IsOnlyFirstTime && hasAppear)
         {
+            transform.localScale = new Vector3(EndScaleX, EndScaleY, 1);
             if (GetComponent<Display_UI_Hover>() != null) GetComponent<Display_UI_Hover>().enabled = true;
             return;
         }
