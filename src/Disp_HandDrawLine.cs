@@ -12,6 +12,7 @@ public class Disp_HandDrawLine : MonoBehaviour
     public Vector3 endPoint;
 
     private LineRenderer lineRenderer;
+    private System.Collections.Generic.List<LineRenderer> dashRenderers = new(); // 其余锯齿段的渲染器
 
     public void Init()
     {
@@ -50,7 +51,26 @@ public class Disp_HandDrawLine : MonoBehaviour
             }
         }
 
-        lineRenderer.positionCount = points.Count;
-        lineRenderer.SetPositions(points.ToArray());
+        // Each dash gets its own LineRenderer (the first uses this object's), so the gaps stay empty.
+        foreach (LineRenderer dash in dashRenderers) dash.positionCount = 0;
+        for (int d = 0; d < points.Count / 2; d++)
+        {
+            if (d > 0 && dashRenderers.Count < d)
+            {
+                LineRenderer added = new GameObject("Dash").AddComponent<LineRenderer>();
+                added.transform.SetParent(transform, false);
+                added.sharedMaterial = lineRenderer.sharedMaterial;
+                added.startWidth = lineRenderer.startWidth;
+                added.endWidth = lineRenderer.endWidth;
+                added.useWorldSpace = lineRenderer.useWorldSpace;
+                added.sortingLayerName = lineRenderer.sortingLayerName;
+                added.sortingOrder = lineRenderer.sortingOrder;
+                dashRenderers.Add(added);
+            }
+            LineRenderer target = d == 0 ? lineRenderer : dashRenderers[d - 1];
+            target.positionCount = 2;
+            target.SetPosition(0, points[2 * d]); // 起点
+            target.SetPosition(1, points[2 * d + 1]); // 终点
+        }
     }
 }

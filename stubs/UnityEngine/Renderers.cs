@@ -21,6 +21,9 @@ namespace UnityEngine
             set => _material = value;
         }
 
+        // One material slot: the shared material is the one the renderer draws with.
+        public Material sharedMaterial { get => material; set => material = value; }
+
         internal virtual Material DefaultMaterial() => null;
     }
 
