@@ -16,6 +16,7 @@ public class Disp_WaveText : MonoBehaviour
             // frequency 1, amplitude 10 and time 0, character 0 gets 0 and character 1 gets about
             // 8.4.
             float time = Time.time * speed;
+            textMeshPro.ForceMeshUpdate();
             TMP_TextInfo textInfo = textMeshPro.textInfo;
             for (int i = 0; i < textInfo.characterCount; i++)
             {
