@@ -107,9 +107,9 @@ public class DisplayManager : MonoBehaviour
         //만약에 현재 켜지고 있는 포스트 프로세싱이랑 들어온 포스트 프로세싱이 같으면
         if (_nowPostProcess.Name == name)
         {
-            // _nowPostProcess is left set after fading, so a later overlay must still match or
-            // beat its priority.
+            // _nowPostProcess is cleared after fading, so a later overlay of any priority can show.
             _nowPostProcess.Fade(0, ChangeDuration);
+            _nowPostProcess = null;
         }
     }
 
