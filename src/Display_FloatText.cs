@@ -332,7 +332,7 @@ public class Display_FloatText : MonoBehaviour
             }
             else if (DisappearWay != 3 && !isBorrowed)
             {
-                DisplayMoneyPool.instance.UIMoneyAdd(beginValue);
+                DisplayMoneyPool.instance.UIMoneyAdd(value);
             }
         }
         // The label returns itself to the pool only when every appended step has finished; a kill
