@@ -70,6 +70,13 @@ public class Display_FlowerShine : MonoBehaviour
                 yield return null;
             }
 
+            if (duration <= 0f)
+            {
+                Mat_Flower.SetColor("_Color", targetColor);
+                Flower.localScale = scaleTo;
+                yield return null;
+            }
+
             // 当前颜色过渡完成
             currentColor = targetColor;
             // Wraps to the first color; with three colors the order is 0, 1, 2, 0.
