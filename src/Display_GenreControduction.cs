@@ -62,11 +62,12 @@ public class Display_GenreControduction : MonoBehaviour
     /// <param name="index"></param>
     public void ChangeToIndex(int index)
     {
+        if (tweener != null && tweener.IsActive()) tweener.Kill(true);
         nowGenreIndex = index;
         ScrollTextNames[idleScrollIndex].text = NameStr[nowGenreIndex];
         ScrollTextContents[idleScrollIndex].text = ControductionStr[nowGenreIndex];
 
-        // A switch started before the previous one completes does not kill the running tween.
+        // A switch started before the previous one completes first completes the running tween.
         tweener = Content.DOAnchorPosY(ScrollGoalPosY, ScrollDuration).SetEase(AniEase).OnComplete(() => OnMoveComplete());
 
 
