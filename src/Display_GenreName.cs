@@ -46,11 +46,12 @@ public class Display_GenreName : MonoBehaviour
     /// <param name="index"></param>
     public void ChangeToIndex(int index)
     {
+        if (tweener != null && tweener.IsActive()) tweener.Kill(true);
         nowGenreIndex = index;
         ScrollTexts[idleScrollIndex].text = NameStr[nowGenreIndex];
         
-        // The tween is not killed first, so a rapid second call starts alongside the first and
-        // both run OnMoveComplete.
+        // A running tween is completed first, so each move runs OnMoveComplete once
+        // before the next one starts.
         tweener = Content.DOAnchorPosX(ScrollGoalPosX, ScrollDuration).SetEase(AniEase).OnComplete(()=>OnMoveComplete());
 
     }
