@@ -700,6 +700,9 @@ public class Drag_LandItem : Watcher //放置物品
         {
             SetData(ParentLand, new Vector2(0, 2.22f), thisCardInfo);
             isDrag = false;
+            Picture_Sprite.sortingOrder = 11;
+            LandManager.instance.isDragItem = false;
+            LandManager.instance.SetAreaActive(false);
             return;
         }
         ImageManager.instance.SetCursor(CursorType.Draging);
@@ -1003,11 +1006,12 @@ public class Drag_LandItem : Watcher //放置物品
                 {
                     AchivementManager.instance.UnlockAch("ACH_Harvest500");
                 }
+                int extraHarvest = LandManager.instance.HaveExtraHarvest;
                 OnHarvest?.Invoke();
                 // The broadcast count must stay the same as the payout count in OnHarvestHandler.
-                // The loop reads HaveExtraHarvest again here, after OnHarvest has already run and
-                // decremented ExtraHarvestTimes.
-                for (int i = 0; i < thisCardInfo.HarvestTimes * GameFlowManager.instance.HarvestTimes + LandManager.instance.HaveExtraHarvest; i++)
+                // The loop uses the HaveExtraHarvest value read before OnHarvest decrements
+                // ExtraHarvestTimes.
+                for (int i = 0; i < thisCardInfo.HarvestTimes * GameFlowManager.instance.HarvestTimes + extraHarvest; i++)
                 {
                     HarvestEvt evt = Events.HarvestEvt;
                     evt.card = thisCardInfo;

@@ -274,6 +274,26 @@ public class RoundLandTests : GameTest
         Assert.Equal(57, conclusion.Income);
     }
 
+    [Fact]
+    public void Crop_HarvestedWithOneExtraHarvestLeft_BroadcastsAHarvestForEachPayout()
+    {
+        Scene();
+        var harvests = new List<Vector2Int>();
+        EventManager.AddListener<HarvestEvt>(e => harvests.Add(e.coordinate));
+        lands.PlaceItem(new Vector2Int(1, 1), Card("Plant-1"));
+        Seconds(0.5f);
+        Earn(50);
+        lands.ExtraHarvestTimes = 1;
+
+        lands.AllGrow(1);
+        EngineLoop.Frame();
+        lands.AllGrow(1);
+        EngineLoop.Frame();
+
+        Assert.Equal(14, flow.Money); // paid twice
+        Assert.Equal(2, harvests.Count);
+    }
+
     // ----- L3 -----
 
     [Fact]
