@@ -201,8 +201,7 @@ public class GalleryManager : MonoBehaviour
         GO_Canvas.SetActive(true);
         GO_Page.SetActive(true);
 
-        // Filter must run first: it sets lastFilterBtnIndex, which ChangeCharacter then uses as a
-        // Pages index.
+        // Filter must run first: it sets NowPage, which ChangeCharacter then activates.
         Filter(0);
         ChangeCharacter(0);
 
@@ -239,11 +238,10 @@ public class GalleryManager : MonoBehaviour
             NowCharacter = GameManager.instance.GenreStr[index - 1];
         }
 
-        // Rebuilds every page for the new character, then re-activates only the one selected by
-        // the filter bar.
+        // Rebuilds every page for the new character, then re-activates only the one shown.
         InitPages();
 
-        Pages[lastFilterBtnIndex].Active();
+        NowPage.Active();
 
         UpdateCamera();
     }
@@ -256,10 +254,10 @@ public class GalleryManager : MonoBehaviour
 
     public void ChangePage(int index)
     {
-        // The new page is activated before the old one is disabled; NowPage is only reassigned
+        // The old page is disabled before the new one is activated; NowPage is only reassigned
         // afterwards.
-        Pages[index].Active();
         NowPage.Disactive();
+        Pages[index].Active();
         NowPage = Pages[index];
 
         UpdateCamera();
@@ -297,7 +295,7 @@ public class GalleryManager : MonoBehaviour
         // lower.
         if (lastFilterBtnIndex != -1)
         {
-            Pages[lastFilterBtnIndex].Disactive();
+            NowPage.Disactive();
             FilterBtns[lastFilterBtnIndex].MoveDown();
         }
         lastFilterBtnIndex = index;
