@@ -50,9 +50,7 @@ public class Gallery_Item : Gallery_Unit
         hasLocked = GalleryManager.instance.IsLock(thisCardInfo.ID);
         if (hasLocked)
         {
-            // Overwrites Name and EffectDescription on the shared CardInfo object, not a copy.
-            thisCardInfo.Name = "???";
-            thisCardInfo.EffectDescription = "???";
+            // The shared CardInfo object is left untouched; UpdateView shows "???" for the name.
             Image_Pic.color = Color.black;
             GO_Lock.SetActive(true);
             // Early return leaves hasEncounter false, so a locked card never opens details.
@@ -63,17 +61,12 @@ public class Gallery_Item : Gallery_Unit
         hasEncounter = GalleryManager.instance.IsEncountered(thisCardInfo.ID);
         // Unseen cards are tinted grey rather than blacked out like locked ones.
         Image_Pic.color = hasEncounter ? Color.white : new Color(0.3372549f, 0.3372549f, 0.3372549f);
-        if (!hasEncounter)
-        {
-            thisCardInfo.Name = "???";
-            thisCardInfo.EffectDescription = "???";
-        }
     }
 
     public void UpdateView()
     {
         Sprite sprite = AddressableAssetManager.instance.GetPic(thisCardInfo.ID);
-        TMP_Name.text = thisCardInfo.Name;
+        TMP_Name.text = needDetail ? thisCardInfo.Name : "???";
         Image_Pic.sprite = sprite;
         Image_Pic.SetNativeSize();
         // The shadow is 10 wider than the picture's native width, e.g. 150 → 160.

@@ -172,6 +172,7 @@ public class ComponentTests : GameTest
         gallery.Open();
         Assert.True(page.Page.activeSelf);
         Assert.Equal(new[] { "I-2", "I-3", "I-1" }, Shown(page));
+        Assert.DoesNotContain(data._cardCollection.Cards, c => c.Name == "???"); // none seen yet, the table keeps its names
 
         gallery.ChangeSort("GrowPeriod");
         Assert.Equal(new[] { "I-3", "I-1", "I-2" }, Shown(page));
