@@ -42,24 +42,17 @@ public class Gallery_Pendant : Gallery_Unit
         hasLocked = GalleryManager.instance.IsLock(thisPendantInfo.ID);
         if (hasLocked)
         {
-            // Writes "???" into the shared PendantInfo, so later readers of this object see it as
-            // well.
-            thisPendantInfo.Name = "???";
-            thisPendantInfo.EffectDescription = "???";
+            // The shared PendantInfo object is left untouched; UpdateView shows "???" for the name.
             Image_Pic.color = Color.black;
             GO_Lock.SetActive(true);
             // Returning here keeps hasEncounter false, so a locked pendant opens no detail panel.
             return;
         }
 
+        GO_Lock.SetActive(false);
         hasEncounter = GalleryManager.instance.IsEncountered(thisPendantInfo.ID);
         // Unseen pendants are dimmed grey; locked ones are black with the lock icon.
         Image_Pic.color = hasEncounter ? Color.white : new Color(0.3372549f, 0.3372549f, 0.3372549f);
-        if (!hasEncounter)
-        {
-            thisPendantInfo.Name = "???";
-            thisPendantInfo.EffectDescription = "???";
-        }
 
     }
 
@@ -67,7 +60,7 @@ public class Gallery_Pendant : Gallery_Unit
     {
 
         Sprite sprite = AddressableAssetManager.instance.GetPic(thisPendantInfo.ID);
-        TMP_Name.text = thisPendantInfo.Name;
+        TMP_Name.text = needDetail ? thisPendantInfo.Name : "???";
         Image_Pic.sprite = sprite;
         Image_Pic.SetNativeSize();
 
