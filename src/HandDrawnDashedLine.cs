@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class HandDrawnDashedLine : MonoBehaviour
@@ -12,6 +13,8 @@ public class HandDrawnDashedLine : MonoBehaviour
     private Vector3[] cachedOffsets;  // 缓存偏移值
     private int totalDashCount;       // 缓存虚线数量
     public bool offsetsInitialized;
+
+    private List<LineRenderer> dashRenderers = new List<LineRenderer>(); // 额外虚线段的渲染器
 
     public void DrawDashedLine(Vector3 startPoint, Vector3 endPoint)
     {
@@ -36,8 +39,9 @@ public class HandDrawnDashedLine : MonoBehaviour
             offsetsInitialized = true;
         }
 
-        // Clearing first matters because AddLineSegment appends pairs after the existing points.
+        // Clearing first matters because AddLineSegment fills the first renderer that has no points.
         lineRenderer.positionCount = 0; // 清空之前的点
+        foreach (LineRenderer dash in dashRenderers) dash.positionCount = 0;
         Vector3 currentPoint = startPoint; // 当前虚线生成到哪里
 
         // 根据虚线数量进行生成有缓存的虚线
@@ -60,9 +64,24 @@ public class HandDrawnDashedLine : MonoBehaviour
 
     private void AddLineSegment(Vector3 start, Vector3 end)
     {
-        int currentIndex = lineRenderer.positionCount; // 保存当前LineRenderer的点数(虚线总点位量)
-        lineRenderer.positionCount = currentIndex + 2; // 在LineRenderer原基础上增加两个点位
-        lineRenderer.SetPosition(currentIndex, start); // 起点
-        lineRenderer.SetPosition(currentIndex + 1, end); // 终点
+        LineRenderer target = lineRenderer; // 每个虚线段使用独立的LineRenderer
+        if (target.positionCount > 0)
+            target = dashRenderers.Find(d => d.positionCount == 0);
+        if (target == null)
+        {
+            GameObject dashObject = new GameObject("Dash");
+            dashObject.transform.SetParent(lineRenderer.transform, false);
+            target = dashObject.AddComponent<LineRenderer>();
+            target.sharedMaterial = lineRenderer.sharedMaterial;
+            target.startWidth = lineRenderer.startWidth;
+            target.endWidth = lineRenderer.endWidth;
+            target.useWorldSpace = lineRenderer.useWorldSpace;
+            target.sortingLayerName = lineRenderer.sortingLayerName;
+            target.sortingOrder = lineRenderer.sortingOrder;
+            dashRenderers.Add(target);
+        }
+        target.positionCount = 2;
+        target.SetPosition(0, start); // 起点
+        target.SetPosition(1, end); // 终点
     }
 }
