@@ -38,6 +38,7 @@ public class InputManager : MonoBehaviour
 
     private void OnEnable()
     {
+        if (controls == null) return;
         controls.Enable();
 
         // 自动监听所有动作

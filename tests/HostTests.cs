@@ -29,6 +29,7 @@ public class HostTests : GameTest
         Assert.Equal("loop", menu.Logo.skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name);
         Assert.True(menu.NewGame.gameObject.activeSelf);
         Assert.False(menu.Continue.gameObject.activeSelf);
+        Assert.Empty(Exceptions); // the menu loaded twice: the second InputManager goes quietly
     }
 
     [Fact]
