@@ -186,11 +186,10 @@ public class LandManager : MonoBehaviour
         NowInactiveLands = rows * columes - OriginLandIndex.Length;
         foreach (var index in OriginLandIndex)
         {
-            int row = index / columes;
-            // The index is split with the column offset by one, so an index of 5 on a 4-column
-            // board gives row 1, column 0; an index that is a multiple of columes gives column -1,
-            // which GetLand rejects by throwing.
-            int column = index % columes - 1;
+            // The index counts plots from 1 row by row, so an index of 5 on a 4-column board gives
+            // row 1, column 0, and an index of 4 gives row 0, column 3.
+            int row = (index - 1) / columes;
+            int column = (index - 1) % columes;
             GetLand(row, column).Active();
         }
         
@@ -909,7 +908,7 @@ public class LandManager : MonoBehaviour
 
         // 4) 统计新增地块（未激活）数量
         //   （新范围面积 - 旧范围面积）
-        NowInactiveLands = rows * columes - (oldRow * oldColume);
+        NowInactiveLands += rows * columes - (oldRow * oldColume);
         
         Debug.Log($"地图已整体外扩一圈，现在尺寸为 {rows}x{columes}，新增地块未激活。");
     }

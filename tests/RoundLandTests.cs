@@ -192,6 +192,16 @@ public class RoundLandTests : GameTest
     // ----- L1 -----
 
     [Fact]
+    public void OriginLand_AtTheEndOfARow_IsOpenedAtTheStart()
+    {
+        Scene(3, 5); // counted from 1: (0,2), the first row's last plot, and the centre (1,1)
+
+        Assert.True(lands.GetLand(0, 2).IsActive);
+        Assert.True(lands.GetLand(1, 1).IsActive);
+        Assert.Equal(2, lands.GetAllActiveLands().Count);
+    }
+
+    [Fact]
     public void LandItem_PickedUpAndDroppedOnNothing_ReturnsToItsLand_AndMovesOrSwapsOnTheLandItWouldHit()
     {
         Scene(2, 4, 5); // (0,1), (1,0), (1,1) open
