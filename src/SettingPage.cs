@@ -307,6 +307,7 @@ public class SettingPage : MonoBehaviour
                 Screen.fullScreen = false;
                 Disp_dropDown_Resolution.ChangeInteractable(!Toggle_FreeDragScreen.isOn);
                 Toggle_FreeDragScreen.interactable = true;
+                GameManager.instance.aspectRatioController.SetWindowResizable(Toggle_FreeDragScreen.isOn);
                 // A freely resizable window keeps its size, so no resolution is applied.
                 if (!SettingInfo.isFreeDragScreen)
                 {
