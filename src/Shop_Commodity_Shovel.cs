@@ -82,7 +82,7 @@ public class Shop_Commodity_Shovel : Shop_Commodity
     public override void OnPointerExit(PointerEventData eventData)
     {
         //悬浮就会有东西
-        if (Price != -1)
+        if (Explain.activeSelf)
         {
             Explain.SetActive(false);
         }
