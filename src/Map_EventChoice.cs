@@ -159,7 +159,7 @@ public class Map_EventChoice : MonoBehaviour, IPointerEnterHandler,IPointerExitH
         }
 
         //统计成就
-        if(MapManager.instance.NowEventID.Contains("Bingo") && effect.Contains("Money"))
+        if(MapManager.instance.NowEventID.Contains("Bingo") && effect.Contains("Money") && SteamIntegration.instance != null)
         {
             SteamIntegration.instance.AddStat("ScratchCost", 10);
         }

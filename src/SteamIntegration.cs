@@ -202,6 +202,7 @@ public class SteamIntegration : MonoBehaviour
 
     public void UnLockAchievement(string Ach_ID)
     {
+        if (!NeedSteam || !SteamClient.IsValid) return;
         Achievement ach = new Achievement(Ach_ID);
 
         // Passing true stores the unlock immediately rather than leaving it for a later stats
@@ -239,6 +240,7 @@ public class SteamIntegration : MonoBehaviour
 
     public void AddStat(string StatusName, int num)
     {
+        if (!NeedSteam || !SteamClient.IsValid) return;
         SteamUserStats.AddStat(StatusName, num);
     }
 }

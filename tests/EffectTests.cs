@@ -90,6 +90,28 @@ public class EffectTests : GameTest
     }
 
     [Fact]
+    public void BingoEventChoice_PaidWithMoney_IsTakenWhileSteamIsOff()
+    {
+        GameScene.Data(Card("Plant-2", "Plant"))._MapEvents.Add(new Class_MapEvent
+        {
+            ID = "Bingo-1",
+            Choices = new List<MapEventChoice> { new MapEventChoice("", "AddCard(Plant-2)#Global,Money,-10") },
+        });
+        GameScene.Game();
+        GameFlowManager flow = GameScene.GameFlow();
+        Map_EventChoice choice = GameScene.Choice();
+        EngineLoop.Frame();
+        BagManager bag = Add<BagManager>();
+        GameScene.Map(m => m.Choices = new List<Map_EventChoice> { choice }).EventTurn("Bingo-1");
+        flow.Money = 30;
+
+        choice.GetComponent<Button>().onClick.Invoke(); // no SteamIntegration: the money stat is not counted
+
+        Assert.Equal("Plant-2", Assert.Single(bag.allCardsInBag).ID);
+        Assert.Equal(20, flow.Money);
+    }
+
+    [Fact]
     public void RoundBuff_RunsItsFunctionAtTheNextRoundBegin_UntilRoundEndSettlesIt()
     {
         GameScene.Data(Card("Plant-2", "Plant"));
