@@ -63,14 +63,14 @@ public class Summary_Income : MonoBehaviour
 
 	/// <summary>
 	/// Income 10000 with kpi 4000 gives profit 6000, a profit bar of 0.6 of TotalRectWidth and a
-	/// quota bar of 0.4; income of zero makes the ratio non-finite.
+	/// quota bar of 0.4; the profit share is held between zero and one, and is zero when income is zero.
 	/// </summary>
 	public void Display(long income, int kpi, float delay = 0f)
 	{
 		KPIFormat = LocalizedKPIFormat.GetLocalizedString();
 		ProfitFormat = LocalizedProfitFormat.GetLocalizedString();
 		long num = income - kpi;
-		float num2 = (float)num / (float)income * TotalRectWidth;
+		float num2 = ((income > 0) ? Mathf.Clamp01((float)num / (float)income) : 0f) * TotalRectWidth;
 		float num3 = TotalRectWidth - num2;
 		// Profit above the quota switches to the right-side label pair and hides the left pair;
 		// otherwise the left pair is used.

@@ -65,6 +65,19 @@ public class MetaJobTests : GameTest
     }
 
     [Fact]
+    public void IncomeBars_OfARunThatEndedBeforeAnyYearEnd_AreAFullQuotaBarAndNoProfitBar()
+    {
+        string path = FinishedRun();
+        ES3.Save("Record-TotalIncome", 0L, path);
+        ES3.Save("Record-TotalKPI", 0, path);
+        Summary summary = SummaryScene(needExp: false);
+        Seconds(4);
+
+        Assert.Equal(0f, summary.Main.Summary_Income.ProfitRect.sizeDelta.x); // 0 / 0 income no longer gives NaN
+        Assert.Equal(600f, summary.Main.Summary_Income.KPIRect.sizeDelta.x);
+    }
+
+    [Fact]
     public void Summary_OfAPassedRunOnASlotMadeFromTheMenu_UnlocksItsSkinAndBeginEffect()
     {
         SceneBegin menu = Menu(beforeStart: scene => scene.BeginEffectDisplay.JsonBeginEffectData =
