@@ -30,7 +30,10 @@ public class Test_OutputGame : MonoBehaviour
             return;
         }
         // 追加内容到文件
-            
+        if (string.IsNullOrEmpty(path))
+        {
+            path = Path.Combine(Application.persistentDataPath, "Test_OutputGame.txt");
+        }
         using (StreamWriter writer = new StreamWriter(path, true)) // true 表示追加模式
         {
             writer.Write(content);
