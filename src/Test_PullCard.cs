@@ -60,8 +60,8 @@ public class Test_PullCard : MonoBehaviour
             else if(i==1)
             {
                 // The second choice rerolls until it differs from the first index; a list of one
-                // never ends the loop.
-                while (index == this.index0)
+                // keeps the drawn index.
+                while (index == this.index0 && cards.Count > 1)
                 {
                     index = CommonFunc.RandomInt(0, cards.Count - 1);
                 }
