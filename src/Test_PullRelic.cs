@@ -49,21 +49,26 @@ public class Test_PullRelic : MonoBehaviour
             //从卡池里取出对应级别的卡牌
             var cards = DataManager.instance.GetPendantByLevel(level);
             int index = CommonFunc.RandomInt(0, cards.Count - 1);
+            bool anyFree = false;
+            for (int k = 0; k < cards.Count; k++)
+            {
+                if (!PendantManager.instance.Contains(cards[k]) && (i != 1 || k != this.index0)) anyFree = true;
+            }
             if (i == 0)
             {
-                // index0 is stored before the reroll, so it can differ from the pendant shown.
-                this.index0 = index;
-                // If every pendant of this level is owned, this loop never ends.
-                while (PendantManager.instance.Contains(cards[index]))
+                // If every pendant of this level is owned, the reroll is skipped.
+                while (anyFree && PendantManager.instance.Contains(cards[index]))
                 {
                     index = CommonFunc.RandomInt(0, cards.Count - 1);
                 }
+                // index0 is stored after the reroll, so it matches the pendant shown.
+                this.index0 = index;
             }
             else if (i == 1)
             {
 
                 // The second choice must not equal index0 and must not be owned.
-                while (index == this.index0 || PendantManager.instance.Contains(cards[index]))
+                while (anyFree && (index == this.index0 || PendantManager.instance.Contains(cards[index])))
                 {
                     index = CommonFunc.RandomInt(0, cards.Count - 1);
                 }
