@@ -69,12 +69,15 @@ public class TextEditor : MonoBehaviour
             {
                 // Gives six hex digits without alpha, for example white becomes FFFFFF.
                 string colorHex = ColorUtility.ToHtmlStringRGB(selectedColor);
-                // Unwrapping keeps what lies between the first '>' and the last '<', so the outer
-                // colour tag pair is dropped and any inner tags remain.
+                // Unwrapping removes the first opening colour tag and the last closing colour tag,
+                // so text around them and any inner tags remain.
                 if (selectedText.Contains("<color=") && selectedText.Contains("</color>"))
                 {
-                    selectedText = selectedText.Substring(selectedText.IndexOf(">") + 1);
-                    selectedText = selectedText.Substring(0, selectedText.LastIndexOf("<"));
+                    int open = selectedText.IndexOf("<color=");
+                    int openEnd = selectedText.IndexOf(">", open);
+                    if (openEnd >= 0) selectedText = selectedText.Remove(open, openEnd + 1 - open);
+                    int close = selectedText.LastIndexOf("</color>");
+                    selectedText = selectedText.Remove(close, "</color>".Length);
                 }
                 else
                 {
