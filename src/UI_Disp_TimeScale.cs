@@ -181,13 +181,13 @@ public class UI_Disp_TimeScale : MonoBehaviour
         // Lowering the background first and only then playing the appear animation keeps the
         // shield from showing before its space is open.
         if(Down){
-            DOVirtual.Float(oldValue, ShieldDown, ShieldDuration, value =>
+            Tweener_ShieldChange = DOVirtual.Float(oldValue, ShieldDown, ShieldDuration, value =>
            {
                ShieldBG.sizeDelta = new Vector2(ShieldBG.sizeDelta.x, value);
            }).OnComplete(ShieldAniAppear);
             }
         else 
-              DOVirtual.Float(oldValue, ShieldUp, ShieldDuration, value =>
+              Tweener_ShieldChange = DOVirtual.Float(oldValue, ShieldUp, ShieldDuration, value =>
            {
                ShieldBG.sizeDelta = new Vector2(ShieldBG.sizeDelta.x, value);
            });
