@@ -69,16 +69,16 @@ public class Summary_Income : MonoBehaviour
 	{
 		KPIFormat = LocalizedKPIFormat.GetLocalizedString();
 		ProfitFormat = LocalizedProfitFormat.GetLocalizedString();
-		long num = income - kpi;
-		float num2 = ((income > 0) ? Mathf.Clamp01((float)num / (float)income) : 0f) * TotalRectWidth;
-		float num3 = TotalRectWidth - num2;
+		long profit = income - kpi;
+		float profitWidth = ((income > 0) ? Mathf.Clamp01((float)profit / income) : 0f) * TotalRectWidth;
+		float kpiWidth = TotalRectWidth - profitWidth;
 		// Profit above the quota switches to the right-side label pair and hides the left pair;
 		// otherwise the left pair is used.
-		bool flag = num > kpi;
-		Text_KPILeft.SetActive(!flag);
-		Text_KPIRight.SetActive(flag);
-		Text_ProfitLeft.SetActive(!flag);
-		Text_ProfitRight.SetActive(flag);
+		bool profitAboveKpi = profit > kpi;
+		Text_KPILeft.SetActive(!profitAboveKpi);
+		Text_KPIRight.SetActive(profitAboveKpi);
+		Text_ProfitLeft.SetActive(!profitAboveKpi);
+		Text_ProfitRight.SetActive(profitAboveKpi);
 		// Any running sequence is killed before rebuilding, so a repeated call never leaves two
 		// tweens driving the same bars.
 		if (seq != null && seq.IsActive())
@@ -95,20 +95,20 @@ public class Summary_Income : MonoBehaviour
 				RuntimeManager.PlayOneShot("event:/Summary/Outline");
 			}
 		);
-		seq.Append(KPIRect.DOSizeDelta(new Vector2(num3, KPIRect.sizeDelta.y), Duration_Slider));
-		seq.Join(ProfitRect.DOSizeDelta(new Vector2(num2, ProfitRect.sizeDelta.y), Duration_Slider));
-		if (!flag)
+		seq.Append(KPIRect.DOSizeDelta(new Vector2(kpiWidth, KPIRect.sizeDelta.y), Duration_Slider));
+		seq.Join(ProfitRect.DOSizeDelta(new Vector2(profitWidth, ProfitRect.sizeDelta.y), Duration_Slider));
+		if (!profitAboveKpi)
 		{
 			// Label text is set at once, but the labels stay at zero scale until their tween runs.
 			TMP_KPILeft.text = string.Format(KPIFormat, CommonFunc.FormatNumber(kpi));
-			TMP_ProfitLeft.text = string.Format(ProfitFormat, CommonFunc.FormatNumber(num));
+			TMP_ProfitLeft.text = string.Format(ProfitFormat, CommonFunc.FormatNumber(profit));
 			seq.Append(Text_KPILeft.transform.DOScale(Vector3.one, Duration_Text).SetEase(Ease.OutBack));
 			seq.Join(Text_ProfitLeft.transform.DOScale(Vector3.one, Duration_Text).SetEase(Ease.OutBack));
 		}
 		else
 		{
 			TMP_KPIRight.text = string.Format(KPIFormat, CommonFunc.FormatNumber(kpi));
-			TMP_ProfitRight.text = string.Format(ProfitFormat, CommonFunc.FormatNumber(num));
+			TMP_ProfitRight.text = string.Format(ProfitFormat, CommonFunc.FormatNumber(profit));
 			seq.Append(Text_KPIRight.transform.DOScale(Vector3.one, Duration_Text).SetEase(Ease.OutBack));
 			seq.Join(Text_ProfitRight.transform.DOScale(Vector3.one, Duration_Text).SetEase(Ease.OutBack));
 		}
