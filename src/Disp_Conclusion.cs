@@ -283,8 +283,8 @@ public class Disp_Conclusion : MonoBehaviour
         // OnUpdate/OnComplete handlers then stop it and start the same pulse on the profit label,
         // which hands off to income in turn. Each stage's pulse is created only when the stage
         // before it finishes.
-        seq_KPI = DOTween.Sequence().Append(((TMP_Text)TMP_KPI).rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
-                    .Append(((TMP_Text)TMP_KPI).rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
+        seq_KPI = DOTween.Sequence().Append(TMP_KPI.rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
+                    .Append(TMP_KPI.rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
         // The count-up takes one second per 30 points, capped at MaxNumberUpTime. For example, a
         // KPI of 45 takes 1.5 s, while a KPI of 300 would take 10 s and is clamped to 3 s. A KPI
         // of 0 or less gives a zero-length tween.
@@ -296,8 +296,8 @@ public class Disp_Conclusion : MonoBehaviour
              {
                  seq_KPI.Kill(true);
                  TMP_KPI.rectTransform.localScale = Vector3.one;
-                 seq_Profit = DOTween.Sequence().Append(((TMP_Text)TMP_Profit).rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
-                       .Append(((TMP_Text)TMP_Profit).rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
+                 seq_Profit = DOTween.Sequence().Append(TMP_Profit.rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
+                       .Append(TMP_Profit.rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
              }
          }
      }).OnComplete(() =>
@@ -311,8 +311,8 @@ public class Disp_Conclusion : MonoBehaviour
                     Debug.Log("1");
                     seq_KPI.Kill(true);
                     TMP_KPI.rectTransform.localScale = Vector3.one;
-                    seq_Profit = DOTween.Sequence().Append(((TMP_Text)TMP_Profit).rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
-                       .Append(((TMP_Text)TMP_Profit).rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
+                    seq_Profit = DOTween.Sequence().Append(TMP_Profit.rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
+                       .Append(TMP_Profit.rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
                 }
             }
         }));
@@ -326,8 +326,8 @@ public class Disp_Conclusion : MonoBehaviour
                  {
                      seq_Profit.Kill(true);
                      TMP_Profit.rectTransform.localScale = Vector3.one;
-                     seq_Income = DOTween.Sequence().Append(((TMP_Text)TMP_Income).rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
-                          .Append(((TMP_Text)TMP_Income).rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
+                     seq_Income = DOTween.Sequence().Append(TMP_Income.rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
+                          .Append(TMP_Income.rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
                  }
              }
          }).OnComplete(() =>
@@ -338,8 +338,8 @@ public class Disp_Conclusion : MonoBehaviour
                 {
                     seq_Profit.Kill(true);
                     TMP_Profit.rectTransform.localScale = Vector3.one;
-                    seq_Income = DOTween.Sequence().Append(((TMP_Text)TMP_Income).rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
-                         .Append(((TMP_Text)TMP_Income).rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
+                    seq_Income = DOTween.Sequence().Append(TMP_Income.rectTransform.DOScale(Vector3.one * 1.2f, 0.1f).SetEase(Ease.InOutSine))
+                         .Append(TMP_Income.rectTransform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InOutSine)).SetLoops(-1, LoopType.Restart);
                 }
             }
         }));
