@@ -101,14 +101,13 @@ public class UI_Disp_TimeScale : MonoBehaviour
 
     public void SetTimeLabel(TimeLabelSetEvent evt)
     {
-        // Fractional goal values are truncated before display.
-        nowTimeLabel = (int)evt.GoalValue;
+        nowTimeLabel = evt.GoalValue;
         DispTimeScale(nowTimeLabel);
         isLoadSetTimeLabel = false;
     }
     public void SetTimeLimit(TimeLimitSet evt)
     {
-        TimeLabelLimit = (int)evt.Value;
+        TimeLabelLimit = evt.Value;
         // ScalePieces and AllTimeScaleNumbers are indexed together, so AllTimeScaleNumbers needs
         // at least as many entries; numbers count down from the limit, e.g. limit 5 labels
         // 5,4,3,2,1.
@@ -128,25 +127,25 @@ public class UI_Disp_TimeScale : MonoBehaviour
         {
             ShieldDevider.SetActive(true);
             ChangeShieldPos(true);
-            tempTimeLabelLimit = (int)evt.Value;
+            tempTimeLabelLimit = evt.Value;
         }
         else if(tempTimeLabelLimit > 0 && evt.Value<=0)
         {
             ShieldAniDisappear();
             ChangeShieldPos(false);
             ShieldDevider.SetActive(false);
-            tempTimeLabelLimit = (int)evt.Value;
+            tempTimeLabelLimit = evt.Value;
         }
         //屏障增加
         else if(evt.Value > tempTimeLabelLimit)
         {
-            tempTimeLabelLimit = (int)evt.Value;
+            tempTimeLabelLimit = evt.Value;
             ShieldAniAdd();
         }
         //屏障缩小
         else if(evt.Value < tempTimeLabelLimit)
         {
-            tempTimeLabelLimit = (int)evt.Value;
+            tempTimeLabelLimit = evt.Value;
             ShieldAniBreak();
         }
     }
