@@ -535,7 +535,7 @@ public class Drag_HandCard : Watcher
             {
                 // Spells without a target tilt with the mouse; layer 6 is set for that and goes
                 // back to 0 in MouseUp.
-                SetLayerRecursively(gameObject, 6);
+                SetLayerRecursively(gameObject, (int)Common.LayerMask.CardPreview);
             }
             LandManager.instance.isDragItem = true;
 
