@@ -56,17 +56,7 @@ public class Disp_HandDrawLine : MonoBehaviour
         for (int d = 0; d < points.Count / 2; d++)
         {
             if (d > 0 && dashRenderers.Count < d)
-            {
-                LineRenderer added = new GameObject("Dash").AddComponent<LineRenderer>();
-                added.transform.SetParent(transform, false);
-                added.sharedMaterial = lineRenderer.sharedMaterial;
-                added.startWidth = lineRenderer.startWidth;
-                added.endWidth = lineRenderer.endWidth;
-                added.useWorldSpace = lineRenderer.useWorldSpace;
-                added.sortingLayerName = lineRenderer.sortingLayerName;
-                added.sortingOrder = lineRenderer.sortingOrder;
-                dashRenderers.Add(added);
-            }
+                dashRenderers.Add(HandDrawnDashedLine.NewDashRenderer(lineRenderer));
             LineRenderer target = d == 0 ? lineRenderer : dashRenderers[d - 1];
             target.positionCount = 2;
             target.SetPosition(0, points[2 * d]); // 起点

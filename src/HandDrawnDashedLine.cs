@@ -69,19 +69,28 @@ public class HandDrawnDashedLine : MonoBehaviour
             target = dashRenderers.Find(d => d.positionCount == 0);
         if (target == null)
         {
-            GameObject dashObject = new GameObject("Dash");
-            dashObject.transform.SetParent(lineRenderer.transform, false);
-            target = dashObject.AddComponent<LineRenderer>();
-            target.sharedMaterial = lineRenderer.sharedMaterial;
-            target.startWidth = lineRenderer.startWidth;
-            target.endWidth = lineRenderer.endWidth;
-            target.useWorldSpace = lineRenderer.useWorldSpace;
-            target.sortingLayerName = lineRenderer.sortingLayerName;
-            target.sortingOrder = lineRenderer.sortingOrder;
+            target = NewDashRenderer(lineRenderer);
             dashRenderers.Add(target);
         }
         target.positionCount = 2;
         target.SetPosition(0, start); // 起点
         target.SetPosition(1, end); // 终点
+    }
+
+    /// <summary>
+    /// A child LineRenderer of source, drawn as source is, for one more dash.
+    /// </summary>
+    public static LineRenderer NewDashRenderer(LineRenderer source)
+    {
+        GameObject dashObject = new GameObject("Dash");
+        dashObject.transform.SetParent(source.transform, false);
+        LineRenderer dash = dashObject.AddComponent<LineRenderer>();
+        dash.sharedMaterial = source.sharedMaterial;
+        dash.startWidth = source.startWidth;
+        dash.endWidth = source.endWidth;
+        dash.useWorldSpace = source.useWorldSpace;
+        dash.sortingLayerName = source.sortingLayerName;
+        dash.sortingOrder = source.sortingOrder;
+        return dash;
     }
 }
