@@ -66,9 +66,9 @@ public class Bag_Listener_Draw : MonoBehaviour, IPointerClickHandler
             });
             temp.gameObject.AddComponent<TimeScale_Listener_PlayCard>().SetPage(Tip_Growth,Page_EndRound,Page_TimeScale,Btn_EndRound, Tip_TimeLabel.gameObject);
             BagManager.Instance.IsInOtherUI = true;
-            // Disabling the component does not stop Invoke or clicks; isActive alone gates later
-            // steps.
-            this.enabled = false;
+            // isActive, not the component, gates later steps: a disabled component gets no clicks,
+            // and the mushroom lesson turns isActive on again for the second draw.
+            this.isActive = false;
         }
         else if (drawTimes == 1)
         {

@@ -6,9 +6,9 @@ using FMODUnity;
 using FMOD.Studio;
 
 /// <summary>
-/// Pops the object in from zero scale each time it is enabled. The scale sequence runs two
-/// overshoot passes, and the rotation sequence wobbles left, right and back to zero twice. Both
-/// start after the same delay.
+/// Pops the object in from zero scale each time it is enabled, or only the first time with
+/// IsOnlyFirstTime. The scale sequence runs two overshoot passes, and the rotation sequence
+/// wobbles left, right and back to zero twice. Both start after the same delay.
 /// </summary>
 public class Disp_Appear_Pop : MonoBehaviour
 {
@@ -63,8 +63,9 @@ public class Disp_Appear_Pop : MonoBehaviour
     {
         // Hover is switched off so its own scaling does not compete with the pop.
         if (GetComponent<Display_UI_Hover>() != null) GetComponent<Display_UI_Hover>().enabled = false;
-        // Starting from zero scale is what makes the first tween grow the object into view.
-        transform.localScale = Vector3.zero;
+        // Starting from zero scale is what makes the first tween grow the object into view; a
+        // rotate-only pop keeps its own scale, since no tween would grow it back.
+        if (NeedScale) transform.localScale = Vector3.zero;
         transform.rotation = Quaternion.identity;
         // A new FMOD instance is created on every enable.
         SFX_PopUp = RuntimeManager.CreateInstance("event:/UI/PopOut");
@@ -79,7 +80,13 @@ public class Disp_Appear_Pop : MonoBehaviour
     {
         haveScale = false;
 
-        if (IsOnlyFirstTime && hasAppear) return;
+        if (IsOnlyFirstTime && hasAppear)
+        {
+            if (NeedScale) transform.localScale = NormalScale;
+            if (GetComponent<Display_UI_Hover>() != null) GetComponent<Display_UI_Hover>().enabled = true;
+            return;
+        }
+        hasAppear = true;
 
         // Both old sequences are killed before rebuilding so two sequences never drive the same
         // transform at once. Only seq_scale is checked because the two are always created
@@ -99,6 +106,15 @@ public class Disp_Appear_Pop : MonoBehaviour
         seq_scale.AppendCallback(() =>
         {
             if (NeedPopUpSound) SFX_PopUp.start();
+        });
+        // Hover is switched back on once the pop has settled, and reads its rest scale again.
+        seq_scale.OnComplete(() =>
+        {
+            if (GetComponent<Display_UI_Hover>() != null)
+            {
+                GetComponent<Display_UI_Hover>().enabled = true;
+                GetComponent<Display_UI_Hover>().Start();
+            }
         });
 
 

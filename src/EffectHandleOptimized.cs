@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -46,10 +47,11 @@ public static class EffectHandleOptimized
 
     /// <summary>
     /// Keyed by the raw effect string and never evicted, so each distinct string is compiled once
-    /// for the process lifetime.
+    /// for the process lifetime. Concurrent, because ExecuteResultFastAsync fills it from a worker
+    /// thread while the main thread reads it.
     /// </summary>
-    static readonly Dictionary<string, CompiledResult> _cache =
-        new Dictionary<string, CompiledResult>(4096);
+    static readonly ConcurrentDictionary<string, CompiledResult> _cache =
+        new ConcurrentDictionary<string, CompiledResult>(Environment.ProcessorCount, 4096);
     /// <summary>
     /// A set, so a card marked several times before a flush is refreshed once.
     /// </summary>

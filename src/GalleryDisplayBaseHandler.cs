@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Base for a gallery page: holds the shown units, a sort direction flag and a capped object pool.
+/// Base for a gallery page: holds the shown units, a sort direction flag and an object pool.
 /// </summary>
 public class GalleryDisplayBaseHandler : MonoBehaviour
 {
@@ -78,9 +78,9 @@ public class GalleryDisplayBaseHandler : MonoBehaviour
     #region 对象池
     public Gallery_Unit GetFromPool()
     {
-        // The pool grows one object at a time up to Capacity; past that with an empty pool,
-        // Dequeue throws.
-        if (pool.Count == 0 && _count < Capacity)//没有则加，最高到容量
+        // The pool grows one object at a time whenever it is empty, since a page shows every
+        // card of its filter.
+        if (pool.Count == 0)//没有则加
         {
             AddObjects(1);
             // _count tracks objects created and never decreases, so returned objects are reused

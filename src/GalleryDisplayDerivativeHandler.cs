@@ -18,12 +18,11 @@ public class GalleryDisplayDerivativeHandler : GalleryDisplayBaseHandler
     public override void Display()
     {
         base.Display();
-        // Display creates fresh units with Instantiate rather than from the pool; Init returns the
-        // old ones before calling it.
+        // Units come from the pool, which Init has refilled with the old ones before calling this.
         Datas = GalleryManager.instance.FilterCards("Derivative");
         foreach (var info in Datas)
         {
-            var GO = Instantiate(Prefab, Parent);
+            var GO = GetFromPool();
             GO.gameObject.SetActive(true);
 
             GO.SetData(this, info);

@@ -18,12 +18,11 @@ public class GalleryDisplayItemHandler : GalleryDisplayBaseHandler
     public override void Display()
     {
         base.Display();
-        // Units are created with Instantiate rather than from the pool; Init returns old ones
-        // before calling Display.
+        // Units come from the pool, which Init has refilled with the old ones before calling this.
         Datas = GalleryManager.instance.FilterCards("Item");
         foreach (var info in Datas)
         {
-            var GO = Instantiate(Prefab, Parent);
+            var GO = GetFromPool();
             GO.gameObject.SetActive(true);
 
             GO.SetData(this, info);

@@ -22,7 +22,7 @@ public class GalleryDisplayPendantHandler : GalleryDisplayBaseHandler
 
         foreach (var item in Datas)
         {
-            var unit = Instantiate(Prefab, Parent);
+            var unit = GetFromPool();
             unit.gameObject.SetActive(true);
             unit.SetData(this, item);
             Units.Add(unit);

@@ -23,7 +23,7 @@ public class GalleryDisplaySpellHandler : GalleryDisplayBaseHandler
 
         foreach (var item in Datas)
         {
-            var unit = Instantiate(Prefab, Parent);
+            var unit = GetFromPool();
             unit.gameObject.SetActive(true);
             unit.SetData(this, item);
             Units.Add(unit);

@@ -53,11 +53,12 @@ public class Gallery_Item : Gallery_Unit
             // The shared CardInfo object is left untouched; UpdateView shows "???" for the name.
             Image_Pic.color = Color.black;
             GO_Lock.SetActive(true);
-            // Early return leaves hasEncounter false, so a locked card never opens details.
+            // needDetail is false while hasLocked is set, so a locked card never opens details.
             return;
         }
 
-
+        // A pooled cell may have shown a locked card before.
+        GO_Lock.SetActive(false);
         hasEncounter = GalleryManager.instance.IsEncountered(thisCardInfo.ID);
         // Unseen cards are tinted grey rather than blacked out like locked ones.
         Image_Pic.color = hasEncounter ? Color.white : new Color(0.3372549f, 0.3372549f, 0.3372549f);

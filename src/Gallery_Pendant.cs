@@ -45,7 +45,7 @@ public class Gallery_Pendant : Gallery_Unit
             // The shared PendantInfo object is left untouched; UpdateView shows "???" for the name.
             Image_Pic.color = Color.black;
             GO_Lock.SetActive(true);
-            // Returning here keeps hasEncounter false, so a locked pendant opens no detail panel.
+            // needDetail is false while hasLocked is set, so a locked pendant opens no detail panel.
             return;
         }
 

@@ -692,7 +692,7 @@ public class GameFlowManager : MonoBehaviour
     /// <param name="isOnlyLimit"></param>
     public void TempSetHealthLimitForRound(int healthlimit, int roundNum, string source, bool isOnlyLimit = false)
     {
-        TempSetHealthLimit(healthlimit, source, isOnlyLimit);
+        TempSetHealthLimit(healthlimit, source, !isOnlyLimit);
         TempRoundNum = roundNum;
     }
     /// <summary>
@@ -719,7 +719,7 @@ public class GameFlowManager : MonoBehaviour
     /// <param name="isOnlyLimit"></param>
     public void TempSetHealthLimitForYear(int healthLimit, int yearNum, string source, bool isOnlyLimit = false)
     {
-        TempSetHealthLimit(healthLimit, source, isOnlyLimit);
+        TempSetHealthLimit(healthLimit, source, !isOnlyLimit);
         TempYearNum = yearNum;
     }
     /// <summary>

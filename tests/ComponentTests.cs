@@ -178,6 +178,39 @@ public class ComponentTests : GameTest
         Assert.Equal(new[] { "I-3", "I-1", "I-2" }, Shown(page));
         gallery.ChangeSort("GrowPeriod");
         Assert.Equal(new[] { "I-2", "I-1", "I-3" }, Shown(page));
+
+        gallery.ChangeCharacter(0); // each character button rebuilds the pages, reusing their cells
+        Assert.Equal(new[] { "I-2", "I-3", "I-1" }, Shown(page));
+        Assert.Equal(3, page.Parent.childCount);
+    }
+
+    [Fact]
+    public void AppearPop_SettlesWithItsHoverBack_ShowsAtOnceWhenOnlyFirstTime_AndARotateOnlyPopKeepsItsScale()
+    {
+        var pop = Inactive<Disp_Appear_Pop>("Pop", typeof(RectTransform), typeof(Display_UI_Hover));
+        pop.NeedScale = pop.IsOnlyFirstTime = true;
+        pop.BigScale = pop.BigUpScale = pop.BigScale2 = pop.BigUpScale2 = Vector3.one * 1.2f;
+        pop.SmallScale = pop.SmallScale2 = Vector3.one * 0.9f;
+        pop.NormalScale = Vector3.one;
+        pop.BigDuration = pop.BigUpDuration = pop.SmallDuration = pop.RecoverDuration = 0.1f;
+        pop.BigDuration2 = pop.BigUpDuration2 = pop.SmallDuration2 = pop.RecoverDuration2 = 0.1f;
+        var hover = pop.GetComponent<Display_UI_Hover>();
+        pop.gameObject.SetActive(true);
+        Assert.False(hover.enabled); // off while it pops
+        Seconds(1);
+        Assert.Equal((Vector3.one, true), (pop.transform.localScale, hover.enabled));
+
+        pop.gameObject.SetActive(false);
+        pop.gameObject.SetActive(true); // shown again: no second pop
+        Assert.Equal((Vector3.one, true), (pop.transform.localScale, hover.enabled));
+
+        var spin = Inactive<Disp_Appear_Pop>("Spin", typeof(RectTransform));
+        spin.NeedRotate = true;
+        spin.rotateAngle = spin.rotateAngle2 = 10;
+        spin.LeftRotateDuration = spin.RightRotateDuration = spin.RecoverRotateDuration = 0.1f;
+        spin.gameObject.SetActive(true);
+        Seconds(1);
+        Assert.Equal(Vector3.one, spin.transform.localScale);
     }
 
     [Fact]

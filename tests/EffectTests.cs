@@ -133,6 +133,22 @@ public class EffectTests : GameTest
     }
 
     [Fact]
+    public void TempHealthLimitEffects_RaiseHealthWithTheLimit_UnlessOnlyTheLimitIsAsked()
+    {
+        GameScene.Data();
+        GameFlowManager flow = GameScene.StartedGameFlow(1);
+        (flow.HealthLimit, flow.Health) = (100, 60);
+
+        EffectHandleOptimized.ExecuteResultFast("TempSetHealthLimitForRound(120;1)", "[Play]Card", out _);
+        Assert.Equal((120, 80), (flow.HealthLimit, flow.Health));
+        flow.HandleHealthTempRoundChange(); // the round ends: the limit goes back, the health fits under it
+        Assert.Equal((100, 80), (flow.HealthLimit, flow.Health));
+
+        EffectHandleOptimized.ExecuteResultFast("TempSetHealthLimitForYear(150;1;true)", "[Play]Card", out _);
+        Assert.Equal((150, 80), (flow.HealthLimit, flow.Health));
+    }
+
+    [Fact]
     public void EditorCommand_LogsAnUnknownFunction_AndPassesOverATag()
     {
         var cheater = Add<EditorCheater>();
