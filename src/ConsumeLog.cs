@@ -20,7 +20,6 @@ public class ConsumeLog : MonoBehaviour
     public int Capacity = 0;
 
     private Queue<ConsumeLog_Log> pool = new Queue<ConsumeLog_Log>();
-    private int _count = 0;
 
     void Start()
     {
@@ -128,7 +127,6 @@ public class ConsumeLog : MonoBehaviour
         if (pool.Count == 0)
         {
             AddObjects(1);
-            _count++;
         }
         return pool.Dequeue();
     }

@@ -28,7 +28,6 @@ public class GalleryDisplayBaseHandler : MonoBehaviour
 
     [Header("对象池")]
     public int Capacity;
-    private int _count = 0;
     private Queue<Gallery_Unit> pool = new Queue<Gallery_Unit>();
     #endregion
 
@@ -83,9 +82,6 @@ public class GalleryDisplayBaseHandler : MonoBehaviour
         if (pool.Count == 0)//没有则加
         {
             AddObjects(1);
-            // _count tracks objects created and never decreases, so returned objects are reused
-            // instead of new ones being made.
-            _count++;
         }
         return pool.Dequeue();
     }
